@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class UIChoiseTerm : MonoBehaviour {
+
+    public UIChoiseTerm()
+    {}
+    
+    void Start () {
+    }
+	
+	void Update () {
+	
+	}
+}
