@@ -1044,7 +1044,7 @@ public class CharaBase : MonoBehaviour
 	/// <summary>
 	/// 特技処理
 	/// </summary>
-	public void dealSpecial( ESpecial sp, CharaBase caster, Magic magic, bool is_pbuff )
+	public void dealSpecial( ESpecial sp, CharaBase caster, Magic magic, bool is_pbuff = false )
 	{
 		switch( sp )
 		{
@@ -1209,7 +1209,7 @@ public class CharaBase : MonoBehaviour
 	/// <summary>
 	/// 状態異常しちゃうかどうか判定
 	/// </summary>
-	public void checkBuff( EBuff buff, bool is_pbuff )
+	public void checkBuff( EBuff buff, bool is_pbuff = false )
 	{
 		int chance = cDebuffChanceEasy;
 

@@ -88,7 +88,7 @@ public class CharaManager : MonoBehaviour
 			itemTable.Add(i.ToString(), i);
 		}
 
-		int offset = mpWorld.getLang() == ELangType.Japanese ? 1 : 15 + (int)mpWorld.getLang();
+		int offset = mpWorld.getLang() == ELanguage.JP ? 1 : 15 + (int)mpWorld.getLang();
 
 		TextAsset binTextAsset = Resources.Load ("GameData/EnemyData") as TextAsset;
 		List<string> list = binTextAsset.text.Split ('\n').ToList();

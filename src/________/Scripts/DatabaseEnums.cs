@@ -18,6 +18,10 @@ public enum EElemental {
 	Holy = 10,
 	Dark = 11,
 	Evil = 12,
+	Invalid = None,
+	Max = End,
+	MAX = End,
+	NumOf = End,
 	End = 13
 }
 
@@ -107,6 +111,9 @@ public enum EEnemyID {
 	Wormhole = 81,
 	WeakTank = 82,
 	WeakVoodoo = 83,
+	MartaAndRiFrenzied = Teacher,
+	Majo_Sigh = Tragedy,
+	MAX = Max,
 	Max = 84
 };
 
@@ -144,6 +151,12 @@ public enum EFloorType {
 	BossFloorG = 55,
 	BossFloorW = 56,
 	BossFloorN = 57,
+	DayTown = ClassRoom,
+	NightTown = NightClassRoom,
+	BigLvMaxFloor = Big1Floor,
+	WaterFloor = DayLake,
+	HiddenRoom_Start = BossFloor,
+	HiddenRoom_End = BossFloorT,
 	BossFloorT = 58
 };
 
@@ -151,6 +164,7 @@ public enum EGameState {
 	Title = 0,
 	Menu = 1,
 	Dungeon = 2,
+	None = -1,
 	Config = 3
 };
 
@@ -214,6 +228,7 @@ public enum EGraphicType {
 	EnemymagicB = 55,
 	ArrowD = 56,
 	ArrowP = 57,
+	Max = End,
 	End = 58
 };
 
@@ -275,6 +290,7 @@ public enum EItemEffect {
 	MonsterHouse = 46,
 	SummonDeath = 47,
 	Badge = 48,
+	Max = End,
 	End = 49
 };
 
@@ -413,6 +429,12 @@ public enum EItemID {
 	BadgeGreed = 129,
 	BadgeWanderer = 130,
 	BadgeNickname = 131,
+	Dummy_Start = EM5,
+	RaukaNeedle = UnknownItemMax,
+	PureSeed = UnknownItemMax,
+	WhiteCross = BeginnerCross,
+	LimitCross = UnknownItemMax,
+	MAX = Max,
 	Max = 132
 };
 
@@ -420,6 +442,7 @@ public enum EItemRarity {
 	NeverSpawn = 0,
 	Always = 1,
 	Rare = 2,
+	Common = NeverSpawn,
 	Treasure = 3
 };
 
@@ -443,6 +466,11 @@ public enum EItemType {
 	CrossYellow = 15,
 	CrossWhite = 16,
 	Badge = 17,
+	None = Badge,
+	Gem = Snacks,
+	ShootingWeapon = MagiciteNoName,
+	SlimeMax = MagiciteNoName,
+	Max = End,
 	End = 18
 };
 
@@ -453,6 +481,7 @@ public enum ELanguage {
 	KO = 3,
 	TW = 4,
 	CH = 5,
+	None = -1,
 	SP = 6
 };
 
@@ -461,6 +490,14 @@ public enum EMenuMode {
 	SelectItem = 1,
 	SelectMagic = 2,
 	SellItem = 3,
+	OnLoading = -2,
+	MainMenu = 0,
+	LanguageSubMenu = 1,
+	SaveDataSubMenu = 3,
+	ConfigMenu = 4,
+	GraphicMenu = 5,
+	DeleteSaveDataMenu = 6,
+	ConfirmDialog = 7,
 	BuyItem = 4
 };
 
@@ -528,6 +565,7 @@ public enum ERandomType {
 	Flyer = 0,
 	Lucky = 1,
 	Unlucky = 2,
+	Normal = Flyer,
 	Magic = 3
 };
 
@@ -645,7 +683,10 @@ public enum ESeID {
 	WitchDeath = 58,
 	GirlDeath = 59,
 	EnemyDeath = 60,
-	Max = 61
+	ButtonPush = 61,
+	Footstep = 62,
+	Footstep2 = 63,
+	Max = 64
 };
 
 public enum EShakePower {
@@ -752,6 +793,13 @@ public enum ESpecial {
 	S_kotarou = 92,
 	AfterWall = 93,
 	Autoheal = 94,
+	Invalid = -1,
+	Expel = Silent,
+	PoisonLine = PowerLess,
+	Acolen = Appeal,
+	S_airi = S_angora,
+	S_nemu = S_shikigami,
+	Max = End,
 	End = 95
 };
 

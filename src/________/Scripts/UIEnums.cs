@@ -20,6 +20,7 @@ public enum TweenTask {
 	Wait300f = 17,
 	_WAIT_END = 18,
 	Loop = 19,
+	Wait16 = Wait02f,
 	Disable = 20
 };
 
@@ -76,6 +77,19 @@ public enum UIGAMEPADKEY {
 	KEYY = 256,
 	KEYR = 512,
 	KEYL = 1024,
+	Cross = CROSS,
+	Up = KEYUP,
+	Down = KEYDW,
+	Right = KEYRT,
+	Left = KEYLT,
+	A = KEYA,
+	B = KEYB,
+	X = KEYX,
+	Y = KEYY,
+	R = KEYR,
+	L = KEYL,
+	Start = KEYS,
+	KEYSTART = KEYS,
 	KEYS = 2048
 };
 

@@ -91,7 +91,7 @@ public class UI2DMap : MonoBehaviour {
         {
             for( pos.x = 0 ; pos.x < 60 ; ++pos.x )
             {
-                if (floordata.getCellType(pos.x, pos.y) < ECell.Length)
+                if (floordata.getCellType(pos.x, pos.y) < ECellType.Wall)
                 {
 					MapPiece block = createNewMapBlock(ref pos);
 					block.Img.color = cRoadColor;

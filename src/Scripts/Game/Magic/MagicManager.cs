@@ -1673,7 +1673,7 @@ public class MagicManager : MonoBehaviour
         System.Text.StringBuilder builder = new System.Text.StringBuilder();
 
         builder.Append(ui.getMessage( magic.mLevel <= 1 ? (is_nowcreated ? 1311 : 1312 ) : 1313 ));
-        if (getWorld().getLang() == ELang.JA)
+        if (getWorld().getLang() == ELanguage.JP)
         {
             builder.Append("【" + magic.mName + "】\n");
         }

@@ -121,9 +121,9 @@ public class UIDescWindow : MonoBehaviour
 				hPower *= 1.4f;
 			else if (akari.getEquipItem() == EItemID.WrathCross)
 				hPower *= 0.5f;
-			if (magic.mElemental != EMagicElemental.None)
+			if (magic.mElemental != EElemental.None)
 				hPower *= akari.getStatus().ElementBonus[CharaBase.GetElementBonus(magic.mElemental)];
-			if (magic.mElemental2 != EMagicElemental.None)
+			if (magic.mElemental2 != EElemental.None)
 				hPower *= akari.getStatus().ElementBonus[CharaBase.GetElementBonus(magic.mElemental2)];
 			if (slot == 2 && akari.hasBadgePower(EItemID.KoikoiBadge))
 				hPower *= 2.0f;
@@ -172,7 +172,7 @@ public class UIDescWindow : MonoBehaviour
 		}
 
 		str.Append(manager.getMessage(MagicName.GetElementalName(magic.mElemental)));
-		if (magic.mElemental2 != EMagicElemental.None)
+		if (magic.mElemental2 != EElemental.None)
 			str.Append(" / " + manager.getMessage(MagicName.GetElementalName(magic.mElemental2)));
 		str.Append("\n");
 

@@ -433,7 +433,7 @@ public class Akari : CharaBase {
     }
     FloorObj fob = getWorld().getFloorObj( getPosition() );
     if ( fob != null ) {
-      if ( fob.getType() == EFloorObjType.NextFloor ) {
+      if ( fob.getType() == EObjType.Exit ) {
         if ( getLastState() == ECharaState.Move && !isState( ECharaState.Dead ) ) {
           StartCoroutine( seq_askNextFloor() );
         }

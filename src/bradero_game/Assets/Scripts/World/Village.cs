@@ -146,7 +146,7 @@ public class Village : MonoBehaviour {
         for (int i = 0; i < MIN_OTHER; ++i) {
             EItemID RESULT = (EItemID)UnityEngine.Random.Range(8, 96);
             Item TMP = mpItemManager.createItem(RESULT, null, false);
-            if (TMP.data.rarity == EItemRarelity.Invalid) { continue; }
+            if (TMP.data.rarity == EItemRarity.NeverSpawn) { continue; }
             mGreedBag.Add(TMP);
         }
         // 能力強化バッジ

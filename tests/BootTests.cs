@@ -1,0 +1,41 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	public class BootTests
+	{
+		[Fact]
+		public void BootWritesConfigAndLoadsTitleAfterTheFade()
+		{
+			string dir = GameRun.NewDataDir();
+			GameRun.Start(dir, "wait 30");
+			Assert.True(File.Exists(Path.Combine(dir, "config.dat")));
+			Assert.DoesNotContain("Title_m", EngineHost.LoadedScenes());
+
+			GameRun.Run("wait 90");
+			Assert.Contains("Title_m", EngineHost.LoadedScenes());
+			GameObject master = GameObject.Find("_Master");
+			Assert.NotNull(master);
+			Assert.Equal("DontDestroyOnLoad", EngineHost.SceneOf(master));
+			Assert.Contains(EngineHost.AllGameObjects(), go => go.GetComponent<TitleManager>() != null);
+		}
+
+		[Fact]
+		public void SecondStartReadsTheConfigTheFirstWrote()
+		{
+			string dir = GameRun.NewDataDir();
+			GameRun.Start(dir, "wait 5");
+			SaveDataManager.config_data.mSaveDataNum = 2;
+			SaveDataManager.config_data.mLanguage = (int)ELanguage.EN;
+			SaveDataManager.saveConfigData();
+
+			SaveDataManager.initConfigData();
+			GameRun.Start(dir, "wait 5");
+			Assert.Equal(2, SaveDataManager.config_data.mSaveDataNum);
+			Assert.Equal(ELanguage.EN, SequenceData.GetInstance().getLanguage());
+		}
+	}
+}
