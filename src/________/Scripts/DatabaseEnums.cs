@@ -97,6 +97,9 @@ public enum EEnemyID {
 	BigMaus = 67,
 	Tank = 68,
 	Teacher = 69,
+	MartaAndRiFrenzied = Teacher,
+	Majo_Sigh = Tragedy,
+	MAX = Max,
 	Coacher = 70,
 	Cupid = 71,
 	Tragedy = 72,
@@ -111,9 +114,6 @@ public enum EEnemyID {
 	Wormhole = 81,
 	WeakTank = 82,
 	WeakVoodoo = 83,
-	MartaAndRiFrenzied = Teacher,
-	Majo_Sigh = Tragedy,
-	MAX = Max,
 	Max = 84
 };
 
@@ -369,6 +369,7 @@ public enum EItemID {
 	AlomaPerfume = 70,
 	OwariPerfume = 71,
 	OuraPerfume = 72,
+	WhiteCross = BeginnerCross,
 	BeginnerCross = 73,
 	IronCross = 74,
 	IkariCross = 75,
@@ -395,6 +396,9 @@ public enum EItemID {
 	StubbornCross = 96,
 	RibbonCross = 97,
 	UnknownItemMax = 98,
+	RaukaNeedle = UnknownItemMax,
+	PureSeed = UnknownItemMax,
+	LimitCross = UnknownItemMax,
 	MemoryBadge = 98,
 	SoulBadge = 99,
 	SoulBadge2 = 100,
@@ -411,6 +415,7 @@ public enum EItemID {
 	ThrowBadge = 111,
 	AmplifyBadge = 112,
 	EM5 = 113,
+	Dummy_Start = EM5,
 	EM20 = 114,
 	EM80 = 115,
 	EM200 = 116,
@@ -429,11 +434,6 @@ public enum EItemID {
 	BadgeGreed = 129,
 	BadgeWanderer = 130,
 	BadgeNickname = 131,
-	Dummy_Start = EM5,
-	RaukaNeedle = UnknownItemMax,
-	PureSeed = UnknownItemMax,
-	WhiteCross = BeginnerCross,
-	LimitCross = UnknownItemMax,
 	MAX = Max,
 	Max = 132
 };
@@ -466,10 +466,10 @@ public enum EItemType {
 	CrossYellow = 15,
 	CrossWhite = 16,
 	Badge = 17,
-	None = Badge,
-	Gem = Snacks,
 	ShootingWeapon = MagiciteNoName,
 	SlimeMax = MagiciteNoName,
+	None = Badge,
+	Gem = Snacks,
 	Max = End,
 	End = 18
 };
