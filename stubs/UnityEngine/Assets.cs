@@ -45,6 +45,7 @@ namespace UnityEngine
             string name = Path.GetFileNameWithoutExtension(file);
             if (type == typeof(TextAsset)) o = new TextAsset(name, File.ReadAllBytes(file));
             else o = Placeholder(type, name);
+            if (o is Sprite sp) sp.rect = PngRect(File.ReadAllBytes(file));
             return s_cache[key] = o;
         }
 
@@ -56,27 +57,14 @@ namespace UnityEngine
                     string f = Path.Combine(root, path + ext);
                     if (File.Exists(f)) return f;
                 }
-            foreach (string root in s_roots)
-                foreach (string ext in exts)
-                {
-                    string f = FindIgnoringCase(root, (path + ext).Split('/'));
-                    if (f != null) return f;
-                }
             return null;
         }
 
-        static string FindIgnoringCase(string dir, string[] parts)
+        // PNG の IHDR から大きさを読む
+        static Rect PngRect(byte[] b)
         {
-            for (int i = 0; i < parts.Length; i++)
-            {
-                if (!Directory.Exists(dir)) return null;
-                string next = null;
-                foreach (string e in Directory.EnumerateFileSystemEntries(dir))
-                    if (string.Equals(Path.GetFileName(e), parts[i], StringComparison.OrdinalIgnoreCase)) { next = e; break; }
-                if (next == null) return null;
-                dir = next;
-            }
-            return File.Exists(dir) ? dir : null;
+            if (b.Length < 24) return new Rect(0, 0, 1, 1);
+            return new Rect(0, 0, b[16] << 24 | b[17] << 16 | b[18] << 8 | b[19], b[20] << 24 | b[21] << 16 | b[22] << 8 | b[23]);
         }
 
         internal static Object Placeholder(Type t, string name)
@@ -109,6 +97,7 @@ namespace UnityEngine
     public sealed class Sprite : Object
     {
         internal Sprite() { }
+        public Rect rect { get; internal set; } = new Rect(0, 0, 1, 1);
     }
 
     public sealed class Font : Object
@@ -212,7 +201,7 @@ namespace UnityEngine
         public string error { get { return null; } }
         public AssetBundle assetBundle { get { return isDone ? m_bundle ?? (m_bundle = new AssetBundle { m_name = m_url }) : null; } }
         public override bool keepWaiting { get { return !isDone; } }
-        public void Dispose() { }
+        public void Dispose() { s_pending.Remove(this); }
 
         internal static void Tick()
         {

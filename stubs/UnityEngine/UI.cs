@@ -10,13 +10,16 @@ namespace UnityEngine.UI
     {
         Color m_color = Color.white;
         public virtual Color color { get { return m_color; } set { m_color = value; } }
-        public virtual void SetNativeSize() { }
     }
 
     public class Image : Graphic
     {
         public Sprite sprite { get; set; }
         public float fillAmount { get; set; } = 1f;
+        public void SetNativeSize()
+        {
+            if (sprite != null) ((RectTransform)transform).sizeDelta = new Vector2(sprite.rect.width, sprite.rect.height);
+        }
     }
 
     public class Text : Graphic
