@@ -1,6 +1,7 @@
 // Start program: the `screen` command, a text picture of what the renderer would show.
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
@@ -14,6 +15,7 @@ namespace PlayerHost
 			StringBuilder sb = new StringBuilder();
 			sb.AppendLine(string.Format(CultureInfo.InvariantCulture, "--- screen: frame {0}, {1:F2} s ---", Time.frameCount, Time.time));
 			sb.AppendLine("scenes: " + string.Join(", ", EngineHost.LoadedScenes()));
+			sb.AppendLine("kept across loads: " + string.Join(", ", EngineHost.AllGameObjects().Where(go => go.transform.parent == null && EngineHost.SceneOf(go) == "DontDestroyOnLoad").Select(go => go.name)));
 			// 同じ名前の物体は一行にまとめる
 			Dictionary<string, List<string>> world = new Dictionary<string, List<string>>();
 			foreach (GameObject go in EngineHost.AllGameObjects()) {
