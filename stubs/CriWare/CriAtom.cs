@@ -1,4 +1,4 @@
-// Stand-in for CRI ADX2's CriAtom statics: cue sheets and category volumes kept in memory, plus host queries for `screen`.
+// Stand-in for CRI ADX2's CriAtom statics: cue sheets and category volumes kept in memory, plus the playing cues for `screen`.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -19,8 +19,6 @@ public static class CriAtom {
     started.RemoveAll(s => s == null || !s.isPlaying);
     return started.Select(s => s.cueName).ToList();
   }
-  public static IList<string> CueSheets() => sheets.Select(s => s.name).ToList();
-  public static float GetCategoryVolume(string name) => volumes.TryGetValue(name, out float v) ? v : 1f;
   public static void ResetHost() { sheets.Clear(); volumes.Clear(); started.Clear(); }
 }
 

@@ -70,7 +70,6 @@ namespace UnityEngine
     {
         public float intensity { get; set; } = 1f;
         public LightShadows shadows { get; set; }
-        public Color color { get; set; } = Color.white;
     }
 
     public class Renderer : Component
@@ -104,7 +103,6 @@ namespace UnityEngine
             public Vector3 position { get; set; }
         }
         Particle[] m_particles = new Particle[0];
-        public bool isPlaying { get; private set; }
         public int particleCount { get { return m_particles.Length; } }
         public int GetParticles(Particle[] particles)
         {
@@ -117,8 +115,8 @@ namespace UnityEngine
             m_particles = new Particle[Math.Max(0, Math.Min(size, particles.Length))];
             Array.Copy(particles, m_particles, m_particles.Length);
         }
+        public bool isPlaying { get; private set; }
         public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
         public void Clear() { m_particles = new Particle[0]; }
     }
 

@@ -37,8 +37,7 @@ namespace UnityEngine
         static readonly List<MonoBehaviour> s_deferred = new List<MonoBehaviour>();
         internal static readonly Dictionary<string, Action> s_builders = new Dictionary<string, Action>();
         internal static readonly List<string> s_loaded = new List<string>();
-        static readonly List<KeyValuePair<string, AsyncOperation>> s_pendingLoads = new List<KeyValuePair<string, AsyncOperation>>();
-        static readonly List<LoadSceneMode> s_pendingModes = new List<LoadSceneMode>();
+        static readonly List<(string name, LoadSceneMode mode, AsyncOperation op)> s_pendingLoads = new List<(string, LoadSceneMode, AsyncOperation)>();
         static string s_building;
         internal static int s_deferDepth, s_prefabDepth;
         internal static GameObject s_constructingOwner;
@@ -57,12 +56,12 @@ namespace UnityEngine
             foreach (Coroutine c in s_coroutines) c.m_done = true;
             s_objects.Clear(); s_prefabs.Clear(); s_behaviours.Clear(); s_coroutines.Clear();
             s_destroyQueue.Clear(); s_deferred.Clear(); s_builders.Clear(); s_loaded.Clear();
-            s_pendingLoads.Clear(); s_pendingModes.Clear();
+            s_pendingLoads.Clear();
             s_building = null; s_deferDepth = 0; s_prefabDepth = 0; s_constructingOwner = null;
             s_quit = false; s_frame = 0; s_phase = PPre; s_inStep = false;
             Object.s_nextId = 0;
             Random.InitState(0);
-            Application.Reset(persistentDataPath, resourceRoots);
+            Application.Reset(persistentDataPath);
             Resources.Reset(resourceRoots);
             Input.Reset();
             WWW.Reset();
@@ -118,8 +117,7 @@ namespace UnityEngine
             if (t == typeof(Transform)) return g.m_transform;
             if (t == typeof(RectTransform)) return MakeRect(g);
             foreach (RequireComponent r in t.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type rt in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-                    if (rt != null && g.Find(rt) == null) AddComponent(g, rt);
+                if (g.Find(r.m_Type0) == null) AddComponent(g, r.m_Type0);
             Component c = CreateComponent(t, g);
             if (c == null) return null;
             g.m_components.Add(c);
@@ -534,28 +532,19 @@ namespace UnityEngine
         {
             if (!s_builders.ContainsKey(name)) { LoadNow(name, mode); return null; }
             AsyncOperation op = new AsyncOperation();
-            s_pendingLoads.Add(new KeyValuePair<string, AsyncOperation>(name, op));
-            s_pendingModes.Add(mode);
+            s_pendingLoads.Add((name, mode, op));
             return op;
         }
 
         static void RunPendingLoads()
         {
-            int n = s_pendingLoads.Count;
-            for (int i = 0; i < n; i++)
+            var loads = s_pendingLoads.ToArray();
+            s_pendingLoads.Clear();
+            foreach (var l in loads)
             {
-                KeyValuePair<string, AsyncOperation> kv = s_pendingLoads[0];
-                LoadSceneMode mode = s_pendingModes[0];
-                s_pendingLoads.RemoveAt(0); s_pendingModes.RemoveAt(0);
-                if (!kv.Value.allowSceneActivation)
-                {
-                    kv.Value.m_progress = 0.9f;
-                    s_pendingLoads.Add(kv); s_pendingModes.Add(mode);
-                    continue;
-                }
-                LoadNow(kv.Key, mode);
-                kv.Value.m_progress = 1f;
-                kv.Value.m_done = true;
+                LoadNow(l.name, l.mode);
+                l.op.m_progress = 1f;
+                l.op.m_done = true;
             }
         }
 
@@ -718,7 +707,6 @@ namespace UnityEngine
             return null;
         }
         public void StopCoroutine(Coroutine routine) { Engine.Stop(routine); }
-        public void StopAllCoroutines() { Engine.StopAll(this); }
     }
 
     public class YieldInstruction { }
@@ -770,7 +758,6 @@ namespace UnityEngine
         internal float m_progress;
         public bool isDone { get { return m_done; } }
         public float progress { get { return m_progress; } }
-        public bool allowSceneActivation { get; set; } = true;
     }
 }
 

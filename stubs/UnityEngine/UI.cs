@@ -40,7 +40,6 @@ namespace UnityEngine.UI
         public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
         public bool isFocused { get; private set; }
         public void ActivateInputField() { isFocused = true; }
-        public void DeactivateInputField() { isFocused = false; }
     }
 }
 
@@ -49,21 +48,10 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
 
-    public class UnityEvent
-    {
-        readonly List<UnityAction> m_calls = new List<UnityAction>();
-        public void AddListener(UnityAction call) { m_calls.Add(call); }
-        public void RemoveListener(UnityAction call) { m_calls.Remove(call); }
-        public void RemoveAllListeners() { m_calls.Clear(); }
-        public void Invoke() { foreach (UnityAction c in m_calls.ToArray()) c(); }
-    }
-
     public class UnityEvent<T0>
     {
         readonly List<UnityAction<T0>> m_calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) { m_calls.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { m_calls.Remove(call); }
-        public void RemoveAllListeners() { m_calls.Clear(); }
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> c in m_calls.ToArray()) c(arg0); }
     }
 }
@@ -90,21 +78,6 @@ namespace UnityEngine.Serialization
 
 namespace UnityEngine.Assertions
 {
-    public class AssertionException : Exception
-    {
-        public AssertionException(string message) : base(message) { }
-    }
-
-    public static class Assert
-    {
-        static void Fail(string what, string message) { throw new AssertionException(what + (message != null ? " " + message : "")); }
-        public static void IsTrue(bool condition, string message = null) { if (!condition) Fail("Assertion failed. Value was False.", message); }
-        public static void IsFalse(bool condition, string message = null) { if (condition) Fail("Assertion failed. Value was True.", message); }
-        public static void IsNull(Object value, string message = null) { if (value != null) Fail("Assertion failed. Value was not Null.", message); }
-        public static void IsNotNull(Object value, string message = null) { if (value == null) Fail("Assertion failed. Value was Null.", message); }
-        public static void AreEqual<T>(T expected, T actual, string message = null)
-        {
-            if (!EqualityComparer<T>.Default.Equals(expected, actual)) Fail("Assertion failure. Values are not equal. Expected: " + expected + " == " + actual, message);
-        }
-    }
+    // src only imports this namespace and calls no member of it
+    public static class Assert { }
 }
