@@ -10,25 +10,28 @@ namespace PlayerHost
 {
 	public static class ScreenPrint
 	{
+		const int cListMax = 8;
+
 		public static string Describe()
 		{
 			StringBuilder sb = new StringBuilder();
 			sb.AppendLine(string.Format(CultureInfo.InvariantCulture, "--- screen: frame {0}, {1:F2} s ---", Time.frameCount, Time.time));
 			sb.AppendLine("scenes: " + string.Join(", ", EngineHost.LoadedScenes()));
 			sb.AppendLine("kept across loads: " + string.Join(", ", EngineHost.AllGameObjects().Where(go => go.transform.parent == null && EngineHost.SceneOf(go) == "DontDestroyOnLoad").Select(go => go.name)));
-			// 同じ名前の物体は一行にまとめる
+			// 同じ名前の物体は一行にまとめる (8 個を超えたら数だけ)
 			Dictionary<string, List<string>> world = new Dictionary<string, List<string>>();
+			Dictionary<string, int> ui = new Dictionary<string, int>();
 			foreach (GameObject go in EngineHost.AllGameObjects()) {
 				if (!go.activeInHierarchy) {
 					continue;
 				}
 				Text text = go.GetComponent<Text>();
 				if (text != null && text.enabled && !string.IsNullOrEmpty(text.text)) {
-					sb.AppendLine("Text " + go.name + ": " + text.text.TrimEnd('\n', '\r').Replace("\r", "").Replace("\n", " | "));
+					count(ui, "Text " + go.name + ": " + text.text.TrimEnd('\n', '\r').Replace("\r", "").Replace("\n", " | "));
 				}
 				Image image = go.GetComponent<Image>();
 				if (image != null && image.enabled && image.color.a > 0f) {
-					sb.AppendLine("Image " + go.name + ": " + (image.sprite != null ? image.sprite.name : "(plain)") + string.Format(CultureInfo.InvariantCulture, " alpha {0:F2}", image.color.a));
+					count(ui, "Image " + go.name + ": " + (image.sprite != null ? image.sprite.name : "(plain)") + string.Format(CultureInfo.InvariantCulture, " alpha {0:F2}", image.color.a));
 				}
 				Renderer renderer = go.GetComponent<Renderer>();
 				if (renderer != null && renderer.enabled) {
@@ -40,11 +43,75 @@ namespace PlayerHost
 					world[key].Add(string.Format(CultureInfo.InvariantCulture, "({0:0.#},{1:0.#},{2:0.#})", p.x, p.y, p.z));
 				}
 			}
-			foreach (KeyValuePair<string, List<string>> kv in world) {
-				sb.AppendLine((kv.Value.Count > 1 ? kv.Value.Count + " x " : "") + kv.Key + " " + string.Join(" ", kv.Value));
+			foreach (KeyValuePair<string, int> kv in ui) {
+				sb.AppendLine((kv.Value > 1 ? kv.Value + " x " : "") + kv.Key);
 			}
+			foreach (KeyValuePair<string, List<string>> kv in world) {
+				if (kv.Value.Count > cListMax) {
+					sb.AppendLine(kv.Value.Count + " x " + kv.Key);
+				} else {
+					sb.AppendLine((kv.Value.Count > 1 ? kv.Value.Count + " x " : "") + kv.Key + " " + string.Join(" ", kv.Value));
+				}
+			}
+			describeFloor(sb);
 			sb.AppendLine("cues: " + string.Join(", ", CriAtom.PlayingCues()));
 			return sb.ToString();
+		}
+	
+		static void count(Dictionary<string, int> lines, string line)
+		{
+			lines.TryGetValue(line, out int n);
+			lines[line] = n + 1;
+		}
+
+		// ダンジョンの階と地図: 一行がフロアの一行 (上が北)
+		// # 壁  ~ 水  . 部屋  , 通路  + 入口  @ アカリ  E 敵  B ボス  F 味方  * アイテム  > 出口  ^ 罠などの床の物
+		static void describeFloor(StringBuilder sb)
+		{
+			GameObject go = GameObject.Find("World");
+			World world = go != null ? go.GetComponent<World>() : null;
+			if (world == null || world.getDungeonManager().getFloorData() == null || world.getAkari() == null) {
+				return;
+			}
+			DungeonManager dm = world.getDungeonManager();
+			FloorData fd = dm.getFloorData();
+			sb.AppendLine(string.Format("dungeon {0} floor {1} turn {2}", dm.getDungeonID(), dm.getFloor(), dm.getTurn()));
+			char[,] map = new char[50, 60];
+			for (int y = 0; y < 50; y++) {
+				for (int x = 0; x < 60; x++) {
+					ECellType type = fd.getCellType(x, y);
+					map[y, x] = type == ECellType.RoomFloor ? '.' : type == ECellType.PathFloor ? ',' : type == ECellType.Entrance ? '+' : type == ECellType.Water ? '~' : '#';
+				}
+			}
+			FloorObjManager objs = world.getFloorObjManager();
+			for (int i = 0; i < objs.getFloorObjNum(); i++) {
+				FloorObj obj = objs.getFloorObjUnSafe(i);
+				mark(map, obj.getPos(), obj.getType() == EObjType.Exit ? '>' : '^');
+			}
+			ItemManager items = world.getItemManager();
+			for (int i = 0; i < items.getFloorItemNum(); i++) {
+				mark(map, items.getFloorItemUnSafe(i).getPosition(), '*');
+			}
+			CharaManager charas = world.getCharaManager();
+			for (int i = 0; i < charas.getCharaNum(); i++) {
+				CharaBase chara = charas.getChara(i);
+				mark(map, chara.getPosition(), chara.isFriend() ? 'F' : chara.isBoss() ? 'B' : 'E');
+			}
+			mark(map, world.getAkari().getPosition(), '@');
+			for (int y = 49; y >= 0; y--) {
+				char[] row = new char[60];
+				for (int x = 0; x < 60; x++) {
+					row[x] = map[y, x];
+				}
+				sb.AppendLine(new string(row));
+			}
+		}
+
+		static void mark(char[,] map, Point2D p, char c)
+		{
+			if (!FloorData.isOutArea(p.x, p.y)) {
+				map[p.y, p.x] = c;
+			}
 		}
 	}
 }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using PlayerHost;
+using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -10,6 +11,11 @@ namespace Tests
 	// 起動プログラムと同じ手順でゲームを動かす
 	public static class GameRun
 	{
+		static StringWriter sOutput = new StringWriter();
+
+		// 起動してからゲームが書いたもの (例外の報告もここに出る)
+		public static string Output { get { return sOutput.ToString(); } }
+
 		public static string NewDataDir()
 		{
 			string dir = Path.Combine(Path.GetTempPath(), "akari-test-" + Guid.NewGuid().ToString("N"));
@@ -19,6 +25,8 @@ namespace Tests
 
 		public static void Start(string dir, params string[] commands)
 		{
+			sOutput = new StringWriter();
+			Console.SetOut(sOutput);
 			Game.Start(dir);
 			Run(commands);
 		}
@@ -28,6 +36,27 @@ namespace Tests
 			foreach (string c in commands) {
 				Game.Run(c);
 			}
+		}
+
+		// タイトルで START を押してダンジョンに入る
+		public static void EnterDungeon(string dir)
+		{
+			Start(dir, "wait 120", "tap 320 388", "wait 200");
+		}
+
+		// セーブスロットを書いてからタイトルを出し直す (タイトルのテストと同じ手順)
+		public static void StartFromSlot(string dir, Action edit)
+		{
+			Start(dir, "wait 120");
+			SaveDataManager.initScoreData();
+			edit();
+			SaveDataManager.saveScoreData();
+			Run("tap 320 388", "wait 200");
+		}
+
+		public static World World()
+		{
+			return GameObject.Find("World").GetComponent<World>();
 		}
 	}
 }

@@ -11,6 +11,8 @@ public enum EElemental {
 	Water = 3,
 	Ice = 4,
 	Wind = 5,
+	// ElementBonus の数 (火・水・風・土・その他)
+	NumOf = 5,
 	Thunder = 6,
 	Earth = 7,
 	Metal = 8,
@@ -21,7 +23,6 @@ public enum EElemental {
 	Invalid = None,
 	Max = End,
 	MAX = End,
-	NumOf = End,
 	End = 13
 }
 

@@ -107,8 +107,14 @@ public enum EBuff {
 	Max = 25
 };
 
-// 地形チップ（cPiecePrefabList の添字）
+// 地形チップ（cPiecePrefabList の添字: テーマごとに ThemeSize 個、壁は Wall0 + EWallDirec）
 public enum ECellID {
+	Floor = 0,
+	Path = 1,
+	Entrance = 2,
+	Water = 3,
+	Wall0 = 4,
+	ThemeSize = 20,
 	FenceAV = 91
 };
 
@@ -117,7 +123,9 @@ public enum ECellType {
 	RoomFloor = 0,
 	PathFloor = 1,
 	Entrance = 2,
-	Wall = 3
+	Wall = 3,
+	// 歩けないが魔法は通る
+	Water = 6
 };
 
 // 言語メニューの行

@@ -1,102 +1,196 @@
 using UnityEngine;
+using System.Collections.Generic;
 
 // 世界の管理: 各マネージャへの窓口
 public class World : MonoBehaviour
 {
+    private DungeonManager mpDungeonManager;
+    private CharaManager mpCharaManager;
+    private ItemManager mpItemManager;
+    private FloorObjManager mpFloorObjManager;
+    private MagicManager mpMagicManager;
+    private Village mpVillage;
+    private UIManager mpUIManager;
+    private AudioManager mpAudio;
+
+    private Transform mRootField;
+    private Transform mRootDungeon;
+    private Transform mRootEffect;
+    private Transform mMainCamera;
+
+    private void Awake()
+    {
+        mpDungeonManager = GetComponent<DungeonManager>();
+        mpCharaManager = GetComponent<CharaManager>();
+        mpItemManager = GetComponent<ItemManager>();
+        mpFloorObjManager = GetComponent<FloorObjManager>();
+        mpMagicManager = GetComponent<MagicManager>();
+        mpVillage = GetComponent<Village>();
+        mpUIManager = Util.GetComponentSafe<UIManager>("UIManager");
+        mpAudio = Util.GetComponentSafe<AudioManager>("AudioManager");
+
+        mRootField = GameObject.Find("RootField").transform;
+        mRootDungeon = GameObject.Find("RootDungeon").transform;
+        mRootEffect = GameObject.Find("RootEffect").transform;
+        mMainCamera = GameObject.Find("AkariCamera").transform;
+    }
+
+    // 起動: セーブデータの続きからダンジョンを始める
+    private void Start()
+    {
+        SaveDataManager.loadScoreData();
+        mpCharaManager.init();
+        mpUIManager.getScenarioManager().init();
+
+        ScoreData score = SaveDataManager.score_data;
+        mpDungeonManager.setupDungeon(score.mDungeonID, score.mFloor, score.mDungeonTurn);
+        mpDungeonManager.addDungeonParam(score.mDefeatedEnemy, score.mUsedMagics, score.mUsedItems);
+
+        // 新しいゲームは最初のイベント用のフロアから
+        bool is_newgame = !checkProgress(1ul << (int)EScenarioID.FirstTutorial);
+        mpDungeonManager.setupNewFloor(is_newgame ? 0 : -1);
+        mpDungeonManager.enterDungeon();
+    }
+
     // マネージャ
-    public Akari getAkari()
-    { throw new System.NotImplementedException(); }
-
-    public AudioManager getAudio()
-    { throw new System.NotImplementedException(); }
-
-    public CharaManager getCharaManager()
-    { throw new System.NotImplementedException(); }
-
-    public DungeonManager getDungeonManager()
-    { throw new System.NotImplementedException(); }
-
-    public FloorObjManager getFloorObjManager()
-    { throw new System.NotImplementedException(); }
-
-    public ItemManager getItemManager()
-    { throw new System.NotImplementedException(); }
-
-    public MagicManager getMagicManager()
-    { throw new System.NotImplementedException(); }
-
-    public UIManager getUIManager()
-    { throw new System.NotImplementedException(); }
-
-    public Village getVillage()
-    { throw new System.NotImplementedException(); }
-
-    public SequenceData getSequenceData()
-    { throw new System.NotImplementedException(); }
+    public Akari getAkari() { return mpCharaManager.getAkari(); }
+    public AudioManager getAudio() { return mpAudio; }
+    public CharaManager getCharaManager() { return mpCharaManager; }
+    public DungeonManager getDungeonManager() { return mpDungeonManager; }
+    public FloorObjManager getFloorObjManager() { return mpFloorObjManager; }
+    public ItemManager getItemManager() { return mpItemManager; }
+    public MagicManager getMagicManager() { return mpMagicManager; }
+    public UIManager getUIManager() { return mpUIManager; }
+    public Village getVillage() { return mpVillage; }
+    public SequenceData getSequenceData() { return SequenceData.GetInstance(); }
 
     // シーンのルート
-    public Transform getRootField()
-    { throw new System.NotImplementedException(); }
+    public Transform getRootField() { return mRootField; }
+    public Transform getRootDungeon() { return mRootDungeon; }
+    public Transform getRootEffect() { return mRootEffect; }
+    public Transform getMainCamera() { return mMainCamera; }
 
-    public Transform getRootDungeon()
-    { throw new System.NotImplementedException(); }
+    public ELanguage getLang() { return getSequenceData().getLanguage(); }
 
-    public Transform getRootEffect()
-    { throw new System.NotImplementedException(); }
+    public bool isVillage() { return mpDungeonManager.isVillageFloor(); }
 
-    public Transform getMainCamera()
-    { throw new System.NotImplementedException(); }
-
-    public ELanguage getLang()
-    { throw new System.NotImplementedException(); }
-
-    public bool isVillage()
-    { throw new System.NotImplementedException(); }
-
+    // 会話中はアカリを止める
     public void setDialogFreeze(bool b)
-    { throw new System.NotImplementedException(); }
+    {
+        getAkari().setFreeze(b);
+        getAkari().getTouchInput().clearInput();
+    }
 
     public void addTotalTurn(int turn)
-    { throw new System.NotImplementedException(); }
+    {
+        SaveDataManager.score_data.mTotalTurn += turn;
+    }
 
     // 盤面の問い合わせ
     public bool isAny(Point2D pos)
-    { throw new System.NotImplementedException(); }
+    {
+        return FloorData.isOutArea(pos.x, pos.y) || isWall(pos) || findChara(pos) != null;
+    }
 
     public bool isWall(Point2D pos)
-    { throw new System.NotImplementedException(); }
+    {
+        return FloorData.isOutArea(pos.x, pos.y) || mpDungeonManager.isWall(pos);
+    }
 
     public bool isSolidWall(Point2D pos)
-    { throw new System.NotImplementedException(); }
+    {
+        return FloorData.isOutArea(pos.x, pos.y) || mpDungeonManager.isSolidWall(pos);
+    }
 
     public bool isOnItem(Point2D pos)
-    { throw new System.NotImplementedException(); }
+    {
+        return mpItemManager.isOnItem(pos);
+    }
 
     public ECellType getCellType(Point2D pos)
-    { throw new System.NotImplementedException(); }
+    {
+        return FloorData.isOutArea(pos.x, pos.y) ? ECellType.Wall : mpDungeonManager.getCellType(pos);
+    }
 
     public FloorObj getFloorObj(Point2D pos)
-    { throw new System.NotImplementedException(); }
+    {
+        return mpFloorObjManager.getFloorObjSafe(pos);
+    }
 
     public EHitType hitAny(Point2D pos)
-    { throw new System.NotImplementedException(); }
+    {
+        if (isWall(pos))
+        {
+            return EHitType.HitWall;
+        }
+        return findChara(pos) != null ? EHitType.HitChara : EHitType.NoHit;
+    }
 
     public CharaBase findChara(Point2D pos)
-    { throw new System.NotImplementedException(); }
+    {
+        return mpCharaManager.findChara(pos);
+    }
 
+    // 周り8マスの空いている所 (無ければ x が -1)
     public Point2D findEmptyNeighbor(Point2D pos)
-    { throw new System.NotImplementedException(); }
+    {
+        for (EDirec10 d = EDirec10.LeftBottom; d <= EDirec10.TopRight; ++d)
+        {
+            Point2D p = pos + GameUtil.GetHVFromEDirec(d);
+            if (d != EDirec10.Neutral && !isAny(p))
+            {
+                return p;
+            }
+        }
+        return new Point2D(-1, -1);
+    }
 
     // 進行フラグ
     public bool checkProgress(ulong flag)
-    { throw new System.NotImplementedException(); }
+    {
+        return (SaveDataManager.getProgress() & flag) != 0;
+    }
 
     public void doneProgress(ulong flag)
-    { throw new System.NotImplementedException(); }
+    {
+        SaveDataManager.setProgress(flag);
+    }
 
-    // セーブ
-    public void saveData(bool b)
-    { throw new System.NotImplementedException(); }
+    // 現在の状態をスコアデータに写してセーブする
+    public void saveData(bool is_write)
+    {
+        Akari akari = getAkari();
+        SaveDataManager.score_data.mDungeonID = mpDungeonManager.getDungeonID();
+        SaveDataManager.score_data.mFloor = mpDungeonManager.getFloor();
+        SaveDataManager.score_data.mDungeonTurn = mpDungeonManager.getTurn();
+        SaveDataManager.score_data.mDefeatedEnemy = mpDungeonManager.getDefeatedEnemy();
+        SaveDataManager.score_data.mUsedMagics = mpDungeonManager.getUsedMagic();
+        SaveDataManager.score_data.mUsedItems = mpDungeonManager.getUsedItem();
+        SaveDataManager.score_data.mMoney = akari.getMoney();
+        SaveDataManager.score_data.mAkariLevel = akari.getStatus().Level;
+        SaveDataManager.score_data.mAkariEXP = akari.getStatus().EXP;
+        SaveDataManager.score_data.mAkariHP = akari.getStatus().HP;
+        SaveDataManager.score_data.mAkariMP = akari.getStatus().MP;
+        SaveDataManager.score_data.mAkariEquipItem = (int)akari.getEquipItem();
+        for (int i = 0; i < SaveDataManager.score_data.mItemIdentified.Length; ++i)
+        {
+            SaveDataManager.score_data.mItemIdentified[i] = akari.isIndentified((EItemID)i);
+        }
+        SaveDataManager.score_data.mItems = new List<ItemScore>();
+        for (int i = 0; i < akari.getItemNum(); ++i)
+        {
+            SaveDataManager.score_data.mItems.Add(new ItemScore(akari.getItem(i).id, akari.getItem(i).magic));
+        }
+        SaveDataManager.score_data.mMagics = new List<Magic>();
+        for (int i = 0; i < akari.getMagicNum(); ++i)
+        {
+            SaveDataManager.score_data.mMagics.Add(akari.getMagic(i));
+        }
+        if (is_write)
+        {
+            SaveDataManager.saveScoreData();
+        }
+    }
 
     public void createSubData(int slot)
     { throw new System.NotImplementedException(); }

@@ -239,7 +239,7 @@ public class DungeonManager : MonoBehaviour
         foreach (string str_line in info_row)
         {
             List<string> str_list = str_line.Split(',').ToList<string>();
-            if (str_list.Count < 7 || str_list[0] == string.Empty)
+            if (str_list.Count < 9 || str_list[0] == string.Empty)
             {
                 continue;
             }

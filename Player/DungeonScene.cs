@@ -1,0 +1,276 @@
+// Start program: builds the "Dungeon_m" scene and its prefabs in code (no Unity scene or prefab files), Inspector fields set by name.
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityStandardAssets.ImageEffects;
+
+namespace PlayerHost
+{
+	public static class DungeonScene
+	{
+		const int cCharaPrefabMax = 15;
+
+		// プレハブは起動ごとに一度だけ作る
+		static GameObject[] sPieces, sCharacters, sAlterEffects, sBuffEffects, sAkariAlterEffects, sFloorObjs;
+		static GameObject sBossFloor, sUnknownPlane, sWaterPlane, sFloorItem, sVillageBase, sCharaUI, sPanel, sBalloon, sRoadBlock, sObjBlock;
+
+		public static void Reset()
+		{
+			sPieces = null;
+		}
+
+		public static void Build()
+		{
+			if (sPieces == null) {
+				buildPrefabs();
+			}
+
+			// World とマネージャ (World が先: 他は Awake で World に問い合わせる)
+			GameObject world = new GameObject("World", typeof(World), typeof(DungeonManager), typeof(CharaManager), typeof(DungeonResource),
+				typeof(ItemManager), typeof(FloorObjManager), typeof(MagicManager), typeof(Village));
+			DungeonResource resource = world.GetComponent<DungeonResource>();
+			Scenes.Set(resource, "cPiecePrefabList", sPieces);
+			Scenes.Set(resource, "cPiecesBossFloor", sBossFloor);
+			Scenes.Set(resource, "cUnknownPlane", sUnknownPlane);
+			Scenes.Set(resource, "cWaterPlane", sWaterPlane);
+			Scenes.Set(world.GetComponent<CharaManager>(), "pfCharacters", sCharacters);
+			Scenes.Set(world.GetComponent<ItemManager>(), "pfItemEntity", sFloorItem);
+			FloorObjManager floorobj = world.GetComponent<FloorObjManager>();
+			string[] objs = { "pfObjExit", "pfObjExitNoImage", "pfObjExitC", "pfObjExitL", "pfObjExitPlane", "pfObjMine", "pfObjWall", "pfObjField" };
+			for (int i = 0; i < objs.Length; i++) {
+				Scenes.Set(floorobj, objs[i], sFloorObjs[i]);
+			}
+			Scenes.Set(world.GetComponent<MagicManager>(), "pfAlterEffects", sAlterEffects);
+			Scenes.Set(world.GetComponent<Village>(), "pfVillageBase", sVillageBase);
+
+			new GameObject("RootField");
+			new GameObject("RootDungeon");
+			new GameObject("RootEffect");
+
+			// カメラ: 斜め上からアカリを見下ろす
+			GameObject camera_base = new GameObject("AkariCameraBase");
+			camera_base.transform.rotation = Quaternion.Euler(55f, 0f, 0f);
+			GameObject camera = new GameObject("AkariCamera", typeof(Camera), typeof(BloomOptimized));
+			camera.transform.SetParent(camera_base.transform, false);
+			camera.GetComponent<BloomOptimized>().enabled = false;
+
+			foreach (string light in new string[] { "SunLight", "MoonLight", "SunsetLight", "BurnLight" }) {
+				new GameObject(light, typeof(Light));
+			}
+
+			buildAudio();
+			buildUI();
+
+			character("Akari", typeof(Akari), typeof(CharaUI), typeof(CharaInput), typeof(TouchInput));
+		}
+
+		// 効果音は ESeID の名前のキュー、BGM は子の BGM01～05
+		static void buildAudio()
+		{
+			GameObject audio = new GameObject("AudioManager", typeof(AudioManager));
+			for (ESeID id = ESeID.None + 1; id < ESeID.Max; id++) {
+				audio.AddComponent<CriAtomSource>().cueName = id.ToString();
+			}
+			string[] sheets = { "DungeonBGM00", "DungeonBGM01", "DungeonBGM02", "BossBGM00", "VillageBGM" };
+			for (int i = 0; i < sheets.Length; i++) {
+				GameObject bgm = new GameObject(string.Format("BGM{0:00}", i + 1), typeof(CriAtomSource));
+				bgm.transform.SetParent(audio.transform, false);
+				CriAtomSource source = bgm.GetComponent<CriAtomSource>();
+				source.cueName = sheets[i];
+				source.loop = true;
+			}
+		}
+
+		// UIManager の下に HUD・地図・会話などの UI
+		static void buildUI()
+		{
+			GameObject ui = Scenes.Obj("UIManager", null, typeof(Canvas), typeof(UIManager), typeof(UIResourceManager), typeof(UIMessages),
+				typeof(Scenario), typeof(UIDialogManager), typeof(UICutSceneManager), typeof(UIAnimManager));
+			UIManager manager = ui.GetComponent<UIManager>();
+			Scenes.Set(manager, "pfCharaUI", sCharaUI);
+			Scenes.Set(manager, "pfPanel", sPanel);
+			Scenes.Set(manager, "pfInfoBalloon", sBalloon);
+			UIResourceManager resource = ui.GetComponent<UIResourceManager>();
+			Scenes.Set(resource, "pfBuffEffects", sBuffEffects);
+			Scenes.Set(resource, "pfAkariAlterEffects", sAkariAlterEffects);
+			Scenes.Set(resource, "cNumberSprites", sprites("UI/Number/number", (int)UINumberType.Max * 10));
+			Scenes.Set(resource, "cItemSprites", sprites("UI/Item/item", (int)EItemType.Max));
+			Scenes.Set(resource, "cMagiciteSprites", sprites("UI/Magicite/magicite", 7));
+
+			Scenes.Obj("UIRootChara", ui.transform);
+
+			// HUD
+			Transform hud = Scenes.Obj("UIRoot2D", ui.transform).transform;
+			text("FloorName", hud, 0, 520);
+			text("Status", hud, 0, 480);
+			text("Log", hud, 0, -300);
+			Transform bottles = Scenes.Obj("HPBottle", hud).transform;
+			for (int i = 0; i < Akari.cMaxHP; i++) {
+				image("Bottle" + i, bottles, -150 + 60 * i, 440);
+			}
+			for (int i = 0; i < Akari.cMaxMagicSlot; i++) {
+				text("SubText", image("MagicStone" + i, hud, -240 + 160 * i, -500).transform, 0, -40);
+			}
+			Transform arrow = image("HUDArrow", hud, 0, 0).transform;
+			for (EDirec10 d = EDirec10.LeftBottom; d <= EDirec10.TopRight; d++) {
+				if (d != EDirec10.Neutral) {
+					Point2D hv = GameUtil.GetHVFromEDirec(d);
+					image("Arrow" + (int)d, arrow, hv.x * 90, hv.y * 90);
+				}
+			}
+			image("DirecArrow", hud, 0, 0);
+			text("SubText", image("FlickArrow", hud, 0, -380).transform, 0, 40);
+			image("MenuPull", hud, -300, 0);
+
+			// 地図
+			GameObject map = Scenes.Obj("UIRootMap", ui.transform, typeof(UI2DMap));
+			Scenes.Set(map.GetComponent<UI2DMap>(), "pfRoadBlock", sRoadBlock);
+			Scenes.Set(map.GetComponent<UI2DMap>(), "pfObjBlock", sObjBlock);
+			Scenes.Obj("Map", map.transform);
+			Scenes.Obj("MapObj", map.transform);
+
+			Scenes.Obj("UIRootCommon", ui.transform);
+
+			// 画面全体の効果
+			image("NightShadow", ui.transform, 0, 0).GetComponent<Image>().color = new Color(0f, 0f, 0.2f, 0.3f);
+			image("RedFlash", ui.transform, 0, 0).GetComponent<Image>().color = new Color(1f, 0f, 0f, 0f);
+			image("WhiteFade", ui.transform, 0, 0).GetComponent<Image>().color = new Color(1f, 1f, 1f, 0f);
+			image("BlindScreen", ui.transform, 0, 0).GetComponent<Image>().color = new Color(0f, 0f, 0f, 0.8f);
+			GameObject fader = image("FloorFader", ui.transform, 0, 0);
+			fader.GetComponent<Image>().color = Color.black;
+			Scenes.AddTweenAlpha(fader, TweenTask.Task00, 1f, 0f, 0.5f);
+			Scenes.AddTweenAlpha(fader, TweenTask.Task01, 0f, 1f, 0.5f);
+			Scenes.Controller(fader, (int)UIAnimID.FloorOpening, true, TweenTask.Task00);
+			Scenes.Controller(fader, (int)UIAnimID.FloorEnding, false, TweenTask.Task01);
+			Scenes.Set(ui.GetComponent<UIAnimManager>(), "UIColletion", new GameObject[] { fader });
+
+			// カットシーン
+			GameObject cutscene = Scenes.Obj("UICutScene", null, typeof(Canvas));
+			image("WhiteBack", cutscene.transform, 0, 0);
+			image("SceneImage", cutscene.transform, 0, 0);
+		}
+
+		static void buildPrefabs()
+		{
+			EngineHost.BeginPrefabs();
+			try {
+				// 地形チップ: テーマごとに床・通路・入口・水・壁の形
+				sPieces = new GameObject[92];
+				for (int theme = 0; theme < 4; theme++) {
+					for (int k = 0; k < (int)ECellID.ThemeSize; k++) {
+						string kind = k < (int)ECellID.Wall0 ? ((ECellID)k).ToString() : ((EWallDirec)(k - (int)ECellID.Wall0)).ToString();
+						sPieces[theme * (int)ECellID.ThemeSize + k] = mesh("Piece" + (EFloorTheme)theme + kind);
+					}
+				}
+				sPieces[(int)ECellID.FenceAV] = mesh("PieceFenceAV");
+				sBossFloor = mesh("BossFloorPieces");
+				sUnknownPlane = mesh("UnknownPlane");
+				sWaterPlane = mesh("WaterPlane");
+
+				sCharacters = new GameObject[cCharaPrefabMax];
+				for (int i = 0; i < cCharaPrefabMax; i++) {
+					sCharacters[i] = character(string.Format("Chara{0:00}", i), typeof(CharaUI));
+				}
+
+				sFloorItem = new GameObject("FloorItem", typeof(FloorItem));
+				child(sFloorItem, mesh("Pane"));
+				string[] objs = { "Exit", "", "ExitC", "ExitL", "ExitPlane", "Mine", "FireWall", "HolyField" };
+				sFloorObjs = new GameObject[objs.Length];
+				for (int i = 0; i < objs.Length; i++) {
+					sFloorObjs[i] = objs[i] == "" ? new GameObject("ExitNoImage", typeof(FloorObj)) : mesh(objs[i], typeof(FloorObj));
+				}
+
+				sAlterEffects = new GameObject[16];
+				for (EAlterEffectID id = EAlterEffectID.HitFire; id <= EAlterEffectID.BossEnd; id++) {
+					sAlterEffects[(int)id] = effect(id.ToString(), EEffectType.Actor, 30);
+				}
+
+				sVillageBase = mesh("VillageBase");
+				child(sVillageBase, mesh("Reactor"));
+				child(sVillageBase, mesh("Tragedy"));
+
+				// キャラの頭上の UI: ダメージの数字と MP バー
+				sCharaUI = Scenes.Obj("CharaUI", null);
+				Scenes.Obj("DamageA", sCharaUI.transform, typeof(UIMultiNumber));
+				Scenes.Obj("DamageB", sCharaUI.transform, typeof(UIMultiNumber)).transform.localPosition = new Vector3(20, 20, 0);
+				Transform bar = Scenes.Obj("MPBar", sCharaUI.transform).transform;
+				image("BarRed", bar, 0, 0).GetComponent<Image>().color = new Color(1f, 0f, 0f);
+				image("Bar", bar, 0, 0).GetComponent<Image>().color = new Color(0.6f, 0.2f, 1f);
+
+				sBuffEffects = new GameObject[(int)EBuff.MAX];
+				for (EBuff b = EBuff.Poison; b < EBuff.MAX; b++) {
+					sBuffEffects[(int)b] = image("Buff" + b, null, 0, 60);
+				}
+				sAkariAlterEffects = new GameObject[9];
+				for (EAkariAlter a = EAkariAlter.LevelUp; a <= EAkariAlter.Cure; a++) {
+					sAkariAlterEffects[(int)a] = image("Alter" + a, null, 0, 80, typeof(AutoAudio));
+				}
+
+				sPanel = mesh("Panel");
+				sBalloon = Scenes.Obj("InfoBalloon", null, typeof(UIInfoBalloon));
+				text("Text", image("Balloon", sBalloon.transform, 0, 0).transform, 0, 0);
+				sRoadBlock = image("MapBlock", null, 0, 0);
+				sObjBlock = image("MapMark", null, 0, 0);
+			}
+			finally {
+				EngineHost.EndPrefabs();
+			}
+		}
+
+		// 見た目が character_plane のキャラクター
+		static GameObject character(string name, params Type[] components)
+		{
+			GameObject go = new GameObject(name, components);
+			child(go, mesh("character_plane"));
+			return go;
+		}
+
+		static GameObject mesh(string name, params Type[] components)
+		{
+			GameObject go = new GameObject(name, components);
+			go.AddComponent<MeshRenderer>();
+			return go;
+		}
+
+		static GameObject effect(string name, EEffectType type, int life)
+		{
+			GameObject go = new GameObject(name, typeof(EffectBase));
+			go.GetComponent<EffectBase>().cType = type;
+			go.GetComponent<EffectBase>().cLife = life;
+			child(go, mesh("plane"));
+			return go;
+		}
+
+		static void child(GameObject parent, GameObject go)
+		{
+			go.transform.SetParent(parent.transform, false);
+		}
+
+		static GameObject image(string name, Transform parent, float x, float y, params Type[] components)
+		{
+			GameObject go = Scenes.Obj(name, parent, typeof(Image));
+			foreach (Type t in components) {
+				go.AddComponent(t);
+			}
+			go.transform.localPosition = new Vector3(x, y, 0);
+			return go;
+		}
+
+		static GameObject text(string name, Transform parent, float x, float y)
+		{
+			GameObject go = Scenes.Obj(name, parent, typeof(Text));
+			go.transform.localPosition = new Vector3(x, y, 0);
+			return go;
+		}
+
+		// 空の画像 name_00, name_01, ...
+		static Sprite[] sprites(string name, int count)
+		{
+			Sprite[] list = new Sprite[count];
+			for (int i = 0; i < count; i++) {
+				list[i] = Resources.Load<Sprite>(string.Format("{0}_{1:00}", name, i));
+			}
+			return list;
+		}
+	}
+}
