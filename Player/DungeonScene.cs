@@ -86,6 +86,8 @@ namespace PlayerHost
 		{
 			GameObject ui = Scenes.Obj("UIManager", null, typeof(Canvas), typeof(UIManager), typeof(UIResourceManager), typeof(UIMessages),
 				typeof(Scenario), typeof(UIDialogManager), typeof(UICutSceneManager), typeof(UIAnimManager));
+			// 画面の UI は画面の画素で置く: キャンバスの原点は画面の中央
+			ui.transform.position = new Vector3(Screen.width / 2, Screen.height / 2, 0);
 			UIManager manager = ui.GetComponent<UIManager>();
 			Scenes.Set(manager, "pfCharaUI", sCharaUI);
 			Scenes.Set(manager, "pfPanel", sPanel);
@@ -124,6 +126,7 @@ namespace PlayerHost
 
 			// 地図
 			GameObject map = Scenes.Obj("UIRootMap", ui.transform, typeof(UI2DMap));
+			map.transform.localPosition = new Vector3(-310, 280, 0);
 			Scenes.Set(map.GetComponent<UI2DMap>(), "pfRoadBlock", sRoadBlock);
 			Scenes.Set(map.GetComponent<UI2DMap>(), "pfObjBlock", sObjBlock);
 			Scenes.Obj("Map", map.transform);
@@ -146,6 +149,7 @@ namespace PlayerHost
 
 			// カットシーン
 			GameObject cutscene = Scenes.Obj("UICutScene", null, typeof(Canvas));
+			cutscene.transform.position = ui.transform.position;
 			image("WhiteBack", cutscene.transform, 0, 0);
 			image("SceneImage", cutscene.transform, 0, 0);
 		}

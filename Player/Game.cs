@@ -81,11 +81,15 @@ namespace PlayerHost
 					Frame();
 					break;
 				case "hold":
-					EngineHost.KeyDown(Key(w[1]));
-					Frame();
-					break;
 				case "release":
-					EngineHost.KeyUp(Key(w[1]));
+					// Rewired のアクション名か KeyCode
+					if (Rewired.InputHost.IsAction(w[1])) {
+						Rewired.InputHost.HoldButton(w[1], w[0] == "hold");
+					} else if (w[0] == "hold") {
+						EngineHost.KeyDown(Key(w[1]));
+					} else {
+						EngineHost.KeyUp(Key(w[1]));
+					}
 					Frame();
 					break;
 				case "button":

@@ -22,7 +22,7 @@ namespace PlayerHost
 			Dictionary<string, List<string>> world = new Dictionary<string, List<string>>();
 			Dictionary<string, int> ui = new Dictionary<string, int>();
 			foreach (GameObject go in EngineHost.AllGameObjects()) {
-				if (!go.activeInHierarchy) {
+				if (!go.activeInHierarchy || offScreen(go.transform)) {
 					continue;
 				}
 				Text text = go.GetComponent<Text>();
@@ -58,6 +58,13 @@ namespace PlayerHost
 			return sb.ToString();
 		}
 	
+		// 画面の外に退けてある UI は見えない
+		static bool offScreen(Transform t)
+		{
+			Vector3 p = t.position;
+			return t is RectTransform && (p.x < 0 || p.y < 0 || p.x > Screen.width || p.y > Screen.height);
+		}
+
 		static void count(Dictionary<string, int> lines, string line)
 		{
 			lines.TryGetValue(line, out int n);

@@ -1,17 +1,21 @@
 // Stand-in for the Rewired input plug-in: players, actions and controller maps, fed by the start program.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Rewired {
   public static class InputHost {
     static readonly List<string> pending = new List<string>();
+    static readonly List<string> held = new List<string>();
     internal static readonly List<string> pressed = new List<string>();
     internal static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 
     public static void PressButton(string action) { if (!pending.Contains(action)) pending.Add(action); }
     public static void SetAxis(string action, float value) { axes[action] = value; }
-    public static void Latch() { pressed.Clear(); pressed.AddRange(pending); pending.Clear(); }
+    public static bool IsAction(string name) => ReInput.mapping.IsKnown(name);
+    public static void HoldButton(string action, bool down) { held.Remove(action); if (down) held.Add(action); }
+    public static void Latch() { pressed.Clear(); pressed.AddRange(pending.Union(held)); pending.Clear(); }
     public static void Reset() {
-      pending.Clear(); pressed.Clear(); axes.Clear();
+      pending.Clear(); held.Clear(); pressed.Clear(); axes.Clear();
       foreach (Player p in ReInput.players.all.Values) p.ResetMaps();
     }
   }
@@ -40,6 +44,7 @@ namespace Rewired {
         return a;
       }
       internal InputAction GetAction(int id) => id >= 0 && id < byId.Count ? byId[id] : null;
+      internal bool IsKnown(string name) => known.Contains(name);
     }
   }
 

@@ -11,7 +11,7 @@ public class AudioManager : MonoBehaviour
     int mLastImageID;
     bool mWalkFlag;
 
-    private const int cSEMax = 61;
+    private const int cSEMax = (int)ESeID.Max;
     private CriAtomSource[] mBGMList = new CriAtomSource[6];
     private const int cBGMMax = 6;
     private CriAtomSource[] mSEList = new CriAtomSource[cSEMax];

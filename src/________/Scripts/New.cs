@@ -51,8 +51,9 @@ public enum EArea {
 	ROCKON = 13,
 	AREA4 = 14,
 	SELFCROSS = 15,
-	Front = 16,
-	Max = 17
+	// 前方一直線 (LINE の別名: この位置なら ToString は LINE のまま)
+	Front = LINE,
+	Max = 16
 };
 
 // BGM（BGM01～05）

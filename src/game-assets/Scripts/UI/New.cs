@@ -280,8 +280,11 @@ public class UIManager : MonoBehaviour
 	public void closeDescription()
 	{ throw new System.NotImplementedException(); }
 
+	// 地図の全てのマスを見せる
 	public void openMap()
-	{ throw new System.NotImplementedException(); }
+	{
+		mpMap.openAll();
+	}
 
 	public void openDungeonScore(int is_gamecleared)
 	{ throw new System.NotImplementedException(); }
@@ -450,9 +453,9 @@ public class UIManager : MonoBehaviour
 	// HPボトル: 出して、しばらくしたら消す
 	public void showHPBottle()
 	{
-		stopFadeHPBottle();
 		mHPBottles.gameObject.SetActive(true);
 		updateStatusUI();
+		fadeHPBottle(true, false);
 	}
 
 	public void fadeHPBottle(bool is_delayed, bool is_fast)
