@@ -18,7 +18,7 @@ public class Ending : MonoBehaviour
         List<string> lines = msg_data.text.Split('\n').ToList();
         lines.RemoveAt(0);      // 0.TextData ID
         lines.RemoveAt(0);      // 1. 
-        int l = (int)lang + 1;  // cf. Language
+        int l = (int)lang + 2;  // cf. Language
         foreach (string line in lines)
         {
             List<string> word = line.Replace("@", "\n").Split(',').ToList();
