@@ -12,7 +12,8 @@ namespace PlayerHost
 
 		// プレハブは起動ごとに一度だけ作る
 		static GameObject[] sPieces, sCharacters, sAlterEffects, sBuffEffects, sAkariAlterEffects, sFloorObjs;
-		static GameObject sBossFloor, sUnknownPlane, sWaterPlane, sFloorItem, sVillageBase, sCharaUI, sPanel, sBalloon, sRoadBlock, sObjBlock;
+		static GameObject sBossFloor, sUnknownPlane, sWaterPlane, sFloorItem, sVillageBase, sCharaUI, sPanel, sBalloon, sRoadBlock, sObjBlock,
+			sAnswers, sGoldNum, sDungeonScore, sDialogOK, sDialogInput, sDialogFloor, sIntroScreen, sTragedy;
 
 		public static void Reset()
 		{
@@ -53,6 +54,8 @@ namespace PlayerHost
 			GameObject camera = new GameObject("AkariCamera", typeof(Camera), typeof(BloomOptimized));
 			camera.transform.SetParent(camera_base.transform, false);
 			camera.GetComponent<BloomOptimized>().enabled = false;
+			// アカリの位置で 1 マスが 130 画素 (Akari.updateIdle の 2600 / cCameraMobileFar)
+			camera.GetComponent<Camera>().fieldOfView = 2f * Mathf.Atan2(Screen.height / 2f / 130f, -Akari.cCameraMobileFar) * Mathf.Rad2Deg;
 
 			foreach (string light in new string[] { "SunLight", "MoonLight", "SunsetLight", "BurnLight" }) {
 				new GameObject(light, typeof(Light));
@@ -92,12 +95,25 @@ namespace PlayerHost
 			Scenes.Set(manager, "pfCharaUI", sCharaUI);
 			Scenes.Set(manager, "pfPanel", sPanel);
 			Scenes.Set(manager, "pfInfoBalloon", sBalloon);
+			Scenes.Set(manager, "pfAnswers", sAnswers);
+			Scenes.Set(manager, "pfGoldNum", sGoldNum);
+			Scenes.Set(manager, "pfDungeonScore", sDungeonScore);
+			UIDialogManager dialogs = ui.GetComponent<UIDialogManager>();
+			Scenes.Set(dialogs, "pfDialogOK", sDialogOK);
+			Scenes.Set(dialogs, "pfDialogInput", sDialogInput);
+			Scenes.Set(dialogs, "pfDialogFloor", sDialogFloor);
+			Scenes.Set(ui.GetComponent<Scenario>(), "pfIntroScreen", sIntroScreen);
+			Scenes.Set(ui.GetComponent<Scenario>(), "pfTragedy", sTragedy);
 			UIResourceManager resource = ui.GetComponent<UIResourceManager>();
 			Scenes.Set(resource, "pfBuffEffects", sBuffEffects);
 			Scenes.Set(resource, "pfAkariAlterEffects", sAkariAlterEffects);
 			Scenes.Set(resource, "cNumberSprites", sprites("UI/Number/number", (int)UINumberType.Max * 10));
 			Scenes.Set(resource, "cItemSprites", sprites("UI/Item/item", (int)EItemType.Max));
 			Scenes.Set(resource, "cMagiciteSprites", sprites("UI/Magicite/magicite", 7));
+			Scenes.Set(resource, "cFaceSprites", sprites("UI/Face/face", (int)ETalkCharacter.Max));
+			Scenes.Set(resource, "cAkariFaceSprites", sprites("UI/Face/akari", (int)ETalkEmotion.Max));
+			Scenes.Set(resource, "cNameSprites", sprites("UI/Name/name", SequenceData.cAltSpriteMax));
+			Scenes.Set(resource, "cHintSprites", sprites("UI/Hint/hint", 4));
 
 			Scenes.Obj("UIRootChara", ui.transform);
 
@@ -132,7 +148,22 @@ namespace PlayerHost
 			Scenes.Obj("Map", map.transform);
 			Scenes.Obj("MapObj", map.transform);
 
-			Scenes.Obj("UIRootCommon", ui.transform);
+			// メニュー・会話・名前の札・ヒントの絵
+			Transform common = Scenes.Obj("UIRootCommon", ui.transform).transform;
+			Transform menu = image("Menu", common, 0, 0).transform;
+			text("MenuTitle", menu, 0, 380);
+			for (int i = 0; i < 8; i++) {
+				text("Row" + i, menu, 0, 300 - 70 * i);
+			}
+			text("MenuFoot", menu, 0, -300);
+			Transform window = image("Window", Scenes.Obj("TalkDialogue", common, typeof(UITalkDialogue)).transform, 0, -380).transform;
+			text("Name", window, -150, 70);
+			text("Text", window, 0, 0);
+			image("FaceL", window, -220, 160);
+			image("FaceR", window, 220, 160);
+			image("MajoName", common, 0, 300, typeof(UIMajoName));
+			image("GraphicHint", common, 0, 150);
+			text("SceneTitle", ui.transform, 0, 100);
 
 			// 画面全体の効果
 			image("NightShadow", ui.transform, 0, 0).GetComponent<Image>().color = new Color(0f, 0f, 0.2f, 0.3f);
@@ -145,13 +176,23 @@ namespace PlayerHost
 			Scenes.AddTweenAlpha(fader, TweenTask.Task01, 0f, 1f, 0.5f);
 			Scenes.Controller(fader, (int)UIAnimID.FloorOpening, true, TweenTask.Task00);
 			Scenes.Controller(fader, (int)UIAnimID.FloorEnding, false, TweenTask.Task01);
-			Scenes.Set(ui.GetComponent<UIAnimManager>(), "UIColletion", new GameObject[] { fader });
+			GameObject scene_fader = image("SceneFader", ui.transform, 0, 0);
+			scene_fader.GetComponent<Image>().color = new Color(0f, 0f, 0f, 0f);
+			Scenes.AddTweenAlpha(scene_fader, TweenTask.Task00, 0f, 1f, 0.3f);
+			Scenes.AddTweenAlpha(scene_fader, TweenTask.Task01, 1f, 0f, 0.3f);
+			Scenes.Controller(scene_fader, (int)UIAnimID.SimpleFadeIn, false, TweenTask.Task00);
+			Scenes.Controller(scene_fader, (int)UIAnimID.SimpleFadeOut, true, TweenTask.Task01);
+			Scenes.Set(ui.GetComponent<UIAnimManager>(), "UIColletion", new GameObject[] { fader, scene_fader });
 
 			// カットシーン
 			GameObject cutscene = Scenes.Obj("UICutScene", null, typeof(Canvas));
 			cutscene.transform.position = ui.transform.position;
 			image("WhiteBack", cutscene.transform, 0, 0);
-			image("SceneImage", cutscene.transform, 0, 0);
+			GameObject scene_image = image("SceneImage", cutscene.transform, 0, 0);
+			Scenes.AddTweenAlpha(scene_image, TweenTask.Task00, 0f, 1f, 1.0f);
+			Scenes.AddTweenAlpha(scene_image, TweenTask.Task01, 1f, 1f, 0.1f);
+			Scenes.Controller(scene_image, (int)UIAnimID.CSFadeIn, false, TweenTask.Task00);
+			Scenes.Controller(scene_image, (int)UIAnimID.CSImpact, false, TweenTask.Task01);
 		}
 
 		static void buildPrefabs()
@@ -213,6 +254,35 @@ namespace PlayerHost
 				sPanel = mesh("Panel");
 				sBalloon = Scenes.Obj("InfoBalloon", null, typeof(UIInfoBalloon));
 				text("Text", image("Balloon", sBalloon.transform, 0, 0).transform, 0, 0);
+				// 選択肢 (Answer00～04 と SubText)、値段、スコア
+				sAnswers = Scenes.Obj("Answers", null, typeof(UIAnswers));
+				for (int i = 0; i < 5; i++) {
+					text("SubText", image("Answer0" + i, sAnswers.transform, 0, 0).transform, 0, 0);
+				}
+				sGoldNum = image("GoldNum", null, 0, 0, typeof(UIMultiNumber7), typeof(UIGoldNum));
+				sDungeonScore = Scenes.Obj("DungeonScore", null, typeof(UIDungeonScore));
+				Transform score_bg = image("ScoreBG", sDungeonScore.transform, 0, 0).transform;
+				text("ParameterName", score_bg, -120, 0);
+				text("Parameter", score_bg, 120, 0);
+				image("BG", sDungeonScore.transform, 0, 0);
+				image("ButtonShare", sDungeonScore.transform, 0, -380).GetComponent<RectTransform>().sizeDelta = new Vector2(200, 80);
+
+				// ダイアログ: OK、文字入力、階の選択
+				sDialogOK = dialog("DialogOK", EDialogType.DialogOK, typeof(UIDialog));
+				sDialogInput = dialog("DialogInput", EDialogType.DialogInput, typeof(UIDialog));
+				Scenes.Obj("InputField", sDialogInput.transform, typeof(InputField));
+				sDialogFloor = dialog("DialogFloor", EDialogType.DialogFloor, typeof(UIFloorDialog));
+				image("FloorNum", sDialogFloor.transform, 0, 0, typeof(UIMultiNumber7));
+				text("FloorUnit", sDialogFloor.transform, 60, 0).GetComponent<Text>().text = "階";
+
+				// 始まりの場面: タイトルロゴと文、倒れているトラジディ
+				sIntroScreen = Scenes.Obj("IntroScreen", null);
+				image("TitleLogo", sIntroScreen.transform, 0, 300);
+				text("Text", sIntroScreen.transform, 0, 0);
+				sTragedy = new GameObject("TragedyIntro");
+				child(sTragedy, mesh("stand"));
+				child(sTragedy, mesh("lay"));
+
 				sRoadBlock = image("MapBlock", null, 0, 0);
 				sObjBlock = image("MapMark", null, 0, 0);
 			}
@@ -233,6 +303,15 @@ namespace PlayerHost
 		{
 			GameObject go = new GameObject(name, components);
 			go.AddComponent<MeshRenderer>();
+			return go;
+		}
+
+		static GameObject dialog(string name, EDialogType type, Type component)
+		{
+			GameObject go = image(name, null, 0, 0, component);
+			go.GetComponent<UIDialog>().mDialogType = type;
+			text("TextBox", go.transform, 0, 30);
+			image("ButtonOK", go.transform, 0, -60).GetComponent<RectTransform>().sizeDelta = new Vector2(160, 60);
 			return go;
 		}
 

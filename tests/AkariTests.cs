@@ -5,8 +5,7 @@ namespace Tests
 {
 	public class AkariTests
 	{
-		// 画面の中央からの向きでタップ (中央は 320,568)
-		const string cRight = "tap 520 568", cUp = "tap 320 768", cDownLeft = "tap 180 428", cDown = "tap 320 368";
+		static string tap(int dx, int dy, int distance = 250) { return GameRun.TapFromAkari(dx, dy, distance); }
 
 		static int mapBlocks()
 		{
@@ -22,36 +21,36 @@ namespace Tests
 		[Fact]
 		public void TapsMoveAkariOneCellAndTheWallStopsHer()
 		{
-			// 新しいゲームの階: (22,33) の右と上は床、下は壁
+			// 新しいゲームの階: 始まりの場面の後 (24,33)、右と上は床、下は壁
 			GameRun.EnterDungeon(GameRun.NewDataDir());
 			Akari akari = GameRun.World().getAkari();
 			DungeonManager dm = GameRun.World().getDungeonManager();
 
-			GameRun.Run(cRight, "wait 30");
-			Assert.Equal(new Point2D(23, 33), akari.getPosition());
+			GameRun.Run(tap(1, 0), "wait 30");
+			Assert.Equal(new Point2D(25, 33), akari.getPosition());
 			Assert.Equal(2, dm.getTurn());
-			GameRun.Run(cUp, "wait 30");
-			Assert.Equal(new Point2D(23, 34), akari.getPosition());
-			GameRun.Run(cDownLeft, "wait 30");
-			Assert.Equal(new Point2D(22, 33), akari.getPosition());
+			GameRun.Run(tap(0, 1), "wait 30");
+			Assert.Equal(new Point2D(25, 34), akari.getPosition());
+			GameRun.Run(tap(-1, -1), "wait 30");
+			Assert.Equal(new Point2D(24, 33), akari.getPosition());
 			Assert.Equal(EDirec10.LeftBottom, akari.getDirec());
 			Assert.Equal(4, dm.getTurn());
 
-			GameRun.Run(cDown, "wait 30");
-			Assert.Equal(new Point2D(22, 33), akari.getPosition());
+			GameRun.Run(tap(0, -1), "wait 30");
+			Assert.Equal(new Point2D(24, 33), akari.getPosition());
 			Assert.Equal(EDirec10.Bottom, akari.getDirec());
 			Assert.Equal(4, dm.getTurn());
 
-			// 中央から遠くを長押しすると走る: 40 フレームで壁の手前 (26,33) まで。地図に見えたマスが増える
+			// 遠くを長押しすると走る: 40 フレームで 4 マス以上。地図に見えたマスが増える
 			int seen = mapBlocks();
-			GameRun.Run("press 620 568 40");
+			GameRun.Run(tap(-1, 0).Replace("tap", "press") + " 40");
 			Assert.True(mapBlocks() > seen);
-			Assert.Equal(new Point2D(26, 33), akari.getPosition());
-			Assert.Equal(8, dm.getTurn());
+			Assert.InRange(akari.getPosition().x, 18, 20);
+			Assert.Equal(4 + 24 - akari.getPosition().x, dm.getTurn());
 
 			// カメラはアカリについて行き、地図には歩いた所が出ている
 			Vector3 camera = GameObject.Find("AkariCameraBase").transform.position;
-			Assert.InRange(camera.x, 24.5f, 27.5f);
+			Assert.InRange(camera.x, 18.5f, 21.5f);
 			Assert.InRange(camera.z, 31.5f, 34.5f);
 
 			// 画面の上を触るとHPボトル (HP 300 で3本) が出て、しばらくすると消える
@@ -72,20 +71,20 @@ namespace Tests
 			});
 			Assert.Contains("Text SubText: クロス 4", PlayerHost.ScreenPrint.Describe());
 
-			// 下も右下も壁: 向きだけ変わる。フォーカスを押している時だけ範囲のパネルが出る
-			GameRun.Run(cDown, "wait 30");
+			// 下も右下も壁: 向きだけ変わる。フォーカスを押している時だけ範囲のパネルが出る (始まりの場面でもらった魔法は2番目)
+			GameRun.Run(tap(0, -1), "wait 30");
 			Assert.Equal(EDirec10.Bottom, GameRun.World().getAkari().getDirec());
 			Assert.DoesNotContain("Panel", PlayerHost.ScreenPrint.Describe());
-			GameRun.Run("hold Focus", "tap 460 428", "release Focus", "wait 30");
+			GameRun.Run("hold Focus", tap(1, -1), "release Focus", "wait 30");
 			Assert.Equal(EDirec10.RightBottom, GameRun.World().getAkari().getDirec());
 			Assert.Matches(@"\d+ x Panel", PlayerHost.ScreenPrint.Describe());
 
 			// 歩き出すとパネルは消える
-			GameRun.Run(cRight, "wait 30");
+			GameRun.Run(tap(1, 0), "wait 30");
 			Assert.DoesNotContain("Panel", PlayerHost.ScreenPrint.Describe());
 
 			// MP が減っていれば3ターンごとに1戻り、その分HPが減る
-			GameRun.Run(cUp, "wait 30", cRight, "wait 30");
+			GameRun.Run(tap(0, 1), "wait 30", tap(1, 0), "wait 30");
 			BasicStatus status = GameRun.World().getAkari().getStatus();
 			Assert.Equal(21, status.MP);
 			Assert.True(status.HP < 300f);
@@ -98,19 +97,19 @@ namespace Tests
 			GameRun.EnterDungeon(GameRun.NewDataDir());
 			World world = GameRun.World();
 			Akari akari = world.getAkari();
-			Enemy friend = world.getCharaManager().createFriend(EEnemyID.Slime, new Point2D(24, 33));
+			Enemy friend = world.getCharaManager().createFriend(EEnemyID.Slime, new Point2D(25, 33));
 
 			// 味方をタップすると向いて、味方はふきだしで話す
 			Vector3 screen = Camera.main.WorldToScreenPoint(friend.getPosition().ToVec3());
 			GameRun.Run("tap " + (int)screen.x + " " + (int)screen.y, "wait 10");
 			Assert.Equal(EDirec10.Right, akari.getDirec());
-			Assert.Equal(new Point2D(22, 33), akari.getPosition());
+			Assert.Equal(new Point2D(24, 33), akari.getPosition());
 			Assert.Contains("Text Text:", PlayerHost.ScreenPrint.Describe());
 
-			// 味方の所へ歩くと入れ替わる
-			GameRun.Run("wait 30", cRight, "wait 30", cRight, "wait 30");
-			Assert.Equal(new Point2D(24, 33), akari.getPosition());
-			Assert.Equal(new Point2D(23, 33), friend.getPosition());
+			// 味方の向こうを触って歩くと入れ替わる
+			GameRun.Run("wait 30", tap(1, 0, 300), "wait 30");
+			Assert.Equal(new Point2D(25, 33), akari.getPosition());
+			Assert.Equal(new Point2D(24, 33), friend.getPosition());
 		}
 	}
 }

@@ -45,9 +45,9 @@ namespace Tests
 			Assert.Equal(0, dm.getDungeonID());
 			Assert.Equal(1, dm.getFloor());
 
-			// 新しいゲームは決まった種のフロアで、アカリは (22,33)
+			// 新しいゲームは決まった種のフロアで、始まりの場面の後アカリは (24,33)
 			Point2D akari = world.getAkari().getPosition();
-			Assert.Equal(new Point2D(22, 33), akari);
+			Assert.Equal(new Point2D(24, 33), akari);
 			Assert.True(walkable(fd, akari));
 			assertAllReachable(fd, akari);
 

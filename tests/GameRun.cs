@@ -38,10 +38,18 @@ namespace Tests
 			}
 		}
 
-		// タイトルで START を押してダンジョンに入る
+		// タイトルで START を押してダンジョンに入る (新しいゲームは始まりの場面をタップで送る)
 		public static void EnterDungeon(string dir)
 		{
 			Start(dir, "wait 120", "tap 320 388", "wait 200");
+			SkipScenario();
+		}
+
+		public static void SkipScenario()
+		{
+			for (int i = 0; i < 40 && World().getUIManager().getScenarioManager().isInScenario(); i++) {
+				Run("tap 320 600", "wait 40");
+			}
 		}
 
 		// セーブスロットを書いてからタイトルを出し直す (タイトルのテストと同じ手順)
@@ -52,6 +60,14 @@ namespace Tests
 			edit();
 			SaveDataManager.saveScoreData();
 			Run("tap 320 388", "wait 200");
+			SkipScenario();
+		}
+
+		// 画面に見えているアカリから (dx,dy) の向きに distance 画素の所をタップ
+		public static string TapFromAkari(int dx, int dy, int distance = 250)
+		{
+			Vector3 akari = Camera.main.WorldToScreenPoint(World().getAkari().getPositionDirect());
+			return "tap " + (int)(akari.x + distance * dx) + " " + (int)(akari.y + distance * dy);
 		}
 
 		public static World World()

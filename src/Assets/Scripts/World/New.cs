@@ -17,6 +17,7 @@ public class World : MonoBehaviour
     private Transform mRootDungeon;
     private Transform mRootEffect;
     private Transform mMainCamera;
+    private float mLastSaveTime;
 
     private void Awake()
     {
@@ -50,6 +51,10 @@ public class World : MonoBehaviour
         bool is_newgame = !checkProgress(1ul << (int)EScenarioID.FirstTutorial);
         mpDungeonManager.setupNewFloor(is_newgame ? 0 : -1);
         mpDungeonManager.enterDungeon();
+        if (is_newgame)
+        {
+            mpUIManager.getScenarioManager().beginScenario(EScenarioID.FirstTutorial, 1ul << (int)EScenarioID.FirstTutorial);
+        }
     }
 
     // マネージャ
@@ -181,6 +186,8 @@ public class World : MonoBehaviour
         {
             SaveDataManager.score_data.mItems.Add(new ItemScore(akari.getItem(i).id, akari.getItem(i).magic));
         }
+        SaveDataManager.score_data.mTotalTime += Time.time - mLastSaveTime;
+        mLastSaveTime = Time.time;
         SaveDataManager.score_data.mMagics = new List<Magic>();
         for (int i = 0; i < akari.getMagicNum(); ++i)
         {

@@ -9,6 +9,9 @@ public class UIManager : MonoBehaviour
 	public GameObject pfCharaUI;
 	public GameObject pfPanel;
 	public GameObject pfInfoBalloon;
+	public GameObject pfAnswers;
+	public GameObject pfGoldNum;
+	public GameObject pfDungeonScore;
 
 	private World mpWorld;
 	private UIMessages mpMessages;
@@ -46,6 +49,33 @@ public class UIManager : MonoBehaviour
 	private Image mWhiteFade;
 	private GameObject mBlindScreen;
 	private bool mIsWhite = false;
+
+	// メニュー (アイテム・魔法の一覧をタッチで選ぶ)
+	private GameObject mMenu;
+	private Text mMenuTitle;
+	private Text[] mMenuRows = new Text[cMenuRowMax];
+	private Text mMenuFoot;
+	private EMenuMode mMenuMode;
+	private List<Item> mMenuItems;
+	private bool mIsMenuOpen = false;
+	private int mLastMenuSelected = -1;
+	private int mLastMenu = 0;      // インベントリのページ (0: アイテム 1: 魔法)
+	private int mMenuPage = 0;
+	private int mSwapFrom = -1;
+	private bool mWasFreezed;
+	private const int cMenuRowMax = 8;
+	private const float cMenuRowTop = 300f;
+	private const float cMenuRowSpace = 70f;
+
+	// 選択肢・所持金・スコア・シーン
+	private UIAnswers mAnswers;
+	private List<UIGoldNum> mGoldNums = new List<UIGoldNum>();
+	private UIDungeonScore mDungeonScore;
+	private Image mAkariFace;
+	private Image mGraphicHint;
+	private Text mSceneTitle;
+	private float mSceneTitleEnd;
+	private const int cGoldNumMax = 5;
 
 	// 範囲パネル
 	private List<GameObject> mAkariPanels = new List<GameObject>();
@@ -92,6 +122,17 @@ public class UIManager : MonoBehaviour
 		mWhiteFade = Util.GetComponentSafe<Image>(transform, "WhiteFade");
 		mBlindScreen = transform.Find("BlindScreen").gameObject;
 
+		mMenu = mUIRootCommon.Find("Menu").gameObject;
+		mMenuTitle = Util.GetComponentSafe<Text>(mMenu.transform, "MenuTitle");
+		for (int i = 0; i < cMenuRowMax; ++i)
+		{
+			mMenuRows[i] = Util.GetComponentSafe<Text>(mMenu.transform, "Row" + i);
+		}
+		mMenuFoot = Util.GetComponentSafe<Text>(mMenu.transform, "MenuFoot");
+		mAkariFace = Util.GetComponentSafe<Image>(mUIRootCommon, "TalkDialogue/Window/FaceL");
+		mGraphicHint = Util.GetComponentSafe<Image>(mUIRootCommon, "GraphicHint");
+		mSceneTitle = Util.GetComponentSafe<Text>(transform, "SceneTitle");
+
 		mpMap = mUIRootMap.GetComponent<UI2DMap>();
 		mpMap.init(mpWorld, mUIRootMap);
 		getDialogManager().setManager(mpWorld, mpWorld.getAudio(), mUIRootCommon);
@@ -106,6 +147,33 @@ public class UIManager : MonoBehaviour
 		mRedFlash.gameObject.SetActive(false);
 		mWhiteFade.gameObject.SetActive(false);
 		mBlindScreen.SetActive(false);
+		mMenu.SetActive(false);
+		mGraphicHint.gameObject.SetActive(false);
+		mSceneTitle.gameObject.SetActive(false);
+	}
+
+	void Update()
+	{
+		if (mSceneTitle.gameObject.activeSelf && Time.time >= mSceneTitleEnd)
+		{
+			mSceneTitle.gameObject.SetActive(false);
+		}
+		// スコアの共有ボタン
+		if (mDungeonScore && mpWorld.getAkari().getTouchInput().isTouched())
+		{
+			Transform button = mDungeonScore.transform.Find("ButtonShare");
+			if (button.gameObject.activeSelf && isOnRect(button, mpWorld.getAkari().getTouchInput().getTouchPositionBased()))
+			{
+				mDungeonScore.share();
+			}
+		}
+	}
+
+	// 画面の点が UI の矩形の中か
+	private static bool isOnRect(Transform t, Vector2 pos)
+	{
+		Vector2 size = ((RectTransform)t).sizeDelta;
+		return Mathf.Abs(pos.x - t.position.x) <= size.x / 2 && Mathf.Abs(pos.y - t.position.y) <= size.y / 2;
 	}
 
 	// 全体
@@ -127,13 +195,19 @@ public class UIManager : MonoBehaviour
 	public void setVisibleUIRoot2D(bool b) { mUIRoot2D.gameObject.SetActive(b); }
 	public void setVisibleUIRootMap(bool b) { mUIRootMap.gameObject.SetActive(b); }
 
+	// シナリオ中は HUD と地図を隠す
 	public void setScenarioMode(bool b)
-	{ throw new System.NotImplementedException(); }
+	{
+		setVisibleUIRoot2D(!b);
+		setVisibleUIRootMap(!b);
+	}
 
 	public void setNightShadowVisible(bool b) { mNightShadow.SetActive(b); }
 
 	public void setAkariFace(ETalkEmotion emotion)
-	{ throw new System.NotImplementedException(); }
+	{
+		mAkariFace.sprite = mpResourceManager.getFaceSprite(ETalkCharacter.Akari, (int)emotion);
+	}
 
 	public void playAnimation(UIAnimID id, bool b)
 	{
@@ -200,12 +274,6 @@ public class UIManager : MonoBehaviour
 		}
 	}
 
-	public void identifyItem(int id)
-	{ throw new System.NotImplementedException(); }
-
-	public void enhanceMagic(int slot)
-	{ throw new System.NotImplementedException(); }
-
 	// メッセージ
 	public string getMessage(int id) { return mpMessages.getMessage(id); }
 	public string getReplacedMessage(int id, string replace) { return mpMessages.getReplacedMessage(id, replace); }
@@ -237,8 +305,13 @@ public class UIManager : MonoBehaviour
 		mLog.text = string.Join("\n", mLogLines.ToArray());
 	}
 
+	// 画面の中央に場面の題をしばらく出す
 	public void showSceneTitle(string title)
-	{ throw new System.NotImplementedException(); }
+	{
+		mSceneTitle.text = title;
+		mSceneTitle.gameObject.SetActive(true);
+		mSceneTitleEnd = Time.time + 2.5f;
+	}
 
 	// キャラについて行くふきだし
 	public UIInfoBalloon openFollowBalloon(string text, Transform target, Vector2 offset, int life_sec)
@@ -251,28 +324,283 @@ public class UIManager : MonoBehaviour
 
 	// メニュー・選択肢
 	public void openMenu(EMenuMode mode, List<Item> items = null, int index = 0)
-	{ throw new System.NotImplementedException(); }
+	{
+		mMenuMode = mode;
+		mMenuItems = items;
+		mMenuPage = index;
+		mSwapFrom = -1;
+		mLastMenuSelected = -1;
+		mIsMenuOpen = true;
+		Akari akari = mpWorld.getAkari();
+		mWasFreezed = akari.isFreezed();
+		akari.setFreeze(true);
+		mMenu.SetActive(true);
+		refreshMenu();
+		StartCoroutine(seq_Menu());
+	}
 
-	public bool isMenuOpen()
-	{ throw new System.NotImplementedException(); }
+	public bool isMenuOpen() { return mIsMenuOpen; }
+	public int getLastMenuSelected() { return mLastMenuSelected; }
+	public void setLastMenu(int index) { mLastMenu = index; }
+	public void resetLastMenuInventory() { mLastMenu = 0; }
 
-	public int getLastMenuSelected()
-	{ throw new System.NotImplementedException(); }
+	private void closeMenu(int selected)
+	{
+		mLastMenuSelected = selected;
+		mIsMenuOpen = false;
+		mMenu.SetActive(false);
+		if (!mWasFreezed)
+		{
+			mpWorld.getAkari().setFreeze(false);
+		}
+	}
 
-	public void setLastMenu(int index)
-	{ throw new System.NotImplementedException(); }
+	private bool isMagicMenu()
+	{
+		return mMenuMode == EMenuMode.SelectMagic || (mMenuMode == EMenuMode.Inventory && mLastMenu == 1);
+	}
 
-	public void resetLastMenuInventory()
-	{ throw new System.NotImplementedException(); }
+	private int getMenuCount()
+	{
+		Akari akari = mpWorld.getAkari();
+		return isMagicMenu() ? akari.getMagicNum() : (mMenuItems != null ? mMenuItems.Count : akari.getItemNum());
+	}
+
+	private Item getMenuItem(int entry)
+	{
+		return mMenuItems != null ? mMenuItems[entry] : mpWorld.getAkari().getItem(entry);
+	}
+
+	// 題、一行に一つのアイテムか魔法、下にページ送りと閉じる
+	private void refreshMenu()
+	{
+		Akari akari = mpWorld.getAkari();
+		int pages = Mathf.Max(1, (getMenuCount() + cMenuRowMax - 1) / cMenuRowMax);
+		mMenuPage = Mathf.Clamp(mMenuPage, 0, pages - 1);
+		int title = isMagicMenu() ? 1501 : (mMenuMode == EMenuMode.SellItem ? 1511 : (mMenuMode == EMenuMode.BuyItem ? 1512 : 1500));
+		mMenuTitle.text = (mSwapFrom >= 0 ? getMessage(1506) + ": " : "") + getMessage(title) + " " + (mMenuPage + 1) + "/" + pages;
+		for (int i = 0; i < cMenuRowMax; ++i)
+		{
+			int entry = mMenuPage * cMenuRowMax + i;
+			string text = string.Empty;
+			if (entry < getMenuCount() && isMagicMenu())
+			{
+				Magic magic = akari.getMagic(entry);
+				text = magic.mName + "  MP" + akari.getCurrentUseMP(magic.mUseMP, magic, entry);
+			}
+			else if (entry < getMenuCount())
+			{
+				Item item = getMenuItem(entry);
+				bool known = item.id >= EItemID.UnknownItemMax || akari.isIndentified(item.id) || mMenuMode == EMenuMode.BuyItem;
+				text = (akari.getEquipItem() == item.id ? "E " : "") + (known ? item.data.name : getMessage(1509));
+				if (mMenuMode == EMenuMode.SellItem) { text += "  " + item.data.price / 2 + "G"; }
+				if (mMenuMode == EMenuMode.BuyItem) { text += "  " + item.data.price + "G"; }
+			}
+			mMenuRows[i].text = text;
+		}
+		mMenuFoot.text = "<   " + getMessage(1508) + "   >";
+	}
+
+	private IEnumerator seq_Menu()
+	{
+		TouchInput touch = mpWorld.getAkari().getTouchInput();
+		touch.clearInput();
+		// 開いたフレームのキーは見ない
+		yield return new WaitForEndOfFrame();
+		yield return null;
+		while (mIsMenuOpen)
+		{
+			if (Input.GetKeyDown(KeyCode.Escape))
+			{
+				closeMenu(-1);
+				break;
+			}
+			if (touch.isTouched())
+			{
+				Vector2 pos = touch.getTouchPositionBased() - (Vector2)mMenu.transform.position;
+				if (pos.y > cMenuRowTop + cMenuRowSpace / 2)
+				{
+					// 題に触るとアイテムと魔法を切り替える
+					if (mMenuMode == EMenuMode.Inventory && mSwapFrom < 0)
+					{
+						mLastMenu = 1 - mLastMenu;
+						mMenuPage = 0;
+					}
+				}
+				else if (pos.y < cMenuRowTop - cMenuRowSpace * (cMenuRowMax - 0.5f))
+				{
+					if (Mathf.Abs(pos.x) < 100f)
+					{
+						closeMenu(-1);
+						break;
+					}
+					mMenuPage += pos.x < 0 ? -1 : 1;
+				}
+				else
+				{
+					int entry = mMenuPage * cMenuRowMax + Mathf.RoundToInt((cMenuRowTop - pos.y) / cMenuRowSpace);
+					if (entry < getMenuCount())
+					{
+						yield return StartCoroutine(seq_MenuSelect(entry));
+					}
+				}
+				if (mIsMenuOpen)
+				{
+					refreshMenu();
+				}
+			}
+			yield return null;
+		}
+	}
+
+	// 選んだものに何をするか (インベントリ以外はそれを返して閉じる)
+	private IEnumerator seq_MenuSelect(int entry)
+	{
+		Akari akari = mpWorld.getAkari();
+		if (mMenuMode != EMenuMode.Inventory)
+		{
+			closeMenu(entry);
+			yield break;
+		}
+		if (mSwapFrom >= 0)
+		{
+			akari.swapMagic(mSwapFrom, entry);
+			mSwapFrom = -1;
+			yield break;
+		}
+
+		UIAnswers answers = openAnswers();
+		if (isMagicMenu())
+		{
+			answers.setupBase(4);
+			answers.setupMenu(getMessage(1502), (int)EMenuResult.UseMagic);
+			answers.setupMenu(getMessage(1506), (int)EMenuResult.SwapMagic);
+			answers.setupMenu(getMessage(1504), (int)EMenuResult.DropMagic);
+		}
+		else
+		{
+			bool equipped = akari.getEquipItem() == getMenuItem(entry).id;
+			answers.setupBase(4);
+			answers.setupMenu(getMessage(equipped ? 1505 : 1502), (int)(equipped ? EMenuResult.UnEquip : EMenuResult.UseItem));
+			answers.setupMenu(getMessage(1503), (int)EMenuResult.ThrowItem);
+			answers.setupMenu(getMessage(1504), (int)EMenuResult.DropItem);
+		}
+		answers.setupMenu(getMessage(1507), (int)EMenuResult.Invalid);
+		yield return StartCoroutine(seq_WaitAnswers(answers));
+		EMenuResult result = answers.getSelect() == answers.getChoiseNum() - 1 ? EMenuResult.Invalid : (EMenuResult)answers.getJumpTarget(answers.getSelect());
+		closeAnswers();
+		if (result == EMenuResult.Invalid)
+		{
+			yield break;
+		}
+		if (result == EMenuResult.SwapMagic)
+		{
+			mSwapFrom = entry;
+			yield break;
+		}
+
+		closeMenu(entry);
+		switch (result)
+		{
+			case EMenuResult.UseItem: akari.useItem(entry); break;
+			case EMenuResult.ThrowItem: akari.throwItem(entry); break;
+			case EMenuResult.DropItem: akari.discardItem(entry); break;
+			case EMenuResult.UnEquip: akari.unEquip(); break;
+			case EMenuResult.UseMagic: akari.useMagic(akari.getMagic(entry), false, true); break;
+			case EMenuResult.DropMagic: akari.dropMagic(akari.getMagic(entry)); break;
+		}
+		updateStatusUI();
+	}
+
+	// 鑑定: 持ち物から一つ選んで鑑定し、使った道具を消す
+	public void identifyItem(int id)
+	{
+		StartCoroutine(seq_SelectAndUse(EMenuMode.SelectItem, id));
+	}
+
+	// 魔法の強化: 魔法を一つ選んで育て、使った道具を消す
+	public void enhanceMagic(int slot)
+	{
+		StartCoroutine(seq_SelectAndUse(EMenuMode.SelectMagic, slot));
+	}
+
+	private IEnumerator seq_SelectAndUse(EMenuMode mode, int used_item)
+	{
+		yield return new WaitWhile(isMenuOpen);
+		openMenu(mode);
+		yield return new WaitWhile(isMenuOpen);
+		int selected = getLastMenuSelected();
+		if (selected < 0)
+		{
+			yield break;
+		}
+		Akari akari = mpWorld.getAkari();
+		if (mode == EMenuMode.SelectMagic)
+		{
+			akari.growMagic(selected);
+		}
+		else
+		{
+			Item item = akari.getItem(selected);
+			if (item.id < EItemID.UnknownItemMax)
+			{
+				akari.setIdentified(item.id, true);
+			}
+			addLog(getReplacedMessage(1513, item.data.name));
+		}
+		if (used_item >= 0)
+		{
+			akari.removeItem(used_item);
+		}
+		updateStatusUI();
+	}
 
 	public UIAnswers openAnswers()
-	{ throw new System.NotImplementedException(); }
+	{
+		mAnswers = Instantiate(pfAnswers, mUIRootCommon, false).GetComponent<UIAnswers>();
+		mAnswers.bindManager(this);
+		return mAnswers;
+	}
 
+	// 選択肢をタッチするまで待つ
 	public IEnumerator seq_WaitAnswers(UIAnswers answers)
-	{ throw new System.NotImplementedException(); }
+	{
+		TouchInput touch = mpWorld.getAkari().getTouchInput();
+		touch.clearInput();
+		answers.select(0);
+		while (true)
+		{
+			yield return null;
+			if (Input.GetKeyDown(KeyCode.Escape))
+			{
+				answers.select(-1);
+				break;
+			}
+			if (touch.isTouched())
+			{
+				int hit = -1;
+				for (int i = 0; i < answers.getChoiseNum(); ++i)
+				{
+					if (isOnRect(answers.transform.Find("Answer0" + i), touch.getTouchPositionBased()))
+					{
+						hit = i;
+					}
+				}
+				if (hit >= 0)
+				{
+					answers.select(hit);
+					mpWorld.getAudio().playSE(ESeID.Decide);
+					break;
+				}
+			}
+		}
+	}
 
 	public void closeAnswers()
-	{ throw new System.NotImplementedException(); }
+	{
+		mAnswers.close();
+		mAnswers = null;
+	}
 
 	public void openDescription(Magic magic, int slot, Magic comp = null)
 	{ throw new System.NotImplementedException(); }
@@ -286,21 +614,50 @@ public class UIManager : MonoBehaviour
 		mpMap.openAll();
 	}
 
+	// 終わったダンジョンの成績
 	public void openDungeonScore(int is_gamecleared)
-	{ throw new System.NotImplementedException(); }
+	{
+		DungeonManager dm = mpWorld.getDungeonManager();
+		mDungeonScore = Instantiate(pfDungeonScore, mUIRootCommon, false).GetComponent<UIDungeonScore>();
+		mDungeonScore.setup(this, dm.getDungeonID(), dm.getLastFloor(), dm.getLastTurn(), dm.getLastDefeatedEnemy(), dm.getLastUsedMagic(), dm.getLastUsedItem(),
+			SaveDataManager.score_data.mTotalTurn, (long)SaveDataManager.score_data.mTotalTime, mpWorld.getAkari().getMoney(), is_gamecleared);
+	}
 
 	public void closeDungeonScore()
-	{ throw new System.NotImplementedException(); }
+	{
+		if (mDungeonScore)
+		{
+			Destroy(mDungeonScore.gameObject);
+		}
+	}
 
-	// 所持金
+	// 所持金 (選択肢の値段)
 	public void setupGoldNum()
-	{ throw new System.NotImplementedException(); }
+	{
+		while (mGoldNums.Count < cGoldNumMax)
+		{
+			UIGoldNum gold = Instantiate(pfGoldNum, mUIRootCommon, false).GetComponent<UIGoldNum>();
+			gold.getNumber().setup(mpResourceManager, UINumberType.Money, 16);
+			gold.setActive(false);
+			mGoldNums.Add(gold);
+		}
+	}
 
 	public void setGoldNum(int index, int price, Vector3 pos)
-	{ throw new System.NotImplementedException(); }
+	{
+		setupGoldNum();
+		mGoldNums[index].setActive(true);
+		mGoldNums[index].setPos(pos);
+		mGoldNums[index].setGold(price);
+	}
 
 	public void resetGoldNum()
-	{ throw new System.NotImplementedException(); }
+	{
+		foreach (UIGoldNum gold in mGoldNums)
+		{
+			gold.setActive(false);
+		}
+	}
 
 	// 攻撃範囲パネル (アカリ用と敵用の二組)
 	public void showArea(Point2D pos, EDirec10 direc, EArea area, bool is_enemy, bool is_danger)
@@ -538,12 +895,17 @@ public class UIManager : MonoBehaviour
 	public bool isShared()
 	{ throw new System.NotImplementedException(); }
 
-	// グラフィックヒント
+	// ヒントの絵
 	public void invokeGraphicHint(int id)
-	{ throw new System.NotImplementedException(); }
+	{
+		mGraphicHint.sprite = mpResourceManager.cHintSprites[id];
+		mGraphicHint.gameObject.SetActive(true);
+	}
 
 	public void finishGraphicHint()
-	{ throw new System.NotImplementedException(); }
+	{
+		mGraphicHint.gameObject.SetActive(false);
+	}
 }
 
 // UI用のプレハブとスプライトの管理
@@ -554,6 +916,10 @@ public class UIResourceManager : MonoBehaviour
 	public Sprite[] cNumberSprites = new Sprite[(int)UINumberType.Max * 10];
 	public Sprite[] cItemSprites = new Sprite[(int)EItemType.Max];
 	public Sprite[] cMagiciteSprites = new Sprite[7];
+	public Sprite[] cFaceSprites = new Sprite[(int)ETalkCharacter.Max];
+	public Sprite[] cAkariFaceSprites = new Sprite[(int)ETalkEmotion.Max];
+	public Sprite[] cNameSprites = new Sprite[SequenceData.cAltSpriteMax];
+	public Sprite[] cHintSprites = new Sprite[4];
 
 	public GameObject getBuffEffect(EBuff buff) { return pfBuffEffects[(int)buff]; }
 	public GameObject getAkariAlterEffect(EAkariAlter id) { return pfAkariAlterEffects[(int)id]; }
@@ -571,6 +937,12 @@ public class UIResourceManager : MonoBehaviour
 		return cMagiciteSprites[index];
 	}
 
+	// 会話の顔 (アカリは表情ごと)
+	public Sprite getFaceSprite(ETalkCharacter chara, int emotion)
+	{
+		return chara == ETalkCharacter.Akari ? cAkariFaceSprites[Mathf.Max(0, emotion)] : cFaceSprites[(int)chara];
+	}
+
 	// 数字の種類ごとに0～9
 	public Sprite getNumberSprite(UINumberType type, int digit)
 	{
@@ -578,44 +950,126 @@ public class UIResourceManager : MonoBehaviour
 	}
 }
 
-// 会話ウィンドウ
+// 会話ウィンドウ: 話し手の名前と顔、文字は順に出る (タッチで全部出る)
 public class UITalkDialogue : MonoBehaviour
 {
+	private UIManager mpManager;
+	private GameObject mWindow;
+	private Text mName;
+	private Text mText;
+	private Image[] mFaces = new Image[2];  // 0: アカリ(左) 1: 相手(右)
+	private string mMessage = string.Empty;
+	private float mShownLength;
+	private bool mIsClosing;
+	private const float cCharPerSec = 30f;
+	private const float cCloseSec = 0.2f;
+
+	void Awake()
+	{
+		mpManager = Util.GetComponentSafe<UIManager>("UIManager");
+		mWindow = transform.Find("Window").gameObject;
+		mName = Util.GetComponentSafe<Text>(mWindow.transform, "Name");
+		mText = Util.GetComponentSafe<Text>(mWindow.transform, "Text");
+		mFaces[0] = Util.GetComponentSafe<Image>(mWindow.transform, "FaceL");
+		mFaces[1] = Util.GetComponentSafe<Image>(mWindow.transform, "FaceR");
+		mFaces[1].gameObject.SetActive(false);
+		mWindow.SetActive(false);
+	}
+
 	public void talk(int side, string text, ETalkCharacter chara, int emotion = -1)
-	{ throw new System.NotImplementedException(); }
+	{
+		mWindow.SetActive(true);
+		mIsClosing = false;
+		mName.text = mpManager.getCharaName(chara, false);
+		mFaces[side].gameObject.SetActive(chara != ETalkCharacter.None);
+		if (chara != ETalkCharacter.None)
+		{
+			mFaces[side].sprite = mpManager.getResourceManager().getFaceSprite(chara, emotion);
+		}
+		mMessage = text;
+		mShownLength = 0f;
+		mText.text = string.Empty;
+	}
 
-	public bool isTalking()
-	{ throw new System.NotImplementedException(); }
+	void Update()
+	{
+		if (isTalking())
+		{
+			bool skip = mpManager.getWorld().getAkari().getTouchInput().isTouched();
+			mShownLength = skip ? mMessage.Length : mShownLength + cCharPerSec * Time.deltaTime;
+			mText.text = mMessage.Substring(0, Mathf.Min((int)mShownLength, mMessage.Length));
+		}
+	}
 
-	public bool isOpened()
-	{ throw new System.NotImplementedException(); }
+	public bool isTalking() { return mWindow.activeSelf && !mIsClosing && mText.text.Length < mMessage.Length; }
+	public bool isOpened() { return mWindow.activeSelf; }
+	public bool isClosing() { return mIsClosing; }
 
 	public void close()
-	{ throw new System.NotImplementedException(); }
+	{
+		if (mWindow.activeSelf && !mIsClosing)
+		{
+			mIsClosing = true;
+			StartCoroutine(seq_Close());
+		}
+	}
 
+	private IEnumerator seq_Close()
+	{
+		yield return new WaitForSeconds(cCloseSec);
+		mWindow.SetActive(false);
+		mFaces[1].gameObject.SetActive(false);
+		mIsClosing = false;
+	}
+
+	// 相手の顔をしまう
 	public void closeAnother()
-	{ throw new System.NotImplementedException(); }
-
-	public bool isClosing()
-	{ throw new System.NotImplementedException(); }
+	{
+		mFaces[1].gameObject.SetActive(false);
+	}
 }
 
-// 魔女の名前表示
+// 魔女の名前の札 (しばらく出て消える)
 public class UIMajoName : MonoBehaviour
 {
+	private Image mImage;
+	private float mHideTime;
+	private const float cShowSec = 2.0f;
+
+	void Awake()
+	{
+		mImage = GetComponent<Image>();
+		mImage.enabled = false;
+	}
+
 	public void invoke(ETalkCharacter chara)
-	{ throw new System.NotImplementedException(); }
+	{
+		SequenceData data = SequenceData.GetInstance();
+		mImage.sprite = data.hasAltSprite((int)chara) ? data.getAltSprite((int)chara)
+			: Util.GetComponentSafe<UIResourceManager>("UIManager").cNameSprites[(int)chara];
+		mImage.enabled = true;
+		mHideTime = Time.time + cShowSec;
+	}
+
+	void Update()
+	{
+		if (mImage.enabled && Time.time >= mHideTime)
+		{
+			mImage.enabled = false;
+		}
+	}
 }
 
-// 複数桁の数字表示 (所持金・階数)
-public class UIMultiNumber7 : MonoBehaviour
+// 7桁までの数字表示 (所持金・階数)
+public class UIMultiNumber7 : UIMultiNumber
 {
-	public void setup(UIResourceManager manager, UINumberType type, int width)
-	{ throw new System.NotImplementedException(); }
+	private int mDigit;
 
 	public void setNumber(int num)
-	{ throw new System.NotImplementedException(); }
+	{
+		mDigit = Mathf.Max(0, num).ToString().Length;
+		setNumber(num, NumberAlign.Left);
+	}
 
-	public int getDigit()
-	{ throw new System.NotImplementedException(); }
+	public int getDigit() { return mDigit; }
 }

@@ -1,0 +1,143 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	public class ItemTests
+	{
+		// メニューの行と選択肢 (4つなら上から 665, 600, 535, 470 / 2つならはい 600, いいえ 535)
+		static string row(int i) { return "tap 320 " + (868 - 70 * i); }
+		const string cAnswer0 = "tap 320 665", cAnswer1 = "tap 320 600", cAnswer2 = "tap 320 535";
+
+		// アカリから見た隣のマスをタップ
+		static string toward(Point2D from, Point2D to) { return GameRun.TapFromAkari(to.x - from.x, to.y - from.y, 130); }
+
+		// チュートリアルは済み、持ち物はにぼし・ミルク・鉄のクロス
+		static Akari startWithItems(string dir, int mp = 10)
+		{
+			GameRun.StartFromSlot(dir, () => {
+				SaveDataManager.score_data.mProgress = ~0ul;
+				SaveDataManager.score_data.mAkariMP = mp;
+				foreach (EItemID id in new[] { EItemID.Niboshi, EItemID.Milk, EItemID.IronCross }) {
+					SaveDataManager.score_data.mItems.Add(new ItemScore(id, null));
+				}
+			});
+			return GameRun.World().getAkari();
+		}
+
+		static Point2D freeNeighbor(World world, Point2D pos)
+		{
+			for (EDirec10 d = EDirec10.LeftBottom; d <= EDirec10.TopRight; d++) {
+				Point2D p = pos + GameUtil.GetHVFromEDirec(d);
+				if (d != EDirec10.Neutral && !world.isAny(p) && !world.isOnItem(p) && world.getFloorObj(p) == null) {
+					return p;
+				}
+			}
+			throw new System.Exception("no free cell around " + pos);
+		}
+
+		[Fact]
+		public void MenuUsesEquipsAndDropsItems()
+		{
+			Akari akari = startWithItems(GameRun.NewDataDir());
+			GameRun.Run("key Escape", "wait 5");
+			Assert.Contains("Text MenuTitle: アイテム 1/1", PlayerHost.ScreenPrint.Describe());
+			Assert.Equal(3, akari.getItemNum());
+
+			// ミルクを飲む: MP が戻り、ターンが進む
+			GameRun.Run(row(1), "wait 5", cAnswer0, "wait 60");
+			Assert.Equal(40, akari.getStatus().MP);
+			Assert.Equal(2, akari.getItemNum());
+			Assert.Equal(2, GameRun.World().getDungeonManager().getTurn());
+			Assert.False(GameRun.World().getUIManager().isMenuOpen());
+
+			// クロスを装備してはずす
+			GameRun.Run("key Escape", "wait 5", row(1), "wait 5", cAnswer0, "wait 30");
+			Assert.Equal(EItemID.IronCross, akari.getEquipItem());
+			Assert.Equal(10, akari.getStatus().Attack);
+			GameRun.Run("key Escape", "wait 5");
+			Assert.Contains("Text Row1: E ", PlayerHost.ScreenPrint.Describe());
+			GameRun.Run(row(1), "wait 5", cAnswer0, "wait 30");
+			Assert.Equal(EItemID.Invalid, akari.getEquipItem());
+
+			// にぼしを捨てると足元に置かれる
+			int floor_items = GameRun.World().getItemManager().getFloorItemNum();
+			GameRun.Run("key Escape", "wait 5", row(0), "wait 5", cAnswer2, "wait 60");
+			Assert.Equal(1, akari.getItemNum());
+			Assert.Equal(floor_items + 1, GameRun.World().getItemManager().getFloorItemNum());
+			Assert.True(GameRun.World().isOnItem(akari.getPosition()));
+
+			// 閉じる (下の段の真ん中) なら何も選ばれない
+			GameRun.Run("key Escape", "wait 5", "tap 320 268", "wait 5");
+			Assert.False(GameRun.World().getUIManager().isMenuOpen());
+			Assert.Equal(-1, GameRun.World().getUIManager().getLastMenuSelected());
+			Assert.DoesNotContain("Exception", GameRun.Output);
+		}
+
+		[Fact]
+		public void SteppingPicksUpHurtsOnTrapsAndThrowHitsAnEnemy()
+		{
+			Akari akari = startWithItems(GameRun.NewDataDir(), 30);
+			World world = GameRun.World();
+
+			// 隣の床のミルクを拾う
+			Point2D start = akari.getPosition();
+			Point2D next = freeNeighbor(world, start);
+			world.getItemManager().dropItem(world.getItemManager().createItem(EItemID.Milk), next);
+			GameRun.Run(toward(start, next), "wait 40");
+			Assert.Equal(next, akari.getPosition());
+			Assert.Equal(4, akari.getItemNum());
+			Assert.False(world.isOnItem(next));
+			Assert.Contains("ミルク", PlayerHost.ScreenPrint.Describe());
+
+			// 地雷を踏むと MP が 10 減って地雷は消える
+			Point2D mine = freeNeighbor(world, next);
+			world.getFloorObjManager().createFloorObj(EObjType.Mine, mine);
+			int mp = akari.getStatus().MP;
+			GameRun.Run(toward(next, mine), "wait 80");
+			Assert.Equal(mp - 10, akari.getStatus().MP);
+			Assert.Null(world.getFloorObj(mine));
+
+			// 向いている方の敵にミルクを投げると当たって消える
+			Point2D front = freeNeighbor(world, mine);
+			Enemy enemy = world.getCharaManager().createEnemy(EEnemyID.Angora, front);
+			akari.changeDirec(GameUtil.GetEDirec10ToTarget(mine, front));
+			int enemy_mp = enemy.getStatus().MP;
+			enemy.gainMP(-enemy_mp / 2, false);
+			GameRun.Run("key Escape", "wait 5", row(1), "wait 5", cAnswer1, "wait 60");
+			Assert.Equal(3, akari.getItemNum());
+			Assert.True(enemy.getStatus().MP > enemy_mp - enemy_mp / 2);
+			Assert.False(world.isOnItem(front));
+		}
+
+		[Fact]
+		public void ExitAsksAndYesGoesDownAndSaves()
+		{
+			string dir = GameRun.NewDataDir();
+			Akari akari = startWithItems(dir);
+			World world = GameRun.World();
+			DungeonManager dm = world.getDungeonManager();
+			Point2D exit = dm.getFloorData().getExit();
+			Point2D from = freeNeighbor(world, exit);
+			akari.setPos(from);
+
+			// まだ進まない: そのまま
+			GameRun.Run(toward(from, exit), "wait 40");
+			Assert.Contains("Text SubText: 次の階へ進む", PlayerHost.ScreenPrint.Describe());
+			GameRun.Run(cAnswer2, "wait 60");
+			Assert.Equal(1, dm.getFloor());
+
+			// もう一度乗って、はい: 2階の新しいフロア、セーブされる
+			GameRun.Run(toward(exit, from), "wait 40");
+			GameRun.Run(toward(from, exit), "wait 40");
+			GameRun.Run(cAnswer1, "wait 200");
+			Assert.Equal(2, dm.getFloor());
+			Assert.NotEqual(exit, dm.getFloorData().getExit());
+			SaveDataManager.loadScoreData();
+			Assert.Equal(2, SaveDataManager.score_data.mFloor);
+			Assert.Equal(3, SaveDataManager.score_data.mItems.Count);
+			Assert.DoesNotContain("Exception", GameRun.Output);
+		}
+	}
+}
