@@ -55,6 +55,7 @@ namespace PlayerHost
 			}
 			describeFloor(sb);
 			sb.AppendLine("cues: " + string.Join(", ", CriAtom.PlayingCues()));
+			sb.AppendLine("cue sheets: " + string.Join(", ", CriAtom.CueSheets()));
 			return sb.ToString();
 		}
 	

@@ -9,7 +9,7 @@ namespace Tests
 	public class TitleTests
 	{
 		// 行の y 座標 (TitleManager: 基準 288 + 100 * 行数 / 2 から 100 px ずつ)
-		static string row(int rows, int index) { return "tap 320 " + (288 + 50 * rows - 100 * index - 50); }
+		internal static string row(int rows, int index) { return "tap 320 " + (288 + 50 * rows - 100 * index - 50); }
 
 		static string[] menu()
 		{

@@ -19,6 +19,7 @@ public static class CriAtom {
     started.RemoveAll(s => s == null || !s.isPlaying);
     return started.Select(s => s.cueName).ToList();
   }
+  public static IList<string> CueSheets() => sheets.Select(s => s.name).ToList();
   public static void ResetHost() { sheets.Clear(); volumes.Clear(); started.Clear(); }
 }
 
