@@ -14,8 +14,9 @@ namespace Tests
 			world.doneProgress((ulong)EFlagDepot.AttackTutorial | (ulong)EProgressCode.COMMON_AFTER_TUTORIAL | (ulong)EProgressCode.COMMON_AFTER_TUTORIAL2);
 
 			// 歩くと足音が交互に鳴り、隣の敵に殴られると打撃音
-			world.getCharaManager().createEnemy(EEnemyID.Angora, new Point2D(24, 33));
-			GameRun.Run("tap 520 568", "wait 10");
+			world.getCharaManager().createEnemy(EEnemyID.Angora, new Point2D(26, 33));
+			GameRun.Run("wait 60");
+			GameRun.Run(GameRun.TapFromAkari(1, 0, 130), "wait 10");
 			Assert.Equal(new[] { "DungeonBGM00", "Footstep2" }, CriAtom.PlayingCues());
 			GameRun.Run("wait 20");
 			Assert.Equal(new[] { "DungeonBGM00", "Footstep2", "Footstep", "Hit", "Hit2" }, CriAtom.PlayingCues());
