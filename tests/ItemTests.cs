@@ -76,6 +76,45 @@ namespace Tests
 		}
 
 		[Fact]
+		public void MagicPageSwapsAndDropsAndPerfumesIdentifyAndGrow()
+		{
+			GameRun.StartFromSlot(GameRun.NewDataDir(), () => {
+				SaveDataManager.score_data.mProgress = ~0ul;
+				SaveDataManager.score_data.mMagics.Add(new Magic().setup("クロス", 9, 4, EArea.CROSS, EGraphicType.FireBall, EElemental.Fire, 0));
+				SaveDataManager.score_data.mMagics.Add(new Magic().setup("ヒール", 20, 3, EArea.SELF, EGraphicType.Invalid, EElemental.Water, 0));
+				foreach (EItemID id in new[] { EItemID.Milk, EItemID.WitchsPerfume, EItemID.SpellPerfume }) {
+					SaveDataManager.score_data.mItems.Add(new ItemScore(id, null));
+				}
+			});
+			Akari akari = GameRun.World().getAkari();
+
+			// 題を触ると魔法のページ。入れかえは二つ目を選ぶまで開いたまま
+			GameRun.Run("key Escape", "wait 5", "tap 320 948", "wait 5");
+			Assert.Contains("Text MenuTitle: 魔法 1/1", PlayerHost.ScreenPrint.Describe());
+			GameRun.Run(row(0), "wait 5", cAnswer1, "wait 30", row(1), "wait 5");
+			Assert.Equal("ヒール", akari.getMagicSlot(0).mName);
+			Assert.True(GameRun.World().getUIManager().isMenuOpen());
+			GameRun.Run(row(1), "wait 5", cAnswer2, "wait 30");
+			Assert.Equal(1, akari.getMagicNum());
+			Assert.Null(akari.getMagicSlot(1));
+
+			// 魔女の香水で選んだミルクを鑑定し、香水はなくなる
+			GameRun.Run("key Escape", "wait 5", "tap 320 948", "wait 5", row(1), "wait 5", cAnswer0, "wait 30");
+			Assert.Contains("Text MenuTitle: アイテム 1/1", PlayerHost.ScreenPrint.Describe());
+			Assert.False(akari.isIndentified(EItemID.Milk));
+			GameRun.Run(row(0), "wait 30");
+			Assert.True(akari.isIndentified(EItemID.Milk));
+			Assert.Equal(2, akari.getItemNum());
+			Assert.False(akari.hasItem(EItemID.WitchsPerfume));
+
+			// 呪文の香水で選んだ魔法が育つ
+			GameRun.Run("key Escape", "wait 5", row(1), "wait 5", cAnswer0, "wait 30", row(0), "wait 30");
+			Assert.Equal(2, akari.getMagic(0).mLevel);
+			Assert.False(akari.hasItem(EItemID.SpellPerfume));
+			Assert.DoesNotContain("Exception", GameRun.Output);
+		}
+
+		[Fact]
 		public void SteppingPicksUpHurtsOnTrapsAndThrowHitsAnEnemy()
 		{
 			Akari akari = startWithItems(GameRun.NewDataDir(), 30);
@@ -112,6 +151,30 @@ namespace Tests
 		}
 
 		[Fact]
+		public void VolcanoFloorsHaveFireWallsThatBurnOnStepping()
+		{
+			GameRun.StartFromSlot(GameRun.NewDataDir(), () => {
+				SaveDataManager.score_data.mProgress = ~0ul;
+				SaveDataManager.score_data.mDungeonID = (int)EDungeonType.Volcano;
+			});
+			World world = GameRun.World();
+			FloorObjManager objs = world.getFloorObjManager();
+			Assert.True(objs.hasBurningWall());
+			FloorObj fire = null;
+			for (int i = 0; i < objs.getFloorObjNum() && fire == null; i++) {
+				fire = objs.getFloorObjUnSafe(i).getType() == EObjType.Wall ? objs.getFloorObjUnSafe(i) : null;
+			}
+			Akari akari = world.getAkari();
+			Point2D from = freeNeighbor(world, fire.getPos());
+			akari.setPos(from);
+			int mp = akari.getStatus().MP;
+			GameRun.Run("wait 60");
+			GameRun.Run(toward(from, fire.getPos()), "wait 80");
+			Assert.Equal(fire.getPos(), akari.getPosition());
+			Assert.Equal(mp - 10, akari.getStatus().MP);
+		}
+
+		[Fact]
 		public void ExitAsksAndYesGoesDownAndSaves()
 		{
 			string dir = GameRun.NewDataDir();
@@ -121,6 +184,7 @@ namespace Tests
 			Point2D exit = dm.getFloorData().getExit();
 			Point2D from = freeNeighbor(world, exit);
 			akari.setPos(from);
+			GameRun.Run("wait 60");
 
 			// まだ進まない: そのまま
 			GameRun.Run(toward(from, exit), "wait 40");

@@ -66,7 +66,7 @@ public class ItemManager : MonoBehaviour
 		foreach(var csvLine in csv)
 		{
 			List<string> values = csvLine.Split(',').ToList();
-			if(values.Count >= 8 && values[0] != string.Empty)
+			if(values.Count >= 12 && values[0] != string.Empty)
 			{
 				mItemData[count].id          = (EItemID)count;
 				mItemData[count].name        = values[nameCellNum];
@@ -101,7 +101,7 @@ public class ItemManager : MonoBehaviour
 						mSpawnItemList[(int)ESpawnTableParam.Artifact].Add(mItemData[index]);
 					else if(                       mItemData[index].type <= EItemType.ShootingWeapon)
 						mSpawnItemList[(int)ESpawnTableParam.Magic]   .Add(mItemData[index]);
-					else if(mItemData[index].type >= EItemType.Milk)
+					else if(mItemData[index].type > EItemType.Milk)
 						mSpawnItemList[(int)ESpawnTableParam.Gem]     .Add(mItemData[index]);
 					else if(mItemData[index].type != EItemType.Badge)
 						mSpawnItemList[(int)ESpawnTableParam.Common + ((int)mItemData[index].type - (int)EItemType.Gem)].Add(mItemData[index]);
@@ -510,12 +510,12 @@ public class ItemManager : MonoBehaviour
 			
 		case EItemEffect.Curse:
 			if(chara.isAkari())	chara.addBuff(EBuff.Curse);
-			else				chara.checkBuff(EBuff.Blind);
+			else				chara.checkBuff(EBuff.Curse);
 			break;
 			
 		case EItemEffect.Blitz:
 			if(chara.isAkari())	chara.addBuff(EBuff.Blitz);
-			else				chara.checkBuff(EBuff.Blind);
+			else				chara.checkBuff(EBuff.Blitz);
 			break;
 			
 		case EItemEffect.Stun:
