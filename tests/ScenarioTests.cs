@@ -69,6 +69,11 @@ namespace Tests
 			Assert.Contains("はじまりの迷宮", shown);
 			Assert.Contains("4階", shown);
 
+			// 共有ボタン (成績の下) は画面の写しと文を共有に渡す
+			GameRun.Run("wait 100", "tap 320 188", "wait 60");
+			Assert.Contains("Share: ", GameRun.Output);
+			Assert.Contains("share_image.png", GameRun.Output);
+
 			// 成績を触ると 1 階からやり直し: 持ち物はなくなり、お金は減り、MP は満タン
 			GameRun.Run("tap 320 568", "wait 300");
 			DungeonManager dm = world.getDungeonManager();
