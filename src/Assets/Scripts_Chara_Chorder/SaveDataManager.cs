@@ -57,6 +57,7 @@ public class SaveDataManager
         // 設定
         score_data.mVersion = cCurrentSaveDataVersion;
         score_data.mProgress = 0;
+        score_data.mProgress2 = 0;
         score_data.mTotalTime = 0.0f;
         score_data.mTotalTurn = 0;
         score_data.mDungeonID = 0;
@@ -112,7 +113,7 @@ public class SaveDataManager
     {
         backupScoreData();
 
-        using (var w = new BinaryWriter(File.OpenWrite(getScoreDatName())))
+        using (var w = new BinaryWriter(File.Create(getScoreDatName())))
         {
             // バージョンが最優先 
             // ---Version 101(0820 Ver.)
@@ -418,7 +419,7 @@ public class SaveDataManager
     // コンフィグデータをセーブする
     static public void saveConfigData()
     {
-        using (var w = new BinaryWriter(File.OpenWrite(getConfigDatName())))
+        using (var w = new BinaryWriter(File.Create(getConfigDatName())))
         {
             w.Write(config_data.mVersion);
             w.Write(config_data.mLanguage);

@@ -199,9 +199,26 @@ public class World : MonoBehaviour
         }
     }
 
-    public void createSubData(int slot)
-    { throw new System.NotImplementedException(); }
+    // 隠しダンジョンに入る前のセーブを .sub に写しておく
+    public void createSubData(int dungeonid)
+    {
+        saveData(true);
+        SaveDataManager.copyCurrent2Subdata();
+    }
 
+    // 隠しダンジョンから .sub のセーブに戻る (進行と、そこで手に入れたバッジは残す)
     public void mergeSubData()
-    { throw new System.NotImplementedException(); }
+    {
+        EItemID badge = (EItemID)(128 + mpDungeonManager.getDungeonID() - (int)EMySubDungeonList.DiamondCrevasse);
+        bool has_badge = getAkari().hasItem(badge);
+        ulong progress = SaveDataManager.getProgress();
+        SaveDataManager.resumeSub2Current();
+        SaveDataManager.loadScoreData();
+        SaveDataManager.setProgress(progress);
+        if (has_badge)
+        {
+            SaveDataManager.score_data.mItems.Add(new ItemScore(badge, null));
+        }
+        SaveDataManager.saveScoreData();
+    }
 }
