@@ -13,7 +13,7 @@ namespace PlayerHost
 		// プレハブは起動ごとに一度だけ作る
 		static GameObject[] sPieces, sCharacters, sAlterEffects, sBuffEffects, sAkariAlterEffects, sFloorObjs;
 		static GameObject sBossFloor, sUnknownPlane, sWaterPlane, sFloorItem, sVillageBase, sCharaUI, sPanel, sBalloon, sRoadBlock, sObjBlock,
-			sAnswers, sGoldNum, sDungeonScore, sDialogOK, sDialogInput, sDialogFloor, sIntroScreen, sTragedy;
+			sAnswers, sGoldNum, sDungeonScore, sDialogOK, sDialogInput, sDialogFloor, sIntroScreen, sTragedy, sDescWindow;
 
 		public static void Reset()
 		{
@@ -98,6 +98,7 @@ namespace PlayerHost
 			Scenes.Set(manager, "pfAnswers", sAnswers);
 			Scenes.Set(manager, "pfGoldNum", sGoldNum);
 			Scenes.Set(manager, "pfDungeonScore", sDungeonScore);
+			Scenes.Set(manager, "pfDescWindow", sDescWindow);
 			UIDialogManager dialogs = ui.GetComponent<UIDialogManager>();
 			Scenes.Set(dialogs, "pfDialogOK", sDialogOK);
 			Scenes.Set(dialogs, "pfDialogInput", sDialogInput);
@@ -266,6 +267,21 @@ namespace PlayerHost
 				text("Parameter", score_bg, 120, 0);
 				image("BG", sDungeonScore.transform, 0, 0);
 				image("ButtonShare", sDungeonScore.transform, 0, -380).GetComponent<RectTransform>().sizeDelta = new Vector2(200, 80);
+
+				// 魔法と道具の説明の窓 (上と下は閉じる時に消える)
+				sDescWindow = Scenes.Obj("DescWindow", null, typeof(UIDescWindow));
+				GameObject upper = image("UpperWindow", sDescWindow.transform, 0, 250);
+				image("Symbol", upper.transform, -150, 0);
+				text("Name", upper.transform, 30, 0);
+				GameObject below = image("BelowWindow", sDescWindow.transform, 0, 0);
+				Transform magic_desc = Scenes.Obj("MagicDesc", below.transform).transform;
+				text("ParameterName", magic_desc, -100, 0);
+				text("ParameterNum", magic_desc, 100, 0);
+				text("Contents", Scenes.Obj("ItemDesc", below.transform).transform, 0, 0);
+				foreach (GameObject window in new[] { upper, below }) {
+					Scenes.AddTweenAlpha(window, TweenTask.Task00, 1f, 0f, 0.3f);
+					Scenes.Controller(window, (int)UIAnimID.UIDescOff, false, TweenTask.Task00);
+				}
 
 				// ダイアログ: OK、文字入力、階の選択
 				sDialogOK = dialog("DialogOK", EDialogType.DialogOK, typeof(UIDialog));

@@ -70,6 +70,13 @@ namespace Tests
 			return "tap " + (int)(akari.x + distance * dx) + " " + (int)(akari.y + distance * dy);
 		}
 
+		// 出ている選択肢の i 番目をタップ
+		public static string TapAnswer(int i)
+		{
+			Vector3 p = GameObject.Find("Answer0" + i).transform.position;
+			return "tap " + (int)p.x + " " + (int)p.y;
+		}
+
 		public static World World()
 		{
 			return GameObject.Find("World").GetComponent<World>();

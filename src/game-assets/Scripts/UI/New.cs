@@ -12,6 +12,7 @@ public class UIManager : MonoBehaviour
 	public GameObject pfAnswers;
 	public GameObject pfGoldNum;
 	public GameObject pfDungeonScore;
+	public GameObject pfDescWindow;
 
 	private World mpWorld;
 	private UIMessages mpMessages;
@@ -71,6 +72,7 @@ public class UIManager : MonoBehaviour
 	private UIAnswers mAnswers;
 	private List<UIGoldNum> mGoldNums = new List<UIGoldNum>();
 	private UIDungeonScore mDungeonScore;
+	private UIDescWindow mDescWindow;
 	private Image mAkariFace;
 	private Image mGraphicHint;
 	private Text mSceneTitle;
@@ -149,6 +151,7 @@ public class UIManager : MonoBehaviour
 		mBlindScreen.SetActive(false);
 		mMenu.SetActive(false);
 		mGraphicHint.gameObject.SetActive(false);
+		setAkariFace(ETalkEmotion.Normal);
 		mSceneTitle.gameObject.SetActive(false);
 	}
 
@@ -602,11 +605,22 @@ public class UIManager : MonoBehaviour
 		mAnswers = null;
 	}
 
+	// 魔法の説明の窓 (comp があれば比べて出す)
 	public void openDescription(Magic magic, int slot, Magic comp = null)
-	{ throw new System.NotImplementedException(); }
+	{
+		closeDescription();
+		mDescWindow = Instantiate(pfDescWindow).GetComponent<UIDescWindow>();
+		mDescWindow.setup(this, magic, slot, comp);
+	}
 
 	public void closeDescription()
-	{ throw new System.NotImplementedException(); }
+	{
+		if (mDescWindow)
+		{
+			mDescWindow.playEnd();
+			mDescWindow = null;
+		}
+	}
 
 	// 地図の全てのマスを見せる
 	public void openMap()
