@@ -164,6 +164,7 @@ namespace PlayerHost
 			image("FaceR", window, 220, 160);
 			image("MajoName", common, 0, 300, typeof(UIMajoName));
 			image("GraphicHint", common, 0, 150);
+			image("ButtonTweet", common, 0, -330).GetComponent<RectTransform>().sizeDelta = new Vector2(200, 80);
 			text("SceneTitle", ui.transform, 0, 100);
 
 			// 画面全体の効果
@@ -171,6 +172,8 @@ namespace PlayerHost
 			image("RedFlash", ui.transform, 0, 0).GetComponent<Image>().color = new Color(1f, 0f, 0f, 0f);
 			image("WhiteFade", ui.transform, 0, 0).GetComponent<Image>().color = new Color(1f, 1f, 1f, 0f);
 			image("BlindScreen", ui.transform, 0, 0).GetComponent<Image>().color = new Color(0f, 0f, 0f, 0.8f);
+			image("InvertFlash", ui.transform, 0, 0);
+			image("MagicScreen", ui.transform, 0, 0);
 			GameObject fader = image("FloorFader", ui.transform, 0, 0);
 			fader.GetComponent<Image>().color = Color.black;
 			Scenes.AddTweenAlpha(fader, TweenTask.Task00, 1f, 0f, 0.5f);

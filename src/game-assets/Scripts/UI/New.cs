@@ -48,6 +48,10 @@ public class UIManager : MonoBehaviour
 	private GameObject mNightShadow;
 	private Image mRedFlash;
 	private Image mWhiteFade;
+	private Image mInvertFlash;
+	private Image mMagicScreen;
+	private GameObject mTweetButton;
+	private const float cTweetButtonY = -330f;
 	private GameObject mBlindScreen;
 	private bool mIsWhite = false;
 
@@ -122,6 +126,9 @@ public class UIManager : MonoBehaviour
 		mNightShadow = transform.Find("NightShadow").gameObject;
 		mRedFlash = Util.GetComponentSafe<Image>(transform, "RedFlash");
 		mWhiteFade = Util.GetComponentSafe<Image>(transform, "WhiteFade");
+		mInvertFlash = Util.GetComponentSafe<Image>(transform, "InvertFlash");
+		mMagicScreen = Util.GetComponentSafe<Image>(transform, "MagicScreen");
+		mTweetButton = mUIRootCommon.Find("ButtonTweet").gameObject;
 		mBlindScreen = transform.Find("BlindScreen").gameObject;
 
 		mMenu = mUIRootCommon.Find("Menu").gameObject;
@@ -148,6 +155,9 @@ public class UIManager : MonoBehaviour
 		mHPBottles.gameObject.SetActive(false);
 		mRedFlash.gameObject.SetActive(false);
 		mWhiteFade.gameObject.SetActive(false);
+		mInvertFlash.gameObject.SetActive(false);
+		mMagicScreen.gameObject.SetActive(false);
+		mTweetButton.SetActive(false);
 		mBlindScreen.SetActive(false);
 		mMenu.SetActive(false);
 		mGraphicHint.gameObject.SetActive(false);
@@ -217,8 +227,12 @@ public class UIManager : MonoBehaviour
 		mpAnimManager.play((int)id, b);
 	}
 
+	// 画面全体にかかる魔法 (霧・嵐) の絵を一度出す
 	public void emitMagicEffect(EGraphicType type)
-	{ throw new System.NotImplementedException(); }
+	{
+		mMagicScreen.sprite = Resources.Load<Sprite>("UI/Screen/" + type);
+		StartCoroutine(seq_FadeImage(mMagicScreen, 0.8f, 0f, 1.0f, false));
+	}
 
 	// アカリの演出 (親が無ければアカリの頭上)
 	public GameObject emitAkariAlterEffect(EAkariAlter id, Transform parent = null)
@@ -873,6 +887,9 @@ public class UIManager : MonoBehaviour
 	{
 		mIsWhite = false;
 		mWhiteFade.gameObject.SetActive(false);
+		mInvertFlash.gameObject.SetActive(false);
+		mMagicScreen.gameObject.SetActive(false);
+		mTweetButton.SetActive(false);
 	}
 
 	public bool isWhite() { return mIsWhite; }
@@ -890,24 +907,36 @@ public class UIManager : MonoBehaviour
 		image.gameObject.SetActive(keep);
 	}
 
+	// 画面を一瞬反転させる
 	public void invertOnce()
-	{ throw new System.NotImplementedException(); }
+	{
+		StartCoroutine(seq_FadeImage(mInvertFlash, 1f, 0f, 0.3f, false));
+	}
 
 	public void openBlindScreen() { mBlindScreen.SetActive(true); }
 	public void closeBlindScreen() { mBlindScreen.SetActive(false); }
 
-	// ツイート
+	// 共有ボタン (説明の窓の下)。n 番目の段に置く
 	public void showButton2Tweet(int n)
-	{ throw new System.NotImplementedException(); }
+	{
+		mTweetButton.SetActive(true);
+		mTweetButton.transform.localPosition = new Vector3(0f, cTweetButtonY - 90f * n, 0f);
+	}
 
-	public void hideButton2Tweet()
-	{ throw new System.NotImplementedException(); }
+	public void hideButton2Tweet() { mTweetButton.SetActive(false); }
 
+	// 共有ボタンの外を触ったか
 	public bool isOutofShare(Vector2 pos)
-	{ throw new System.NotImplementedException(); }
+	{
+		return !isOnRect(mTweetButton.transform, pos);
+	}
 
+	// このフレームで共有ボタンが押されたか
 	public bool isShared()
-	{ throw new System.NotImplementedException(); }
+	{
+		TouchInput touch = mpWorld.getAkari().getTouchInput();
+		return mTweetButton.activeSelf && touch.isTouched() && isOnRect(mTweetButton.transform, touch.getTouchPositionBased());
+	}
 
 	// ヒントの絵
 	public void invokeGraphicHint(int id)
