@@ -11,8 +11,8 @@ namespace PlayerHost
 		const int cCharaPrefabMax = 15;
 
 		// プレハブは起動ごとに一度だけ作る
-		static GameObject[] sPieces, sCharacters, sAlterEffects, sBuffEffects, sAkariAlterEffects, sFloorObjs;
-		static GameObject sBossFloor, sUnknownPlane, sWaterPlane, sFloorItem, sVillageBase, sCharaUI, sPanel, sBalloon, sRoadBlock, sObjBlock;
+		static GameObject[] sPieces, sCharacters, sMagicEffects, sAlterEffects, sBuffEffects, sAkariAlterEffects, sFloorObjs;
+		static GameObject sEXPParticles, sBossFloor, sUnknownPlane, sWaterPlane, sFloorItem, sVillageBase, sCharaUI, sPanel, sBalloon, sRoadBlock, sObjBlock;
 
 		public static void Reset()
 		{
@@ -40,7 +40,9 @@ namespace PlayerHost
 			for (int i = 0; i < objs.Length; i++) {
 				Scenes.Set(floorobj, objs[i], sFloorObjs[i]);
 			}
+			Scenes.Set(world.GetComponent<MagicManager>(), "pfMagicEffects", sMagicEffects);
 			Scenes.Set(world.GetComponent<MagicManager>(), "pfAlterEffects", sAlterEffects);
+			Scenes.Set(world.GetComponent<MagicManager>(), "pfEXPParticles", sEXPParticles);
 			Scenes.Set(world.GetComponent<Village>(), "pfVillageBase", sVillageBase);
 
 			new GameObject("RootField");
@@ -137,6 +139,7 @@ namespace PlayerHost
 			// 画面全体の効果
 			image("NightShadow", ui.transform, 0, 0).GetComponent<Image>().color = new Color(0f, 0f, 0.2f, 0.3f);
 			image("RedFlash", ui.transform, 0, 0).GetComponent<Image>().color = new Color(1f, 0f, 0f, 0f);
+			image("MagicScreen", ui.transform, 0, 0);
 			image("WhiteFade", ui.transform, 0, 0).GetComponent<Image>().color = new Color(1f, 1f, 1f, 0f);
 			image("BlindScreen", ui.transform, 0, 0).GetComponent<Image>().color = new Color(0f, 0f, 0f, 0.8f);
 			GameObject fader = image("FloorFader", ui.transform, 0, 0);
@@ -171,10 +174,20 @@ namespace PlayerHost
 				sUnknownPlane = mesh("UnknownPlane");
 				sWaterPlane = mesh("WaterPlane");
 
+				// キャラ: 0～2 は普通のモンスター (クラスは createEnemy が付ける)、3～11 はボス (クラス付き)、12 は魔女
+				Type[] bosses = { typeof(EnemyBossTeacher), typeof(EnemyBossCoacher), typeof(EnemyBossNickname), typeof(EnemyBossTragedyT),
+					typeof(EnemyBossCupid), typeof(EnemyBossTragedy), typeof(EnemyBossReactor), typeof(EnemyBossGreed), typeof(EnemyBossTragedyZ) };
 				sCharacters = new GameObject[cCharaPrefabMax];
 				for (int i = 0; i < cCharaPrefabMax; i++) {
 					sCharacters[i] = character(string.Format("Chara{0:00}", i), typeof(CharaUI));
+					if (i >= 3 && i - 3 < bosses.Length) {
+						sCharacters[i].AddComponent(bosses[i - 3]);
+					}
 				}
+				// コーチャーの眼前の十字、キューピッドの帯
+				child(sCharacters[4], mesh("CrossLeft", typeof(UVPatternAnim)));
+				child(sCharacters[4], mesh("CrossRight", typeof(UVPatternAnim)));
+				child(sCharacters[7], mesh("effect_plane", typeof(UVPatternAnim)));
 
 				sFloorItem = new GameObject("FloorItem", typeof(FloorItem));
 				child(sFloorItem, mesh("Pane"));
@@ -183,6 +196,15 @@ namespace PlayerHost
 				for (int i = 0; i < objs.Length; i++) {
 					sFloorObjs[i] = objs[i] == "" ? new GameObject("ExitNoImage", typeof(FloorObj)) : mesh(objs[i], typeof(FloorObj));
 				}
+
+				// 魔法の効果: 専用のものが無い魔法は 26 (EffectT) で代用。WideLaser は plane の下に mesh0/mesh1
+				sMagicEffects = new GameObject[100];
+				sMagicEffects[(int)EGraphicType.EffectT] = effect("EffectT", EEffectType.Fall, 30);
+				sMagicEffects[(int)EGraphicType.WideLaser] = effect("WideLaser", EEffectType.Fall, 30);
+				foreach (string m in new string[] { "mesh0", "mesh1" }) {
+					child(sMagicEffects[(int)EGraphicType.WideLaser].transform.Find("plane").gameObject, mesh(m, typeof(UVPatternAnim)));
+				}
+				sEXPParticles = new GameObject("EXPParticles", typeof(ParticleSystem), typeof(EXPParticle));
 
 				sAlterEffects = new GameObject[16];
 				for (EAlterEffectID id = EAlterEffectID.HitFire; id <= EAlterEffectID.BossEnd; id++) {

@@ -180,7 +180,7 @@ public enum EChipSetID {
 	Monster01 = 1,
 	Monster02 = 2,
 	Boss00 = 3,
-	Majo = 4
+	Majo = 5 // setAnimData は 5 を超える添字を 5 にする
 };
 
 // config.dat の mMisc の添字

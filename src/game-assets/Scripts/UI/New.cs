@@ -43,6 +43,8 @@ public class UIManager : MonoBehaviour
 	// 画面効果
 	private GameObject mNightShadow;
 	private Image mRedFlash;
+	private Image mMagicScreen;
+	private Color[] cStormColors = { new Color(1f, 0.3f, 0f), new Color(0.5f, 0.9f, 1f), new Color(0.4f, 1f, 0.5f), new Color(1f, 1f, 0.6f), new Color(0.4f, 0f, 0.5f) };
 	private Image mWhiteFade;
 	private GameObject mBlindScreen;
 	private bool mIsWhite = false;
@@ -89,6 +91,7 @@ public class UIManager : MonoBehaviour
 
 		mNightShadow = transform.Find("NightShadow").gameObject;
 		mRedFlash = Util.GetComponentSafe<Image>(transform, "RedFlash");
+		mMagicScreen = Util.GetComponentSafe<Image>(transform, "MagicScreen");
 		mWhiteFade = Util.GetComponentSafe<Image>(transform, "WhiteFade");
 		mBlindScreen = transform.Find("BlindScreen").gameObject;
 
@@ -104,6 +107,7 @@ public class UIManager : MonoBehaviour
 		mMenuPull.setActive(false);
 		mHPBottles.gameObject.SetActive(false);
 		mRedFlash.gameObject.SetActive(false);
+		mMagicScreen.gameObject.SetActive(false);
 		mWhiteFade.gameObject.SetActive(false);
 		mBlindScreen.SetActive(false);
 	}
@@ -140,8 +144,12 @@ public class UIManager : MonoBehaviour
 		mpAnimManager.play((int)id, b);
 	}
 
+	// 画面を覆う魔法 (霧と嵐): 色を付けて覆い、薄れて消える
 	public void emitMagicEffect(EGraphicType type)
-	{ throw new System.NotImplementedException(); }
+	{
+		mMagicScreen.color = type == EGraphicType.Fog ? Color.white : cStormColors[type - EGraphicType.StormF];
+		StartCoroutine(seq_FadeImage(mMagicScreen, 0.6f, 0f, 1.5f, false));
+	}
 
 	// アカリの演出 (親が無ければアカリの頭上)
 	public GameObject emitAkariAlterEffect(EAkariAlter id, Transform parent = null)
