@@ -47,8 +47,8 @@ public class World : MonoBehaviour
         mpDungeonManager.setupDungeon(score.mDungeonID, score.mFloor, score.mDungeonTurn);
         mpDungeonManager.addDungeonParam(score.mDefeatedEnemy, score.mUsedMagics, score.mUsedItems);
 
-        // 新しいゲームは最初のイベント用のフロアから
-        bool is_newgame = !checkProgress(1ul << (int)EScenarioID.FirstTutorial);
+        // 新しいゲーム (最初の階で始まりの場面がまだ) は最初のイベント用のフロアから
+        bool is_newgame = !checkProgress(1ul << (int)EScenarioID.FirstTutorial) && score.mDungeonID == 0 && score.mFloor == 1;
         mpDungeonManager.setupNewFloor(is_newgame ? 0 : -1);
         mpDungeonManager.enterDungeon();
         if (is_newgame)

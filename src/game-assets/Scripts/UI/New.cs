@@ -47,9 +47,10 @@ public class UIManager : MonoBehaviour
 	// 画面効果
 	private GameObject mNightShadow;
 	private Image mRedFlash;
+	private Image mMagicScreen;
+	private Color[] cStormColors = { new Color(1f, 0.3f, 0f), new Color(0.5f, 0.9f, 1f), new Color(0.4f, 1f, 0.5f), new Color(1f, 1f, 0.6f), new Color(0.4f, 0f, 0.5f) };
 	private Image mWhiteFade;
 	private Image mInvertFlash;
-	private Image mMagicScreen;
 	private GameObject mTweetButton;
 	private const float cTweetButtonY = -330f;
 	private GameObject mBlindScreen;
@@ -125,9 +126,9 @@ public class UIManager : MonoBehaviour
 
 		mNightShadow = transform.Find("NightShadow").gameObject;
 		mRedFlash = Util.GetComponentSafe<Image>(transform, "RedFlash");
+		mMagicScreen = Util.GetComponentSafe<Image>(transform, "MagicScreen");
 		mWhiteFade = Util.GetComponentSafe<Image>(transform, "WhiteFade");
 		mInvertFlash = Util.GetComponentSafe<Image>(transform, "InvertFlash");
-		mMagicScreen = Util.GetComponentSafe<Image>(transform, "MagicScreen");
 		mTweetButton = mUIRootCommon.Find("ButtonTweet").gameObject;
 		mBlindScreen = transform.Find("BlindScreen").gameObject;
 
@@ -154,9 +155,9 @@ public class UIManager : MonoBehaviour
 		mMenuPull.setActive(false);
 		mHPBottles.gameObject.SetActive(false);
 		mRedFlash.gameObject.SetActive(false);
+		mMagicScreen.gameObject.SetActive(false);
 		mWhiteFade.gameObject.SetActive(false);
 		mInvertFlash.gameObject.SetActive(false);
-		mMagicScreen.gameObject.SetActive(false);
 		mTweetButton.SetActive(false);
 		mBlindScreen.SetActive(false);
 		mMenu.SetActive(false);
@@ -227,11 +228,11 @@ public class UIManager : MonoBehaviour
 		mpAnimManager.play((int)id, b);
 	}
 
-	// 画面全体にかかる魔法 (霧・嵐) の絵を一度出す
+	// 画面を覆う魔法 (霧と嵐): 色を付けて覆い、薄れて消える
 	public void emitMagicEffect(EGraphicType type)
 	{
-		mMagicScreen.sprite = Resources.Load<Sprite>("UI/Screen/" + type);
-		StartCoroutine(seq_FadeImage(mMagicScreen, 0.8f, 0f, 1.0f, false));
+		mMagicScreen.color = type == EGraphicType.Fog ? Color.white : cStormColors[type - EGraphicType.StormF];
+		StartCoroutine(seq_FadeImage(mMagicScreen, 0.6f, 0f, 1.5f, false));
 	}
 
 	// アカリの演出 (親が無ければアカリの頭上)
@@ -887,9 +888,6 @@ public class UIManager : MonoBehaviour
 	{
 		mIsWhite = false;
 		mWhiteFade.gameObject.SetActive(false);
-		mInvertFlash.gameObject.SetActive(false);
-		mMagicScreen.gameObject.SetActive(false);
-		mTweetButton.SetActive(false);
 	}
 
 	public bool isWhite() { return mIsWhite; }
