@@ -241,10 +241,15 @@ namespace PlayerHost
 					sFloorObjs[i] = objs[i] == "" ? new GameObject("ExitNoImage", typeof(FloorObj)) : mesh(objs[i], typeof(FloorObj));
 				}
 
-				// 魔法の効果: 専用のものが無い魔法は 26 (EffectT) で代用。WideLaser は plane の下に mesh0/mesh1
+				// 魔法の効果: 飛ぶもの (Linear)、投げるもの (Parabolic)、その場に出て消えるもの (Fall)。WideLaser は plane の下に mesh0/mesh1
 				sMagicEffects = new GameObject[100];
-				sMagicEffects[(int)EGraphicType.EffectT] = effect("EffectT", EEffectType.Fall, 30);
-				sMagicEffects[(int)EGraphicType.WideLaser] = effect("WideLaser", EEffectType.Fall, 30);
+				EGraphicType[] flying = { EGraphicType.FireBall, EGraphicType.Laser, EGraphicType.Missile, EGraphicType.Orbit, EGraphicType.Cbullet,
+					EGraphicType.Clance, EGraphicType.Tornado, EGraphicType.TBall, EGraphicType.ArrowF, EGraphicType.ArrowI, EGraphicType.ArrowT,
+					EGraphicType.Bubble, EGraphicType.BubbleB, EGraphicType.BubbleS, EGraphicType.Enemymagic, EGraphicType.EnemymagicB, EGraphicType.ArrowD, EGraphicType.ArrowP };
+				for (EGraphicType g = EGraphicType.FireBall; g < EGraphicType.Max; g++) {
+					EEffectType type = Array.IndexOf(flying, g) >= 0 ? EEffectType.Linear : (g == EGraphicType.Bomb || g == EGraphicType.Potion ? EEffectType.Parabolic : EEffectType.Fall);
+					sMagicEffects[(int)g] = effect(g.ToString(), type, type == EEffectType.Linear ? 120 : 30);
+				}
 				foreach (string m in new string[] { "mesh0", "mesh1" }) {
 					child(sMagicEffects[(int)EGraphicType.WideLaser].transform.Find("plane").gameObject, mesh(m, typeof(UVPatternAnim)));
 				}

@@ -35,7 +35,9 @@ namespace PlayerHost
 				}
 				Renderer renderer = go.GetComponent<Renderer>();
 				if (renderer != null && renderer.enabled) {
-					string key = go.name.Replace("(Clone)", "");
+					// 絵の板 (キャラ・道具・魔法の子) は持ち主の名前で出す
+					bool is_plane = go.name == "character_plane" || go.name == "plane" || go.name == "Pane";
+					string key = (is_plane && go.transform.parent != null ? go.transform.parent.name : go.name).Replace("(Clone)", "");
 					if (!world.ContainsKey(key)) {
 						world[key] = new List<string>();
 					}
