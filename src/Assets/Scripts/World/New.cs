@@ -48,12 +48,13 @@ public class World : MonoBehaviour
         mpDungeonManager.addDungeonParam(score.mDefeatedEnemy, score.mUsedMagics, score.mUsedItems);
 
         // 新しいゲーム (最初の階で始まりの場面がまだ) は最初のイベント用のフロアから
-        bool is_newgame = !checkProgress(1ul << (int)EScenarioID.FirstTutorial) && score.mDungeonID == 0 && score.mFloor == 1;
+        ulong opening = 1ul << (int)EScenarioID.FirstTutorial;
+        bool is_newgame = !checkProgress(opening) && score.mDungeonID == 0 && score.mFloor == 1;
         mpDungeonManager.setupNewFloor(is_newgame ? 0 : -1);
         mpDungeonManager.enterDungeon();
         if (is_newgame)
         {
-            mpUIManager.getScenarioManager().beginScenario(EScenarioID.FirstTutorial, 1ul << (int)EScenarioID.FirstTutorial);
+            mpUIManager.getScenarioManager().beginScenario(EScenarioID.FirstTutorial, opening);
         }
     }
 
@@ -94,7 +95,7 @@ public class World : MonoBehaviour
     // 盤面の問い合わせ
     public bool isAny(Point2D pos)
     {
-        return FloorData.isOutArea(pos.x, pos.y) || isWall(pos) || findChara(pos) != null;
+        return isWall(pos) || findChara(pos) != null;
     }
 
     public bool isWall(Point2D pos)
