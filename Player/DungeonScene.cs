@@ -216,7 +216,7 @@ namespace PlayerHost
 				sPieces[(int)ECellID.FenceAV] = mesh("PieceFenceAV");
 				sBossFloor = mesh("BossFloorPieces");
 				sUnknownPlane = mesh("UnknownPlane");
-				sWaterPlane = mesh("WaterPlane");
+				sWaterPlane = mesh("WaterPlane", typeof(UVScroller));
 
 				// キャラ: 0～2 は普通のモンスター (クラスは createEnemy が付ける)、3～11 はボス (クラス付き)、12 は魔女
 				Type[] bosses = { typeof(EnemyBossTeacher), typeof(EnemyBossCoacher), typeof(EnemyBossNickname), typeof(EnemyBossTragedyT),
@@ -250,8 +250,12 @@ namespace PlayerHost
 					EEffectType type = Array.IndexOf(flying, g) >= 0 ? EEffectType.Linear : (g == EGraphicType.Bomb || g == EGraphicType.Potion ? EEffectType.Parabolic : EEffectType.Fall);
 					sMagicEffects[(int)g] = effect(g.ToString(), type, type == EEffectType.Linear ? 120 : 30);
 				}
+				// 色ごとに 8 コマの行 (castEffect が行を adjust_col * 8 ずらす)
 				foreach (string m in new string[] { "mesh0", "mesh1" }) {
-					child(sMagicEffects[(int)EGraphicType.WideLaser].transform.Find("plane").gameObject, mesh(m, typeof(UVPatternAnim)));
+					GameObject laser = mesh(m, typeof(UVPatternAnim));
+					laser.GetComponent<UVPatternAnim>().cHorizonTiles = 8;
+					laser.GetComponent<UVPatternAnim>().cEnd = 7;
+					child(sMagicEffects[(int)EGraphicType.WideLaser].transform.Find("plane").gameObject, laser);
 				}
 				sEXPParticles = new GameObject("EXPParticles", typeof(ParticleSystem), typeof(EXPParticle));
 
@@ -384,9 +388,10 @@ namespace PlayerHost
 			return go;
 		}
 
+		// 韓・繁・簡では代替フォント
 		static GameObject text(string name, Transform parent, float x, float y)
 		{
-			GameObject go = Scenes.Obj(name, parent, typeof(Text));
+			GameObject go = Scenes.Obj(name, parent, typeof(Text), typeof(UIFontChanger));
 			go.transform.localPosition = new Vector3(x, y, 0);
 			return go;
 		}

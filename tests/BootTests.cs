@@ -37,5 +37,23 @@ namespace Tests
 			Assert.Equal(2, SaveDataManager.config_data.mSaveDataNum);
 			Assert.Equal(ELanguage.EN, SequenceData.GetInstance().getLanguage());
 		}
+
+		[Fact]
+		public void PrintOrCtrlPWritesTheNextSnapshotInTheWorkingFolder()
+		{
+			string dir = GameRun.NewDataDir();
+			string cwd = Directory.GetCurrentDirectory();
+			Directory.SetCurrentDirectory(dir);
+			try {
+				GameRun.Start(dir, "wait 5", "key Print");
+				Assert.True(File.Exists(Path.Combine(dir, "snapshot001.png")));
+				GameRun.Run("key P");
+				Assert.False(File.Exists(Path.Combine(dir, "snapshot002.png")));
+				GameRun.Run("hold LeftControl", "key P", "release LeftControl");
+				Assert.True(File.Exists(Path.Combine(dir, "snapshot002.png")));
+			} finally {
+				Directory.SetCurrentDirectory(cwd);
+			}
+		}
 	}
 }

@@ -64,7 +64,13 @@ namespace Tests
 			Assert.Equal(1, dm.getDefeatedEnemy());
 			Assert.Equal(1000, akari.getStatus().EXP);
 			Assert.Contains("アンゴラを倒した", PlayerHost.ScreenPrint.Describe());
-			Assert.NotNull(GameObject.Find("EXPParticles(Clone)"));
+			// 経験値の粒はアカリへ飛んで消える
+			ParticleSystem orbs = GameObject.Find("EXPParticles(Clone)").GetComponent<ParticleSystem>();
+			ParticleSystem.Particle[] orb = new ParticleSystem.Particle[1];
+			orbs.GetParticles(orb);
+			Assert.True((orb[0].position - akari.transform.position).magnitude < 0.1f);
+			GameRun.Run("wait 140");
+			Assert.Equal(0, orbs.particleCount);
 			Assert.DoesNotContain("Exception", GameRun.Output);
 		}
 

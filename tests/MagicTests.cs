@@ -139,5 +139,19 @@ namespace Tests
 			Assert.Equal(magicite.magic.mUseMP, again.mUseMP);
 			Assert.DoesNotContain("Exception", GameRun.Output);
 		}
+
+		[Fact]
+		public void WideLaserStepsItsPatternFramesInTheRowOfItsColour()
+		{
+			// 威力 40 を超えると 3 行目 (16～23 コマ)
+			startFacingRight(() => SaveDataManager.score_data.mMagics.Add(new Magic().setup("光線", 50, 2, EArea.LINE, EGraphicType.WideLaser, EElemental.Fire)));
+			GameRun.Run(cCastSlot0, "wait 8");
+			Material mesh0 = GameObject.Find("WideLaser(Clone)/plane/mesh0").GetComponent<Renderer>().material;
+			Vector2 first = mesh0.mainTextureOffset;
+			GameRun.Run("wait 6");
+			Assert.Equal(-0.5f, mesh0.mainTextureOffset.y);
+			Assert.Equal(first.x + 0.25f, mesh0.mainTextureOffset.x, 3);
+			Assert.DoesNotContain("Exception", GameRun.Output);
+		}
 	}
 }

@@ -88,6 +88,10 @@ namespace Tests
 			Assert.Equal(ELanguage.KO, SequenceData.GetInstance().getLanguage());
 			Assert.Equal("logo_ko", logo().name);
 			Assert.Equal("LANGUAGE: 한국어", menu()[1]);
+
+			// ダンジョンの文字 (始まりの場面の文) は代替フォント
+			GameRun.Run(row(3, 0), "wait 100");
+			Assert.Equal("font_ko", GameObject.Find("IntroScreen(Clone)/Text").GetComponent<Text>().font.name);
 		}
 
 		[Fact]

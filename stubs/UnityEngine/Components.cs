@@ -116,7 +116,16 @@ namespace UnityEngine
             Array.Copy(particles, m_particles, m_particles.Length);
         }
         public bool isPlaying { get; private set; }
-        public void Play() { isPlaying = true; }
+        // The emission: each Play puts a burst of particles at the system's position; callers move them.
+        const int Burst = 10;
+        public void Play()
+        {
+            isPlaying = true;
+            Particle[] list = new Particle[m_particles.Length + Burst];
+            Array.Copy(m_particles, list, m_particles.Length);
+            for (int i = m_particles.Length; i < list.Length; i++) list[i].position = transform.position;
+            m_particles = list;
+        }
         public void Clear() { m_particles = new Particle[0]; }
     }
 
