@@ -60,7 +60,7 @@ namespace PlayerHost
 			sb.AppendLine("cue sheets: " + string.Join(", ", CriAtom.CueSheets()));
 			return sb.ToString();
 		}
-	
+
 		// 画面の外に退けてある UI は見えない
 		static bool offScreen(Transform t)
 		{
