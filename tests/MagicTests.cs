@@ -116,8 +116,8 @@ namespace Tests
 			GameRun.Run(GameRun.TapAnswer(0), "wait 30");
 			Assert.Contains("Text TextBox: 新しい魔法の名前を入力してください", screen());
 
-			// 名前を入れて OK: 名前の言葉から火の範囲魔法ができ、説明と共有ボタンが出る
-			GameRun.Run("type 灼熱の爆炎", "tap 320 628", "wait 150");
+			// 名前を入れて描かれた OK: 名前の言葉から火の範囲魔法ができ、説明と共有ボタンが出る
+			GameRun.Run("type 灼熱の爆炎", "tap 320 508", "wait 150");
 			Assert.Contains("Text Name: 灼熱の爆炎", screen());
 			Assert.Contains("Image ButtonTweet", screen());
 			GameRun.Run("tap 320 238", "wait 60");
@@ -137,7 +137,21 @@ namespace Tests
 			Magic again = GameRun.World().getMagicManager().getGenerator().generateFromName("灼熱の爆炎");
 			Assert.Equal(magicite.magic.mPower, again.mPower);
 			Assert.Equal(magicite.magic.mUseMP, again.mUseMP);
+
+			// メニューを閉じればまた歩ける
+			GameRun.Run("key Escape", "wait 10", GameRun.TapFromAkari(0, 1, 130), "wait 60");
+			Assert.Equal(new Point2D(22, 34), akari.getPosition());
 			Assert.DoesNotContain("Exception", GameRun.Output);
+		}
+
+		[Fact]
+		public void ANameGivesTheSameMagicInEveryRun()
+		{
+			GameRun.Start(GameRun.NewDataDir(), "wait 1");
+			MagicGenerator generator = new MagicGenerator();
+			generator.init(ELanguage.JP);
+			Magic toxic = generator.generateFromName("猛毒の爆炎");
+			Assert.Equal((12, 10, EArea.AREA2), (toxic.mPower, toxic.mUseMP, toxic.mArea));
 		}
 
 		[Fact]

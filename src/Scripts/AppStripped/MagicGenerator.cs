@@ -121,7 +121,7 @@ public class MagicGenerator
 
 		TimeTest.printNow("findPrefix");
 
-		UnityEngine.Random.InitState(input.GetHashCode());
+		UnityEngine.Random.InitState(GetNameSeed(input));
 		if (findSuffixInfo.Count == 0)
 		{
 			if (findPrefixInfo.Count == 0)
@@ -384,7 +384,7 @@ public class MagicGenerator
 	{
 		Magic magic = new Magic();
 		magic.mName = name;
-		int name_seed = magic.mName.GetHashCode();
+		int name_seed = GetNameSeed(magic.mName);
 
 		UnityEngine.Random.InitState(name_seed);
 		magic.mMaxLevel = UnityEngine.Random.Range(5, 30);
@@ -916,7 +916,7 @@ public class MagicGenerator
 		{
 			magic.mName = magic_base.mName;
 		}
-		int name_seed = magic.mName.GetHashCode();
+		int name_seed = GetNameSeed(magic.mName);
 		UnityEngine.Random.InitState(name_seed);
 
 		magic.mLevel = magic_base.mLevel + magic_append.mLevel;
@@ -1127,6 +1127,14 @@ public class MagicGenerator
 		if (element == EElemental.Wind || element == EElemental.Thunder) return EElemental.Wind;
 
 		return element;
+	}
+
+	// 名前の種はどの実行でも同じ (string.GetHashCode は実行ごとに変わる)
+	public static int GetNameSeed(string name)
+	{
+		int seed = 0;
+		foreach (char c in name) seed = seed * 31 + c;
+		return seed;
 	}
 
 	[System.Diagnostics.Conditional("ENABLE_CREATION_LOG")]

@@ -367,7 +367,8 @@ public class UIManager : MonoBehaviour
 		mLastMenuSelected = selected;
 		mIsMenuOpen = false;
 		mMenu.SetActive(false);
-		if (!mWasFreezed)
+		// 持ち物メニューを閉じるとアカリは動ける (魔法の名付けや場面から開いた時も)
+		if (!mWasFreezed || mMenuMode == EMenuMode.Inventory)
 		{
 			mpWorld.getAkari().setFreeze(false);
 		}

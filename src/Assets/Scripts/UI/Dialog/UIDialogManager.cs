@@ -122,7 +122,7 @@ public class UIDialogManager : MonoBehaviour
 		
 		Rect br = mCurrentDialog.getButtonOK().getTransform().rect;
 		Rect2D button_ok = new Rect2D((int)br.xMin - 20, (int)br.yMin - 20, (int)br.width + 40, (int)br.height + 40);
-		button_ok.translate((int)(mTouch.getSWRatio() * mCurrentDialog.getButtonOK().getTransform().position.x), (int)(mTouch.getSHRatio() * mCurrentDialog.getButtonOK().getTransform().position.y + button_ok.h * 1.2f));
+		button_ok.translate((int)(mTouch.getSWRatio() * mCurrentDialog.getButtonOK().getTransform().position.x), (int)(mTouch.getSHRatio() * mCurrentDialog.getButtonOK().getTransform().position.y));
    
 		// ウインドウが閉じられるタッチ座標
         float cWindowMin = mTouch.getSWRatio() * mCurrentDialog.transform.position.y - (128.0f);
