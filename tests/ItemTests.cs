@@ -76,6 +76,39 @@ namespace Tests
 		}
 
 		[Fact]
+		public void SnacksHealInBottlesBadgesAreNotUsedAndADroppedCrossComesOff()
+		{
+			GameRun.StartFromSlot(GameRun.NewDataDir(), () => {
+				SaveDataManager.score_data.mProgress = ~0ul;
+				SaveDataManager.score_data.mAkariHP = 100;
+				foreach (EItemID id in new[] { EItemID.HaramochiPotato, EItemID.IronCross, EItemID.MemoryBadge }) {
+					SaveDataManager.score_data.mItems.Add(new ItemScore(id, null));
+				}
+			});
+			Akari akari = GameRun.World().getAkari();
+
+			// ポテトは値の本数だけ回復 (一本 = HP 100)
+			GameRun.Run("key Escape", "wait 5", row(0), "wait 5", cAnswer0, "wait 5");
+			Assert.Matches(@": HP\+1\r?\n", PlayerHost.ScreenPrint.Describe());
+			GameRun.Run("wait 60");
+			Assert.Equal(200f, akari.getStatus().HP);
+
+			// バッジには使うがない: 投げる・捨てる・やめる
+			GameRun.Run("key Escape", "wait 5", row(1), "wait 5");
+			Assert.Contains("Text SubText: 投げる", PlayerHost.ScreenPrint.Describe());
+			Assert.DoesNotContain("Text SubText: 使う", PlayerHost.ScreenPrint.Describe());
+			GameRun.Run(GameRun.TapAnswer(2), "wait 30");
+
+			// 装備したクロスを捨てるとはずれる (やめた後もメニューは開いたまま)
+			GameRun.Run(row(0), "wait 5", cAnswer0, "wait 30");
+			Assert.Equal(10, akari.getStatus().Attack);
+			GameRun.Run("key Escape", "wait 5", row(0), "wait 5", cAnswer2, "wait 60");
+			Assert.Equal(EItemID.Invalid, akari.getEquipItem());
+			Assert.Equal(3, akari.getStatus().Attack);
+			Assert.DoesNotContain("Exception", GameRun.Output);
+		}
+
+		[Fact]
 		public void MagicPageSwapsAndDropsAndPerfumesIdentifyAndGrow()
 		{
 			GameRun.StartFromSlot(GameRun.NewDataDir(), () => {
@@ -200,6 +233,7 @@ namespace Tests
 			Assert.NotEqual(exit, dm.getFloorData().getExit());
 			SaveDataManager.loadScoreData();
 			Assert.Equal(2, SaveDataManager.score_data.mFloor);
+			Assert.Equal(2, SaveDataManager.score_data.mMaxFloor);
 			Assert.Equal(3, SaveDataManager.score_data.mItems.Count);
 			Assert.DoesNotContain("Exception", GameRun.Output);
 		}

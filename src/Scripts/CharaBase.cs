@@ -243,7 +243,7 @@ public class CharaBase : MonoBehaviour
 	public void addItem( Item item ) { mItems.Add( item ); sortItem(); }
 	public void sortItem(){ mItems.Sort( delegate(Item r, Item l){ return (int)r.data.id - (int)l.data.id; } ); }
 	public void clearItem() { mItems.Clear(); }
-	public void removeItem( int index ) { mItems.RemoveAt( index ); }
+	public virtual void removeItem( int index ) { mItems.RemoveAt( index ); }
 
 	/// <summary>
 	/// 魔法

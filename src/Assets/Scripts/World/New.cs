@@ -168,6 +168,8 @@ public class World : MonoBehaviour
         Akari akari = getAkari();
         SaveDataManager.score_data.mDungeonID = mpDungeonManager.getDungeonID();
         SaveDataManager.score_data.mFloor = mpDungeonManager.getFloor();
+        // このダンジョンで降りた一番深い階
+        SaveDataManager.score_data.mMaxFloor = Mathf.Max(SaveDataManager.score_data.mMaxFloor, SaveDataManager.score_data.mFloor);
         SaveDataManager.score_data.mDungeonTurn = mpDungeonManager.getTurn();
         SaveDataManager.score_data.mDefeatedEnemy = mpDungeonManager.getDefeatedEnemy();
         SaveDataManager.score_data.mUsedMagics = mpDungeonManager.getUsedMagic();

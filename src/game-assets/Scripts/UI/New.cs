@@ -499,8 +499,10 @@ public class UIManager : MonoBehaviour
 		else
 		{
 			bool equipped = akari.getEquipItem() == getMenuItem(entry).id;
-			answers.setupBase(4);
-			answers.setupMenu(getMessage(equipped ? 1505 : 1502), (int)(equipped ? EMenuResult.UnEquip : EMenuResult.UseItem));
+			// バッジは持っているだけで効くので使えない
+			bool usable = getMenuItem(entry).data.type != EItemType.Badge;
+			answers.setupBase(usable ? 4 : 3);
+			if (usable) answers.setupMenu(getMessage(equipped ? 1505 : 1502), (int)(equipped ? EMenuResult.UnEquip : EMenuResult.UseItem));
 			answers.setupMenu(getMessage(1503), (int)EMenuResult.ThrowItem);
 			answers.setupMenu(getMessage(1504), (int)EMenuResult.DropItem);
 		}

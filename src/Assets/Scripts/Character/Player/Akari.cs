@@ -829,6 +829,10 @@ public class Akari : CharaBase {
     mEquipItem = EItemID.Invalid;
     adjustStatus();
   }
+  public override void removeItem( int index ) {
+    base.removeItem( index );
+    if ( mEquipItem != EItemID.Invalid && !hasItem( mEquipItem ) ) { unEquip(); }  // 持ち物から出たクロスは外れる
+  }
   public void addItemByEvent( EItemID itemid ) {
     addItemByEvent( getWorld().getItemManager().createItem( itemid, null, false ) );
   }
