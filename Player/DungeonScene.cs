@@ -176,19 +176,18 @@ namespace PlayerHost
 			image("WhiteFade", ui.transform, 0, 0).GetComponent<Image>().color = new Color(1f, 1f, 1f, 0f);
 			image("BlindScreen", ui.transform, 0, 0).GetComponent<Image>().color = new Color(0f, 0f, 0f, 0.8f);
 			image("InvertFlash", ui.transform, 0, 0);
-			GameObject fader = image("FloorFader", ui.transform, 0, 0);
+			// 黒は一枚: 場面の暗転の後は次の階の始まりが明ける
+			GameObject fader = image("Fader", ui.transform, 0, 0);
 			fader.GetComponent<Image>().color = Color.black;
 			Scenes.AddTweenAlpha(fader, TweenTask.Task00, 1f, 0f, 0.5f);
 			Scenes.AddTweenAlpha(fader, TweenTask.Task01, 0f, 1f, 0.5f);
+			Scenes.AddTweenAlpha(fader, TweenTask.Task02, 0f, 1f, 0.3f);
+			Scenes.AddTweenAlpha(fader, TweenTask.Task03, 1f, 0f, 0.3f);
 			Scenes.Controller(fader, (int)UIAnimID.FloorOpening, true, TweenTask.Task00);
 			Scenes.Controller(fader, (int)UIAnimID.FloorEnding, false, TweenTask.Task01);
-			GameObject scene_fader = image("SceneFader", ui.transform, 0, 0);
-			scene_fader.GetComponent<Image>().color = new Color(0f, 0f, 0f, 0f);
-			Scenes.AddTweenAlpha(scene_fader, TweenTask.Task00, 0f, 1f, 0.3f);
-			Scenes.AddTweenAlpha(scene_fader, TweenTask.Task01, 1f, 0f, 0.3f);
-			Scenes.Controller(scene_fader, (int)UIAnimID.SimpleFadeIn, false, TweenTask.Task00);
-			Scenes.Controller(scene_fader, (int)UIAnimID.SimpleFadeOut, true, TweenTask.Task01);
-			Scenes.Set(ui.GetComponent<UIAnimManager>(), "UIColletion", new GameObject[] { fader, scene_fader });
+			Scenes.Controller(fader, (int)UIAnimID.SimpleFadeIn, false, TweenTask.Task02);
+			Scenes.Controller(fader, (int)UIAnimID.SimpleFadeOut, true, TweenTask.Task03);
+			Scenes.Set(ui.GetComponent<UIAnimManager>(), "UIColletion", new GameObject[] { fader });
 
 			// カットシーン
 			GameObject cutscene = Scenes.Obj("UICutScene", null, typeof(Canvas));

@@ -43,6 +43,7 @@ namespace Tests
 			enterEnding(ELanguage.EN);
 			Assert.Equal("Test Play", text("Text10"));
 			Assert.Equal("Staff I", GameObject.Find("Text10").transform.Find("Name").GetComponent<Text>().text);
+			Assert.Equal("You the player", GameObject.Find("Text12").transform.Find("Name").GetComponent<Text>().text);
 			GameRun.Run("wait 13600");
 			Assert.Contains("Ending_m", EngineHost.LoadedScenes());
 			GameRun.Run("wait 200");

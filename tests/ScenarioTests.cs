@@ -82,6 +82,7 @@ namespace Tests
 			Assert.Equal(80, akari.getMoney());
 			Assert.Equal(akari.getStatus().MaxMP, akari.getStatus().MP);
 			Assert.DoesNotContain("SceneImage", screen());
+			Assert.DoesNotMatch(@"Fader: \(plain\) alpha 1", screen());
 			Assert.Contains("Text FloorName: はじまりの迷宮 1階", screen());
 			Assert.DoesNotContain("Exception", GameRun.Output);
 		}

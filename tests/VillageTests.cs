@@ -66,6 +66,7 @@ namespace Tests
 			Assert.Contains("Image GoldNum(Clone)", PlayerHost.ScreenPrint.Describe());
 			GameRun.Run(answer(1), "wait 30", row(2), "wait 30", cNext, "wait 30");
 			Assert.Equal(2, akari.getMagicNum());
+			Assert.Null(akari.getMagicSlot(2));
 			Assert.True(akari.hasItem(EItemID.GreenMagicite));
 			Assert.Equal(money + 10 - 100, akari.getMoney());
 
@@ -76,6 +77,16 @@ namespace Tests
 			GameRun.Run(answer(0), "wait 120");
 			Assert.Equal(0, akari.getMagicNum());
 			Assert.True(akari.hasItem(EItemID.RedMagicite) || akari.hasItem(EItemID.BlueMagicite));
+			Assert.DoesNotContain("Exception", GameRun.Output);
+		}
+
+		[Fact]
+		public void TragedyTalksUnderHerNamePlate()
+		{
+			Akari akari = startInVillage();
+			talkTo(akari, 8, 8, 0, 1);
+			Assert.Contains("Image MajoName: name_01", PlayerHost.ScreenPrint.Describe());
+			Assert.True(GameRun.World().getUIManager().getScenarioManager().isInScenario());
 			Assert.DoesNotContain("Exception", GameRun.Output);
 		}
 

@@ -1089,8 +1089,10 @@ public class UIMajoName : MonoBehaviour
 	public void invoke(ETalkCharacter chara)
 	{
 		SequenceData data = SequenceData.GetInstance();
-		mImage.sprite = data.hasAltSprite((int)chara) ? data.getAltSprite((int)chara)
-			: Util.GetComponentSafe<UIResourceManager>("UIManager").cNameSprites[(int)chara];
+		// 黄昏のトラジェディの札はトラジェディのもの
+		int index = chara == ETalkCharacter.TragedyT ? (int)ETalkCharacter.Tragedy : (int)chara;
+		mImage.sprite = data.hasAltSprite(index) ? data.getAltSprite(index)
+			: Util.GetComponentSafe<UIResourceManager>("UIManager").cNameSprites[index];
 		mImage.enabled = true;
 		mHideTime = Time.time + cShowSec;
 	}

@@ -922,6 +922,7 @@ public class Akari : CharaBase {
   }
   public void dropMagic( int index ) {
     mMagic.RemoveAt( index );
+    adjustMagicSlot();
   }
   public void dropMagic( Magic magic ) {
     for ( int n = 0, m = mMagic.Count; n < m; n++ ) {
