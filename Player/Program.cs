@@ -21,6 +21,8 @@ namespace PlayerHost
 			}
 			Console.OutputEncoding = System.Text.Encoding.UTF8;
 			Game.Start(data_dir);
+			// Unity は起動ごとに違う種で Random を始める (テストは Game.Start の決まった種のまま)
+			UnityEngine.Random.InitState(Environment.TickCount);
 			IEnumerable<string> lines = script != null ? File.ReadLines(script) : ReadStdin();
 			foreach (string line in lines) {
 				if (!Game.Run(line)) {

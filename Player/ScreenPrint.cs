@@ -18,41 +18,42 @@ namespace PlayerHost
 			sb.AppendLine(string.Format(CultureInfo.InvariantCulture, "--- screen: frame {0}, {1:F2} s ---", Time.frameCount, Time.time));
 			sb.AppendLine("scenes: " + string.Join(", ", EngineHost.LoadedScenes()));
 			sb.AppendLine("kept across loads: " + string.Join(", ", EngineHost.AllGameObjects().Where(go => go.transform.parent == null && EngineHost.SceneOf(go) == "DontDestroyOnLoad").Select(go => go.name)));
-			// 同じ名前の物体は一行にまとめる (8 個を超えたら数だけ)
+			// 同じ名前の物体は一行にまとめ、場所を並べる (8 個を超えたら数だけ)。UI の場所はタップする画素 (中心)
 			Dictionary<string, List<string>> world = new Dictionary<string, List<string>>();
-			Dictionary<string, int> ui = new Dictionary<string, int>();
+			Dictionary<string, List<string>> ui = new Dictionary<string, List<string>>();
 			foreach (GameObject go in EngineHost.AllGameObjects()) {
 				if (!go.activeInHierarchy || offScreen(go.transform)) {
 					continue;
 				}
+				Vector3 p = go.transform.position;
 				Text text = go.GetComponent<Text>();
-				if (text != null && text.enabled && !string.IsNullOrEmpty(text.text)) {
-					count(ui, "Text " + go.name + ": " + text.text.TrimEnd('\n', '\r').Replace("\r", "").Replace("\n", " | "));
+				if (text != null && text.enabled) {
+					// 複数行の文は一行ずつ、行の高さ (fontSize × lineSpacing) ごとに上から
+					string[] rows = text.text.Replace("\r", "").TrimEnd('\n').Split('\n');
+					float h = text.fontSize * text.lineSpacing;
+					for (int i = 0; i < rows.Length; i++) {
+						if (rows[i].Length > 0) {
+							add(ui, "Text " + go.name + "\t: " + rows[i], at(p.x, p.y + h * ((rows.Length - 1) / 2f - i)));
+						}
+					}
 				}
 				Image image = go.GetComponent<Image>();
 				if (image != null && image.enabled && image.color.a > 0f) {
-					count(ui, "Image " + go.name + ": " + (image.sprite != null ? image.sprite.name : "(plain)") + string.Format(CultureInfo.InvariantCulture, " alpha {0:F2}", image.color.a));
+					add(ui, "Image " + go.name + "\t: " + (image.sprite != null ? image.sprite.name : "(plain)") + string.Format(CultureInfo.InvariantCulture, " alpha {0:F2}", image.color.a), at(p.x, p.y));
 				}
 				Renderer renderer = go.GetComponent<Renderer>();
 				if (renderer != null && renderer.enabled) {
 					// 絵の板 (キャラ・道具・魔法の子) は持ち主の名前で出す
 					bool is_plane = go.name == "character_plane" || go.name == "plane" || go.name == "Pane";
 					string key = (is_plane && go.transform.parent != null ? go.transform.parent.name : go.name).Replace("(Clone)", "");
-					if (!world.ContainsKey(key)) {
-						world[key] = new List<string>();
-					}
-					Vector3 p = go.transform.position;
-					world[key].Add(string.Format(CultureInfo.InvariantCulture, "({0:0.#},{1:0.#},{2:0.#})", p.x, p.y, p.z));
+					add(world, key + "\t", string.Format(CultureInfo.InvariantCulture, "({0:0.#},{1:0.#},{2:0.#})", p.x, p.y, p.z));
 				}
 			}
-			foreach (KeyValuePair<string, int> kv in ui) {
-				sb.AppendLine((kv.Value > 1 ? kv.Value + " x " : "") + kv.Key);
-			}
-			foreach (KeyValuePair<string, List<string>> kv in world) {
-				if (kv.Value.Count > cListMax) {
-					sb.AppendLine(kv.Value.Count + " x " + kv.Key);
-				} else {
-					sb.AppendLine((kv.Value.Count > 1 ? kv.Value.Count + " x " : "") + kv.Key + " " + string.Join(" ", kv.Value));
+			foreach (Dictionary<string, List<string>> lines in new[] { ui, world }) {
+				foreach (KeyValuePair<string, List<string>> kv in lines) {
+					string[] line = kv.Key.Split('\t', 2);
+					int n = kv.Value.Count;
+					sb.AppendLine((n > 1 ? n + " x " : "") + line[0] + (n > cListMax ? "" : " " + string.Join(" ", kv.Value)) + line[1]);
 				}
 			}
 			describeFloor(sb);
@@ -68,10 +69,17 @@ namespace PlayerHost
 			return t is RectTransform && (p.x < 0 || p.y < 0 || p.x > Screen.width || p.y > Screen.height);
 		}
 
-		static void count(Dictionary<string, int> lines, string line)
+		static string at(float x, float y)
 		{
-			lines.TryGetValue(line, out int n);
-			lines[line] = n + 1;
+			return string.Format(CultureInfo.InvariantCulture, "({0:0},{1:0})", x, y);
+		}
+
+		static void add(Dictionary<string, List<string>> lines, string key, string place)
+		{
+			if (!lines.ContainsKey(key)) {
+				lines[key] = new List<string>();
+			}
+			lines[key].Add(place);
 		}
 
 		// ダンジョンの階と地図: 一行がフロアの一行 (上が北)

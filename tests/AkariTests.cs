@@ -69,7 +69,7 @@ namespace Tests
 				SaveDataManager.score_data.mMagics.Add(crossMagic());
 				SaveDataManager.score_data.mAkariMP = 20;
 			});
-			Assert.Contains("Text SubText: クロス 4", PlayerHost.ScreenPrint.Describe());
+			Assert.Contains("Text SubText (80,28): クロス 4", PlayerHost.ScreenPrint.Describe());
 
 			// 下も右下も壁: 向きだけ変わる。フォーカスを押している時だけ範囲のパネルが出る (始まりの場面でもらった魔法は2番目)
 			GameRun.Run(tap(0, -1), "wait 30");
@@ -88,7 +88,7 @@ namespace Tests
 			BasicStatus status = GameRun.World().getAkari().getStatus();
 			Assert.Equal(21, status.MP);
 			Assert.True(status.HP < 300f);
-			Assert.Contains("Text Status: Lv1  MP 21/40  0G", PlayerHost.ScreenPrint.Describe());
+			Assert.Contains("Text Status (320,1048): Lv1  MP 21/40  0G", PlayerHost.ScreenPrint.Describe());
 		}
 
 		[Fact]
@@ -104,7 +104,7 @@ namespace Tests
 			GameRun.Run("tap " + (int)screen.x + " " + (int)screen.y, "wait 10");
 			Assert.Equal(EDirec10.Right, akari.getDirec());
 			Assert.Equal(new Point2D(24, 33), akari.getPosition());
-			Assert.Contains("Text Text:", PlayerHost.ScreenPrint.Describe());
+			Assert.Contains("Text Text (", PlayerHost.ScreenPrint.Describe());
 
 			// 味方の向こうを触って歩くと入れ替わる
 			GameRun.Run("wait 30", tap(1, 0, 300), "wait 30");

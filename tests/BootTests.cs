@@ -39,6 +39,26 @@ namespace Tests
 		}
 
 		[Fact]
+		public void EachRunOfThePlayerSeedsRandomAfresh()
+		{
+			// 4階のセーブから続ける: その階は続けた時の Random で作られる
+			string dir = GameRun.NewDataDir();
+			GameRun.Start(dir, "wait 120");
+			SaveDataManager.initScoreData();
+			SaveDataManager.score_data.mProgress = ~0ul;
+			SaveDataManager.score_data.mFloor = 4;
+			SaveDataManager.saveScoreData();
+			string script = Path.Combine(dir, "script.txt");
+			File.WriteAllText(script, "wait 120\ntap 320 388\nwait 200\n");
+			string[] maps = new string[2];
+			for (int i = 0; i < 2; i++) {
+				PlayerHost.Program.Main(new[] { "--data", dir, script });
+				maps[i] = PlayerHost.ScreenPrint.Describe().Split("dungeon 0 floor 4")[1];
+			}
+			Assert.NotEqual(maps[0], maps[1]);
+		}
+
+		[Fact]
 		public void PrintOrCtrlPWritesTheNextSnapshotInTheWorkingFolder()
 		{
 			string dir = GameRun.NewDataDir();

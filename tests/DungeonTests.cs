@@ -66,7 +66,7 @@ namespace Tests
 			Assert.True(GameObject.Find("SunLight") != null);
 			Assert.Null(GameObject.Find("MoonLight"));
 			Assert.Contains("DungeonBGM00", CriAtom.PlayingCues());
-			Assert.Contains("Text FloorName: はじまりの迷宮 1階", PlayerHost.ScreenPrint.Describe());
+			Assert.Contains("Text FloorName (320,1088): はじまりの迷宮 1階", PlayerHost.ScreenPrint.Describe());
 
 			// 入力が無ければターンは進まず、例外も出ない
 			GameRun.Run("wait 600");

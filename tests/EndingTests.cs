@@ -25,9 +25,9 @@ namespace Tests
 			Assert.Contains("Ending_m", EngineHost.LoadedScenes());
 			Assert.DoesNotContain("Title_m", EngineHost.LoadedScenes());
 			string screen = ScreenPrint.Describe();
-			Assert.Contains("Text Text01: 企画", screen);
-			Assert.Contains("Text Name: スタッフA", screen);
-			Assert.Contains("Image CS02: CS_02", screen);
+			Assert.Contains("Text Text01 (0,0): 企画", screen);
+			Assert.Contains("Text Name (0,0) (0,0): スタッフA", screen);
+			Assert.Contains("Image CS02 (0,0): CS_02", screen);
 			Assert.Equal("スタッフE", GameObject.Find("Text06").transform.Find("Name2").GetComponent<Text>().text);
 			Assert.Equal("おしまい\nありがとうございました", text("FinText"));
 

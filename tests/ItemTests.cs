@@ -42,7 +42,7 @@ namespace Tests
 		{
 			Akari akari = startWithItems(GameRun.NewDataDir());
 			GameRun.Run("key Escape", "wait 5");
-			Assert.Contains("Text MenuTitle: アイテム 1/1", PlayerHost.ScreenPrint.Describe());
+			Assert.Contains("Text MenuTitle (320,948): アイテム 1/1", PlayerHost.ScreenPrint.Describe());
 			Assert.Equal(3, akari.getItemNum());
 
 			// ミルクを飲む: MP が戻り、ターンが進む
@@ -57,7 +57,7 @@ namespace Tests
 			Assert.Equal(EItemID.IronCross, akari.getEquipItem());
 			Assert.Equal(10, akari.getStatus().Attack);
 			GameRun.Run("key Escape", "wait 5");
-			Assert.Contains("Text Row1: E ", PlayerHost.ScreenPrint.Describe());
+			Assert.Contains("Text Row1 (320,798): E ", PlayerHost.ScreenPrint.Describe());
 			GameRun.Run(row(1), "wait 5", cAnswer0, "wait 30");
 			Assert.Equal(EItemID.Invalid, akari.getEquipItem());
 
@@ -95,8 +95,8 @@ namespace Tests
 
 			// バッジには使うがない: 投げる・捨てる・やめる
 			GameRun.Run("key Escape", "wait 5", row(1), "wait 5");
-			Assert.Contains("Text SubText: 投げる", PlayerHost.ScreenPrint.Describe());
-			Assert.DoesNotContain("Text SubText: 使う", PlayerHost.ScreenPrint.Describe());
+			Assert.Contains("Text SubText (320,633): 投げる", PlayerHost.ScreenPrint.Describe());
+			Assert.DoesNotMatch(@"Text SubText \(\d+,\d+\): 使う", PlayerHost.ScreenPrint.Describe());
 			GameRun.Run(GameRun.TapAnswer(2), "wait 30");
 
 			// 装備したクロスを捨てるとはずれる (やめた後もメニューは開いたまま)
@@ -123,7 +123,7 @@ namespace Tests
 
 			// 題を触ると魔法のページ。入れかえは二つ目を選ぶまで開いたまま
 			GameRun.Run("key Escape", "wait 5", "tap 320 948", "wait 5");
-			Assert.Contains("Text MenuTitle: 魔法 1/1", PlayerHost.ScreenPrint.Describe());
+			Assert.Contains("Text MenuTitle (320,948): 魔法 1/1", PlayerHost.ScreenPrint.Describe());
 			GameRun.Run(row(0), "wait 5", cAnswer1, "wait 30", row(1), "wait 5");
 			Assert.Equal("ヒール", akari.getMagicSlot(0).mName);
 			Assert.True(GameRun.World().getUIManager().isMenuOpen());
@@ -133,7 +133,7 @@ namespace Tests
 
 			// 魔女の香水で選んだミルクを鑑定し、香水はなくなる
 			GameRun.Run("key Escape", "wait 5", "tap 320 948", "wait 5", row(1), "wait 5", cAnswer0, "wait 30");
-			Assert.Contains("Text MenuTitle: アイテム 1/1", PlayerHost.ScreenPrint.Describe());
+			Assert.Contains("Text MenuTitle (320,948): アイテム 1/1", PlayerHost.ScreenPrint.Describe());
 			Assert.False(akari.isIndentified(EItemID.Milk));
 			GameRun.Run(row(0), "wait 30");
 			Assert.True(akari.isIndentified(EItemID.Milk));
@@ -221,7 +221,7 @@ namespace Tests
 
 			// まだ進まない: そのまま
 			GameRun.Run(toward(from, exit), "wait 40");
-			Assert.Contains("Text SubText: 次の階へ進む", PlayerHost.ScreenPrint.Describe());
+			Assert.Contains("Text SubText (320,601): 次の階へ進む", PlayerHost.ScreenPrint.Describe());
 			GameRun.Run(cAnswer2, "wait 60");
 			Assert.Equal(1, dm.getFloor());
 

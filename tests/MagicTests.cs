@@ -114,11 +114,11 @@ namespace Tests
 			Akari akari = startFacingRight(() => SaveDataManager.score_data.mItems.Add(new ItemScore(EItemID.NonameMagicite, null)));
 			GameRun.Run("key Escape", "wait 5", "tap 320 868", "wait 5");
 			GameRun.Run(GameRun.TapAnswer(0), "wait 30");
-			Assert.Contains("Text TextBox: 新しい魔法の名前を入力してください", screen());
+			Assert.Contains("Text TextBox (320,598): 新しい魔法の名前を入力してください", screen());
 
 			// 名前を入れて描かれた OK: 名前の言葉から火の範囲魔法ができ、説明と共有ボタンが出る
 			GameRun.Run("type 灼熱の爆炎", "tap 320 508", "wait 150");
-			Assert.Contains("Text Name: 灼熱の爆炎", screen());
+			Assert.Contains("Text Name (350,818): 灼熱の爆炎", screen());
 			Assert.Contains("Image ButtonTweet", screen());
 			GameRun.Run("tap 320 238", "wait 60");
 			Assert.Contains("Share: ", GameRun.Output);

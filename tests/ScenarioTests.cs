@@ -14,7 +14,7 @@ namespace Tests
 			GameRun.Start(dir, "wait 120", "tap 320 388", "wait 300");
 			Scenario scenario = GameRun.World().getUIManager().getScenarioManager();
 			Assert.True(scenario.isInScenario());
-			Assert.Contains("Text Name: アカリ", screen());
+			Assert.Contains("Text Name (170,258): アカリ", screen());
 			Assert.DoesNotContain("Text FloorName", screen());
 
 			// 一行ずつ文字が出て、タッチで全部出る。次の行へは次のタッチで
@@ -29,7 +29,7 @@ namespace Tests
 			for (int i = 0; i < 20 && !screen().Contains("Image DialogOK"); i++) {
 				GameRun.Run("tap 320 600", "wait 60");
 			}
-			Assert.Contains("Image GraphicHint: hint_00", screen());
+			Assert.Contains("Image GraphicHint (320,718): hint_00", screen());
 			GameRun.Run("tap 320 600", "wait 60");
 			Assert.False(scenario.isInScenario());
 			Assert.DoesNotContain("DialogOK", screen());
@@ -60,8 +60,8 @@ namespace Tests
 			GameRun.Run(GameRun.TapFromAkari(next.x - pos.x, next.y - pos.y, 130), "wait 500");
 
 			// 白く消えてからカットシーンと話
-			Assert.Contains("Image SceneImage: CS_00", screen());
-			Assert.Contains("Text Name: トラジディ", screen());
+			Assert.Contains("Image SceneImage (320,568): CS_00", screen());
+			Assert.Contains("Text Name (170,258): トラジディ", screen());
 			GameRun.Run("tap 320 600", "wait 400");
 
 			// 今回の成績: ダンジョン名と階
@@ -83,7 +83,7 @@ namespace Tests
 			Assert.Equal(akari.getStatus().MaxMP, akari.getStatus().MP);
 			Assert.DoesNotContain("SceneImage", screen());
 			Assert.DoesNotMatch(@"Fader: \(plain\) alpha 1", screen());
-			Assert.Contains("Text FloorName: はじまりの迷宮 1階", screen());
+			Assert.Contains("Text FloorName (320,1088): はじまりの迷宮 1階", screen());
 			Assert.DoesNotContain("Exception", GameRun.Output);
 		}
 	}

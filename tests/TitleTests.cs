@@ -28,6 +28,7 @@ namespace Tests
 
 			GameRun.Run(row(3, 1), "wait 40");
 			Assert.Equal(new[] { "日本語", "English", "Français", "NEXT", "CANCEL" }, menu());
+			Assert.Contains("Text MenuText (320,388): English", PlayerHost.ScreenPrint.Describe());
 			GameRun.Run(row(5, 1), "wait 40");
 			Assert.Equal(ELanguage.EN, SequenceData.GetInstance().getLanguage());
 			Assert.Equal("LANGUAGE: English", menu()[1]);

@@ -48,9 +48,9 @@ namespace Tests
 
 			// グリード: 買うと所持金が減り、持ち物が増える。売ると半値
 			talkTo(akari, 6, 8, -1, 1);
-			Assert.Contains("Image MajoName: name_03", PlayerHost.ScreenPrint.Describe());
+			Assert.Contains("Image MajoName (320,868): name_03", PlayerHost.ScreenPrint.Describe());
 			GameRun.Run(answer(0), "wait 30");
-			Assert.Contains("Text MenuTitle: 買う", PlayerHost.ScreenPrint.Describe());
+			Assert.Contains("Text MenuTitle (320,948): 買う", PlayerHost.ScreenPrint.Describe());
 			GameRun.Run(row(0), "wait 30", cNext, "wait 30", cClose, "wait 30");
 			Assert.Equal(2, akari.getItemNum());
 			Assert.True(akari.getMoney() < 1000);
@@ -85,7 +85,7 @@ namespace Tests
 		{
 			Akari akari = startInVillage();
 			talkTo(akari, 8, 8, 0, 1);
-			Assert.Contains("Image MajoName: name_01", PlayerHost.ScreenPrint.Describe());
+			Assert.Contains("Image MajoName (320,868): name_01", PlayerHost.ScreenPrint.Describe());
 			Assert.True(GameRun.World().getUIManager().getScenarioManager().isInScenario());
 			Assert.DoesNotContain("Exception", GameRun.Output);
 		}
