@@ -1089,7 +1089,7 @@ public class UIMajoName : MonoBehaviour
 	public void invoke(ETalkCharacter chara)
 	{
 		SequenceData data = SequenceData.GetInstance();
-		// 黄昏のトラジェディの札はトラジェディのもの
+		// 黄昏のトラジディの札はトラジディのもの
 		int index = chara == ETalkCharacter.TragedyT ? (int)ETalkCharacter.Tragedy : (int)chara;
 		mImage.sprite = data.hasAltSprite(index) ? data.getAltSprite(index)
 			: Util.GetComponentSafe<UIResourceManager>("UIManager").cNameSprites[index];
