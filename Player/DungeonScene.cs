@@ -183,10 +183,10 @@ namespace PlayerHost
 			Scenes.AddTweenAlpha(fader, TweenTask.Task01, 0f, 1f, 0.5f);
 			Scenes.AddTweenAlpha(fader, TweenTask.Task02, 0f, 1f, 0.3f);
 			Scenes.AddTweenAlpha(fader, TweenTask.Task03, 1f, 0f, 0.3f);
-			Scenes.Controller(fader, (int)UIAnimID.FloorOpening, true, TweenTask.Task00);
+			Scenes.Controller(fader, (int)UIAnimID.FloorOpening, true, TweenTask.Task00, TweenTask.Wait30f);
 			Scenes.Controller(fader, (int)UIAnimID.FloorEnding, false, TweenTask.Task01);
 			Scenes.Controller(fader, (int)UIAnimID.SimpleFadeIn, false, TweenTask.Task02);
-			Scenes.Controller(fader, (int)UIAnimID.SimpleFadeOut, true, TweenTask.Task03);
+			Scenes.Controller(fader, (int)UIAnimID.SimpleFadeOut, true, TweenTask.Task03, TweenTask.Wait20f);
 			Scenes.Set(ui.GetComponent<UIAnimManager>(), "UIColletion", new GameObject[] { fader });
 
 			// カットシーン

@@ -240,6 +240,23 @@ namespace Tests
 			Assert.Empty(SaveDataManager.score_data.mItems);
 			Assert.Equal(40, SaveDataManager.score_data.mAkariMP);
 			Assert.DoesNotContain("Exception", GameRun.Output);
+
+			// 場面を送ると暗転し、やり直しの階の始まりで半秒かけて明けるまで黒いまま。明けたら消える
+			GameObject fader = GameObject.Find("UIManager").transform.Find("Fader").gameObject;
+			UnityEngine.UI.Image black = fader.GetComponent<UnityEngine.UI.Image>();
+			for (int i = 0; i < 40 && !fader.activeSelf; i++) {
+				GameRun.Run("tap 320 600", "wait 20");
+			}
+			GameRun.Run("wait 60");
+			Assert.Equal(1f, black.color.a);
+			for (int i = 0; i < 120 && black.color.a == 1f; i++) {
+				GameRun.Run("wait 1");
+			}
+			GameRun.Run("wait 15");
+			Assert.True(fader.activeSelf && black.color.a > 0.2f && black.color.a < 0.8f);
+			GameRun.Run("wait 60");
+			Assert.False(fader.activeSelf);
+			Assert.Equal(40, world.getAkari().getStatus().MP);
 		}
 
 		[Fact]

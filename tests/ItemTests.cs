@@ -237,5 +237,42 @@ namespace Tests
 			Assert.Equal(3, SaveDataManager.score_data.mItems.Count);
 			Assert.DoesNotContain("Exception", GameRun.Output);
 		}
+
+		[Fact]
+		public void TheEndPerfumeInASecretDungeonTakesAkariBackToTheVillageWithWhatSheBroughtIn()
+		{
+			// 村 (ダンジョン3の11階) のセーブを .sub に写し、隠しダンジョンの1階から始める
+			GameRun.StartFromSlot(GameRun.NewDataDir(), () => {
+				SaveDataManager.score_data.mProgress = ~0ul;
+				SaveDataManager.score_data.mDungeonID = 3;
+				SaveDataManager.score_data.mFloor = SaveDataManager.score_data.mMaxFloor = 11;
+				SaveDataManager.score_data.mItems.Add(new ItemScore(EItemID.Milk, null));
+				SaveDataManager.score_data.mItems.Add(new ItemScore(EItemID.OwariPerfume, null));
+				SaveDataManager.saveScoreData();
+				SaveDataManager.copyCurrent2Subdata();
+				SaveDataManager.score_data.mDungeonID = (int)EMySubDungeonList.DiamondCrevasse;
+				SaveDataManager.score_data.mFloor = 1;
+			});
+			World world = GameRun.World();
+			Akari akari = world.getAkari();
+
+			// 中で拾った2つは香水より前に並ぶ
+			Point2D from = akari.getPosition();
+			for (int i = 0; i < 2; i++) {
+				Point2D next = freeNeighbor(world, from);
+				world.getItemManager().dropItem(world.getItemManager().createItem(EItemID.Niboshi), next);
+				GameRun.Run(toward(from, next), "wait 40");
+				from = next;
+			}
+			Assert.Equal(3, akari.findItem(EItemID.OwariPerfume));
+
+			// 香水を使うと村へ戻り、持ち込んだ物だけが戻る
+			GameRun.Run("key Escape", "wait 5", row(3), "wait 5", cAnswer0, "wait 200");
+			Assert.True(world.isVillage());
+			Assert.Equal(3, world.getDungeonManager().getDungeonID());
+			Assert.True(akari.hasItem(EItemID.Milk));
+			Assert.False(akari.hasItem(EItemID.Niboshi));
+			Assert.DoesNotContain("Exception", GameRun.Output);
+		}
 	}
 }

@@ -1665,7 +1665,7 @@ public class CharaBase : MonoBehaviour
 			case 0:	endTurn(); break;
 		}
 
-		if( result != 4 ){ removeItem( index ); }
+		if( result != 4 && mItems.Contains( item ) ){ removeItem( mItems.IndexOf( item ) ); }
 	}
 
 	public void useItem( Item item )
