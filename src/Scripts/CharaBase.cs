@@ -1665,7 +1665,8 @@ public class CharaBase : MonoBehaviour
 			case 0:	endTurn(); break;
 		}
 
-		if( result != 4 && mItems.Contains( item ) ){ removeItem( mItems.IndexOf( item ) ); }
+		int at = mItems.IndexOf( item );
+		if( result != 4 && at >= 0 ){ removeItem( at ); }
 	}
 
 	public void useItem( Item item )
