@@ -118,5 +118,21 @@ namespace Tests
 			GameRun.Start(GameRun.NewDataDir(), "wait 120", "key Escape");
 			Assert.True(EngineHost.QuitRequested);
 		}
+
+		// キーコンフィグの入力: 決定とキャンセルのボタンが届き、入れ替えもきく
+		[Fact]
+		public void MenuInputTakesDecideAndCancel()
+		{
+			GameRun.Start(GameRun.NewDataDir(), "wait 120");
+			UIMenuInput input = new UIMenuInput();
+			GameRun.Run("button Decide");
+			input.update();
+			Assert.True(input.isDecide() && input.holdDecide());
+			Assert.False(input.isCancel());
+			input.setInverseDecide(true);
+			input.update();
+			Assert.True(input.isCancel() && input.holdCancel());
+			Assert.False(input.isDecide());
+		}
 	}
 }

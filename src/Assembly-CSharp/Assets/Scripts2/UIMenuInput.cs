@@ -96,6 +96,14 @@ public class UIMenuInput
 		
 		mAlter = mInput.GetButton("Focus") ? mAlter + 1 : 0;
 		
+		// 決定とキャンセルの入れ替え
+		string decide = mIsInverseDecide ? "Cancel" : "Decide";
+		string cancel = mIsInverseDecide ? "Decide" : "Cancel";
+		mDecide = mInput.GetButton(decide) ? mDecide + 1 : 0;
+		mCancel = mInput.GetButton(cancel) ? mCancel + 1 : 0;
+		mDecideTrig = mInput.GetButtonDown(decide);
+		mCancelTrig = mInput.GetButtonDown(cancel);
+		
 		mLTrig = mInput.GetButtonDown("Magic");
 		mRTrig = mInput.GetButtonDown("Skew");
 		mAlterTrig = mInput.GetButtonDown("Focus");
