@@ -30,6 +30,8 @@ namespace Tests
 				GameRun.Run("tap 320 600", "wait 60");
 			}
 			Assert.Contains("Image GraphicHint (320,718): hint_00", screen());
+			// 開いている間に頼まれた別のダイアログは開かず、ヒントの閉じた知らせも残る
+			GameRun.World().getUIManager().getDialogManager().openDialog(EDialogType.DialogInput, 2001, "x");
 			GameRun.Run("tap 320 600", "wait 60");
 			Assert.False(scenario.isInScenario());
 			Assert.DoesNotContain("DialogOK", screen());

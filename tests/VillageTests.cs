@@ -80,6 +80,24 @@ namespace Tests
 			Assert.DoesNotContain("Exception", GameRun.Output);
 		}
 
+		// 出口のダイアログを開く間に強制で閉じると、開かずに村で動ける
+		[Fact]
+		public void TheExitDialogForcedShutWhileOpeningStaysShut()
+		{
+			Akari akari = startInVillage();
+			akari.setPos(new Point2D(8, 2));
+			GameRun.Run("wait 30", GameRun.TapFromAkari(0, -1, 150));
+			UIDialogManager dialogs = GameRun.World().getUIManager().getDialogManager();
+			for (int i = 0; i < 60 && !dialogs.isOpened(); i++) {
+				GameRun.Run("wait 1");
+			}
+			dialogs.closeDialogForce();
+			GameRun.Run("wait 60");
+			Assert.False(dialogs.isOpened());
+			Assert.DoesNotContain("DialogFloor", PlayerHost.ScreenPrint.Describe());
+			Assert.False(akari.isFreezed());
+		}
+
 		[Fact]
 		public void TragedyTalksUnderHerNamePlate()
 		{

@@ -57,6 +57,10 @@ public class UIDialogManager : MonoBehaviour
 	/// <param name="callback">ダイアログが閉じられた際に呼び出されるコールバック</param>
 	public void openDialog(EDialogType type, int dialogID, string message, DialogCallback callback = null, bool is_delayed = false)
 	{
+		// 既に開いてたら開かない (前のIDとコールバックはそのまま)
+		if (isOpened()) {
+			return;
+		}
 		mCurrentDialogID = dialogID;
 		mCurrentCallback = callback;
 		StartCoroutine(seq_openDialog(type, message, is_delayed));
@@ -77,6 +81,11 @@ public class UIDialogManager : MonoBehaviour
         Input.ResetInputAxes();
 
         yield return new WaitForSeconds(0.1f);
+
+		// 待つ間に閉じられたら開かない
+		if (!isOpened()) {
+			yield break;
+		}
 
 		// 開くダイアログのプレハブを決定して生成
 		GameObject prefab = null;
@@ -125,7 +134,7 @@ public class UIDialogManager : MonoBehaviour
 		button_ok.translate((int)(mTouch.getSWRatio() * mCurrentDialog.getButtonOK().getTransform().position.x), (int)(mTouch.getSHRatio() * mCurrentDialog.getButtonOK().getTransform().position.y));
    
 		// ウインドウが閉じられるタッチ座標
-        float cWindowMin = mTouch.getSWRatio() * mCurrentDialog.transform.position.y - (128.0f);
+        float cWindowMin = mTouch.getSHRatio() * mCurrentDialog.transform.position.y - (128.0f);
         float cWindowMax = mTouch.getSHRatio() * mCurrentDialog.transform.position.y + (147.0f);
 			
 		while(true)
@@ -203,7 +212,7 @@ public class UIDialogManager : MonoBehaviour
 		Rect2D button_ok = new Rect2D(298, 468, 100, 200);
 		
         // ウインドウが閉じられるタッチ座標
-        float cWindowMin = mCurrentDialog ? mTouch.getSWRatio() * mCurrentDialog.transform.position.y - (128.0f) : 0.0f;
+        float cWindowMin = mCurrentDialog ? mTouch.getSHRatio() * mCurrentDialog.transform.position.y - (128.0f) : 0.0f;
         float cWindowMax = mCurrentDialog ? mTouch.getSHRatio() * mCurrentDialog.transform.position.y + (147.0f) : 0.0f;
 
 		// 条件が揃わなくなるまでループ
@@ -290,7 +299,7 @@ public class UIDialogManager : MonoBehaviour
 			return;
 		}
 
-		if (mCurrentDialog.getDialogType() == EDialogType.DialogInput)
+		if (mCurrentDialog && mCurrentDialog.getDialogType() == EDialogType.DialogInput)
 		{
 			// キャンセルの場合は空文字を返す
 			if(mLastResult == EDialogResult.Cancel) {
@@ -300,7 +309,9 @@ public class UIDialogManager : MonoBehaviour
 			}
 		}
 
-		mCurrentDialog.close();
+		if (mCurrentDialog) {
+			mCurrentDialog.close();
+		}
 		
 		mCurrentDialog = null;
 
