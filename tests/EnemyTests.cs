@@ -259,6 +259,18 @@ namespace Tests
 			Assert.Equal(40, world.getAkari().getStatus().MP);
 		}
 
+		// 白くなりきる前に戻した画面は、フェードの終わりで白に戻らない
+		[Fact]
+		public void AWhiteFadeShutHalfWayStaysShut()
+		{
+			UIManager ui = startWithPunch().getUIManager();
+			ui.fadeWhite();
+			GameRun.Run("wait 30");
+			ui.shutWhite();
+			GameRun.Run("wait 60");
+			Assert.False(GameObject.Find("UIManager").transform.Find("WhiteFade").gameObject.activeSelf);
+		}
+
 		[Fact]
 		public void ASlugThatEatsAnItemEvolves()
 		{

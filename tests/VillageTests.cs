@@ -80,6 +80,17 @@ namespace Tests
 			Assert.DoesNotContain("Exception", GameRun.Output);
 		}
 
+		// リアクター: 話を閉じてすぐ魔法を選んでも、次の話の窓は閉じない
+		[Fact]
+		public void ReactorTalksOnWhenAMagicIsPickedAtOnce()
+		{
+			Akari akari = startInVillage();
+			talkTo(akari, 13, 6, 0, 1);
+			GameRun.Run(answer(0), "wait 30", cNext, row(0), "wait 30");
+			Assert.Contains("Image FaceR", PlayerHost.ScreenPrint.Describe());
+			Assert.True(GameRun.World().getUIManager().getTalkDialogue().isOpened());
+		}
+
 		// 出口のダイアログを開く間に強制で閉じると、開かずに村で動ける
 		[Fact]
 		public void TheExitDialogForcedShutWhileOpeningStaysShut()

@@ -55,6 +55,7 @@ public class UIManager : MonoBehaviour
 	private const float cTweetButtonY = -330f;
 	private GameObject mBlindScreen;
 	private bool mIsWhite = false;
+	private Coroutine mFadeWhite;
 
 	// メニュー (アイテム・魔法の一覧をタッチで選ぶ)
 	private GameObject mMenu;
@@ -884,12 +885,13 @@ public class UIManager : MonoBehaviour
 	public void fadeWhite()
 	{
 		mIsWhite = true;
-		StartCoroutine(seq_FadeImage(mWhiteFade, 0f, 1f, 1.0f, true));
+		mFadeWhite = StartCoroutine(seq_FadeImage(mWhiteFade, 0f, 1f, 1.0f, true));
 	}
 
 	public void shutWhite()
 	{
 		mIsWhite = false;
+		if (mFadeWhite != null) StopCoroutine(mFadeWhite);
 		mWhiteFade.gameObject.SetActive(false);
 	}
 
@@ -1005,6 +1007,7 @@ public class UITalkDialogue : MonoBehaviour
 	private string mMessage = string.Empty;
 	private float mShownLength;
 	private bool mIsClosing;
+	private Coroutine mClose;
 	private const float cCharPerSec = 30f;
 	private const float cCloseSec = 0.2f;
 
@@ -1023,6 +1026,12 @@ public class UITalkDialogue : MonoBehaviour
 	public void talk(int side, string text, ETalkCharacter chara, int emotion = -1)
 	{
 		mWindow.SetActive(true);
+		// 閉じかけなら閉じるのをやめ、相手の顔だけしまう
+		if (mIsClosing)
+		{
+			StopCoroutine(mClose);
+			closeAnother();
+		}
 		mIsClosing = false;
 		mName.text = mpManager.getCharaName(chara, false);
 		mFaces[side].gameObject.SetActive(chara != ETalkCharacter.None);
@@ -1054,7 +1063,7 @@ public class UITalkDialogue : MonoBehaviour
 		if (mWindow.activeSelf && !mIsClosing)
 		{
 			mIsClosing = true;
-			StartCoroutine(seq_Close());
+			mClose = StartCoroutine(seq_Close());
 		}
 	}
 
