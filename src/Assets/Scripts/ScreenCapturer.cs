@@ -31,6 +31,7 @@ public class ScreenCapturer : MonoBehaviour {
 		tex.ReadPixels(new Rect(0, 0, width, height), 0, 0);
 		tex.Apply();
 		byte[] bytes = tex.EncodeToPNG();
+		Destroy(tex);
 		for(int i=999;i>=0;i--) {
 			if(File.Exists("snapshot"+i.ToString("D3")+".png") || i==0) {
 				var filename = "snapshot"+(i+1).ToString("D3")+".png";

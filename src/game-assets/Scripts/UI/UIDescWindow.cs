@@ -85,7 +85,7 @@ public class UIDescWindow : MonoBehaviour
 
 		if (comp != null)
 		{
-			str.Append("<color=#3dc93a>" + magic.mLevel + "</color> " + "(+" + (magic.mLevel - comp.mLevel) + ") / " + "<color=#3dc93a>Max " + magic.mMaxLevel + "</color> " + "(+" + (magic.mMaxLevel - comp.mMaxLevel) + ")\n");
+			str.Append("<color=" + (magic.mLevel < comp.mLevel ? "#c93a3a" : "#3dc93a") + ">" + magic.mLevel + "</color> " + "(" + (magic.mLevel - comp.mLevel).ToString("+0;-0") + ") / " + "<color=" + (magic.mMaxLevel < comp.mMaxLevel ? "#c93a3a" : "#3dc93a") + ">Max " + magic.mMaxLevel + "</color> " + "(" + (magic.mMaxLevel - comp.mMaxLevel).ToString("+0;-0") + ")\n");
 
 			if (magic.mHPower > comp.mHPower)
 			{

@@ -106,8 +106,10 @@ public class UIDungeonScore : MonoBehaviour
 
 	public static IEnumerator seq_ShareScreen(string text)
 	{
-		Application.CaptureScreenshot("share_image.png");
 		string path = Application.persistentDataPath + "/share_image.png";
+		// 前の絵があると書き終わりを待てないので消しておく
+		System.IO.File.Delete(path);
+		Application.CaptureScreenshot("share_image.png");
 		float timeout = Time.time + 5.0f;
 		while (timeout > Time.time)
 		{
