@@ -185,12 +185,12 @@ namespace SELLEZO
 					for (int j = 0, k = mpSELLEZOAnimatorArray[i].Count; j < k; j++)
 					{
 						var anim = mpSELLEZOAnimatorArray[i][j];
-						if (time >= anim.WaitTime && time <= anim.WaitTime + anim.Duration)
+						if (localTime >= anim.WaitTime && localTime <= anim.WaitTime + anim.Duration)
 						{
 							anim.update(localTime);
 							break;
 						}
-						if (time > anim.WaitTime + anim.Duration || (j == 0 && time < anim.WaitTime))
+						if (localTime > anim.WaitTime + anim.Duration || (j == 0 && localTime < anim.WaitTime))
 						{
 							anim.invokeForced();
 							anim.update(localTime);

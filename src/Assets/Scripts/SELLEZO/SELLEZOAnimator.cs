@@ -90,7 +90,7 @@ namespace SELLEZO
 							{
 								return (to - from) / 2f * ratio * ratio * ratio + from;
 							}
-							return (-(to - from) / 2f) * ((ratio = ratio - 2f) * ratio * ratio + 2f) + from;
+							return (to - from) / 2f * ((ratio = ratio - 2f) * ratio * ratio + 2f) + from;
 						default:
 							return from;
 					}
@@ -116,8 +116,10 @@ namespace SELLEZO
 							return (to - from) * ratio * ratio + from;
 						case EEaseType.Cube:
 							return (to - from) * ratio * ratio * ratio + from;
+						case EEaseType.Expo:
+							return (to - from) * Mathf.Pow(2f, 10f * (ratio - 1f)) + from;
 						default:
-							return 0f;
+							return from;
 					}
 				case ETweenType.EaseOut:
 					switch (EaseType)
@@ -126,8 +128,10 @@ namespace SELLEZO
 							return (-(to - from)) * ratio * (ratio - 2f) + from;
 						case EEaseType.Cube:
 							return (to - from) * ((ratio = ratio - 1f) * ratio * ratio + 1f) + from;
+						case EEaseType.Expo:
+							return (to - from) * (-Mathf.Pow(2f, -10f * ratio) + 1f) + from;
 						default:
-							return 0f;
+							return from;
 					}
 				case ETweenType.EaseInOut:
 					ratio *= 2f;
@@ -144,16 +148,16 @@ namespace SELLEZO
 							{
 								return (to - from) / 2f * ratio * ratio * ratio + from;
 							}
-							return (-(to - from) / 2f) * ((ratio = ratio - 2f) * ratio * ratio + 2f) + from;
+							return (to - from) / 2f * ((ratio = ratio - 2f) * ratio * ratio + 2f) + from;
 						default:
-							return 0f;
+							return from;
 					}
 				case ETweenType.Jump:
-					return 0f;
+					return from;
 				case ETweenType.SinCurve:
 					return (to - from) / 2f * Mathf.Sin(ratio * (float)Mathf.PI) + (to + from) / 2f;
 				default:
-					return 0f;
+					return from;
 			}
 		}
 

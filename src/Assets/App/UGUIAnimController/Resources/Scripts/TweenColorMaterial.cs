@@ -18,14 +18,14 @@ public class TweenColorMaterial : UITween
 	protected override void initImpl()
 	{
         mMaterial = this.GetComponent<Renderer>().material;
-		mMaterial.color = From;
+		mMaterial.SetColor("_TintColor", From);
 	}
 
 	//-------------------------------------------------------------------
 	protected override void resetImpl()
 	{
 		if(ReadyOnAwake==true) {
-			mMaterial.color = From;
+			mMaterial.SetColor("_TintColor", From);
 		}
 	}
 

@@ -86,8 +86,6 @@ public class UITween : MonoBehaviour
 			if(mIsReversed == true) {
 				mTime -= Time.deltaTime;
 
-				updateImpl();
-
 				//再生し終わり
 				if(mTime<=0) {
 					if(this.TweenTask==TweenTask.Loop) {
@@ -99,6 +97,8 @@ public class UITween : MonoBehaviour
 						mIsAvailable = false;
 					}
 				}
+
+				updateImpl();
 			} else {
 				//時間を進める
                 mTime += Time.deltaTime;
@@ -182,7 +182,7 @@ public class UITween : MonoBehaviour
 			return Vector3.Lerp(from, to, time);
 		case ETweenType.InQuad:
 			{
-				return -(to - from) * time * time + from;
+				return (to - from) * time * time + from;
 			}
 		case ETweenType.OutQuad:
 			{
@@ -202,7 +202,7 @@ public class UITween : MonoBehaviour
 			}
 		case ETweenType.InCube:
 			{
-				return (to - from) * time * time * time * time + from;
+				return (to - from) * time * time * time + from;
 			}
 		case ETweenType.OutCube:
 			{
@@ -309,7 +309,7 @@ public class UITween : MonoBehaviour
 			return Mathf.Lerp(from, to, time);
 		case ETweenType.InQuad:
 			{
-				return -(to - from) * time * time + from;
+				return (to - from) * time * time + from;
 			}
 		case ETweenType.OutQuad:
 			{
@@ -317,7 +317,7 @@ public class UITween : MonoBehaviour
 			}
 		case ETweenType.InCube:
 			{
-				return (to - from) * time * time * time * time + from;
+				return (to - from) * time * time * time + from;
 			}
 		case ETweenType.OutCube:
 			{
@@ -342,7 +342,7 @@ public class UITween : MonoBehaviour
 				if (time < 1) {
 					return (to - from) / 2 * time * time * time + from;
 				} else {
-					return -(to - from) / 2 * ((time-=2) * time * time + 2) + from;
+					return (to - from) / 2 * ((time-=2) * time * time + 2) + from;
 				}
 			}
 		case ETweenType.OutExpo:
