@@ -144,6 +144,24 @@ namespace Tests
 			Assert.DoesNotContain("Exception", GameRun.Output);
 		}
 
+		[Fact]
+		public void TheCoacherShowsTheAreaOfBothChargedAttacks()
+		{
+			World world = startWithPunch(() => { SaveDataManager.score_data.mAkariLevel = 99; SaveDataManager.score_data.mAkariMP = 400; });
+			Enemy coacher = world.getCharaManager().createEnemy(EEnemyID.Coacher, new Point2D(25, 33));
+
+			// アカリはレベル99で雷に耐える。詠唱の残りが 1 か 2 のターンには、2回続く攻撃のどちらでも範囲のパネルが出ている
+			int shown = 0, hidden = 0;
+			for (int i = 0; i < 400 && world.getDungeonManager().getTurn() < 12; i++) {
+				GameRun.Run(world.getAkari().isState(ECharaState.Idle) ? cCast : "wait 20");
+				if (coacher.getCastingTime() == 1 || coacher.getCastingTime() == 2) {
+					if (PlayerHost.ScreenPrint.Describe().Contains("Panel")) { shown++; } else { hidden++; }
+				}
+			}
+			Assert.True(shown > 0);
+			Assert.Equal(0, hidden);
+		}
+
 		static Magic magic(int power, EElemental element)
 		{
 			return new Magic().setup("テスト", power, 0, EArea.AREA1, EGraphicType.FireBall, element, 0);

@@ -200,7 +200,7 @@ public class EnemyBossCoacher : Enemy
         if ( (mCurrentMagic != null) && (mCurrentMagic.mArea != EArea.ROCKON) )
         {
             mUI.showArea(getPosition(), getDirec(), mCurrentMagic.mArea, true, false);
-        } else if (mAttackMode == 2 ) {
+        } else if (mAttackMode >= 2 ) {
             int tmp = GameUtil.GetDistanceSkew(getPosition(), mpAkari.getPosition());
             if (tmp <= 2 && !select_meteor) {
                 mUI.showArea(getPosition(), getDirec(), EArea.AREA2, true, false);
