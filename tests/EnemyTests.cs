@@ -212,6 +212,23 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AStrengthBuffAddsToAnEnemysAttackOnceUntilItEnds()
+		{
+			World world = startWithPunch();
+			Enemy angora = world.getCharaManager().createEnemy(EEnemyID.Angora, world.getDungeonManager().getEmptyPoint());
+
+			// 筋力強化 12 は攻撃力 2 に 6 を足す。何ターン続いても同じで、切れたら 2 に戻る
+			angora.addBuff(EBuff.Strength, 12);
+			for (int i = 0; i < 3; i++) {
+				GameRun.Run(cCast, "wait 90");
+			}
+			Assert.Equal(8, angora.getStatus().Attack);
+			angora.cure(EBuff.Strength);
+			GameRun.Run(cCast, "wait 90");
+			Assert.Equal(2, angora.getStatus().Attack);
+		}
+
+		[Fact]
 		public void EXPDependsOnTheLevelGapAndTenThousandMakeALevel()
 		{
 			GameRun.EnterDungeon(GameRun.NewDataDir());

@@ -15,6 +15,7 @@ public class Enemy : CharaBase
     protected CharaBase mAttackTarget = null;
     protected Point2D mOriginPos = new Point2D(-1, -1);  // 攻撃元
     protected int mAttackMode = 0;
+    private int mStrengthBonus = 0;     // 筋力強化で足している攻撃力.
 
 	// ハードコーディング
 	private const int cAnimRow = 16;
@@ -48,6 +49,7 @@ public class Enemy : CharaBase
 
         // 敵データ構造体から初期値を取得する.
         mStatus.copyFrom( getCharaManager().getEnemyData( mEnemyID ) );
+        mStrengthBonus = 0;
 
 		// ゾーン補正ステータス.
 		if( (getDungeonManager().getDungeonID() == 3) && (getDungeonManager().getFloor() > 30) && !isFriend() )
@@ -209,10 +211,13 @@ public class Enemy : CharaBase
         // アカリとの距離取得.　行動によって座標が変わるので再度取る.
         mAkariDistance = GameUtil.GetDistance( mpAkari.getPosition(), getPosition() );
 
-        // バフ補正.
+        // バフ補正. 前に足した分を戻してから足し直す.
+        mStatus.Attack -= mStrengthBonus;
+        mStrengthBonus = 0;
         if (isBuffed( EBuff.Strength ) )
         {
-            mStatus.Attack += mStatus.BuffState[19] / 2;
+            mStrengthBonus = mStatus.BuffState[19] / 2;
+            mStatus.Attack += mStrengthBonus;
         }
 
         return true;
