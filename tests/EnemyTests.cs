@@ -229,6 +229,21 @@ namespace Tests
 		}
 
 		[Fact]
+		public void StealingTakesTheRolledDropNotAlwaysTheCommonOne()
+		{
+			World world = startWithPunch();
+			Akari akari = world.getAkari();
+			Enemy angora = world.getCharaManager().createEnemy(EEnemyID.Angora, world.getDungeonManager().getEmptyPoint());
+
+			// アンゴラの戦利品は 腹持ちポテト / ミルク / いちごポテト。盗みの当たりが良ければ後の2つも出る
+			for (int i = 0; i < 40; i++) {
+				angora.dealSpecial(ESpecial.Steal, akari, magic(0, EElemental.None));
+			}
+			Assert.True(akari.hasItem(EItemID.HaramochiPotato));
+			Assert.True(akari.hasItem(EItemID.Milk) || akari.hasItem(EItemID.StrawberryPotato));
+		}
+
+		[Fact]
 		public void EXPDependsOnTheLevelGapAndTenThousandMakeALevel()
 		{
 			GameRun.EnterDungeon(GameRun.NewDataDir());

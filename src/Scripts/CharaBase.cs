@@ -1151,7 +1151,7 @@ public class CharaBase : MonoBehaviour
 				int bonus = Random.Range( 0, 100 ) >= 20 ? -1 :
 							Random.Range( 0, 100 ) >= 40 ? 0 :
 							Random.Range( 0, 100 ) >= 20 ? 1 : 2;
-				if( bonus >= 0 ) { for( int s = bonus; s >= 0; --s ) { if( getStatus().DropItem[s] >= 0 ){ item = getWorld().getItemManager().createItem( (EItemID)getStatus().DropItem[s], null, false ); } } }
+				if( bonus >= 0 ) { for( int s = bonus; s >= 0; --s ) { if( getStatus().DropItem[s] >= 0 ){ item = getWorld().getItemManager().createItem( (EItemID)getStatus().DropItem[s], null, false ); break; } } }
 
 				if( item != null && item.id < EItemID.Dummy_Start ){ caster.addItem( item ); openBalloon( 2012, item.data.name, false ); }
 				break;
