@@ -810,6 +810,7 @@ public class CharaManager : MonoBehaviour
 
 			movelist.Clear();
 			attacklist.Clear();
+			fattacklist.Clear();
 			deadlist.Clear();
 		}
 

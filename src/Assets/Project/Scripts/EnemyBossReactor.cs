@@ -150,9 +150,9 @@ public class EnemyBossReactor : Enemy {
 			castCharge(null, 2);
 			
 			mUI.setPanel(new Point2D(1, 1), false, true);
-			mUI.setPanel(new Point2D(1, 3), false, true);
+			mUI.setPanel(new Point2D(1, 4), false, true);
 			mUI.setPanel(new Point2D(7, 1), false, true);
-			mUI.setPanel(new Point2D(7, 3), false, true);
+			mUI.setPanel(new Point2D(7, 4), false, true);
 			
 			++mAttackMode;
 		}else if(mAttackMode >= 3){

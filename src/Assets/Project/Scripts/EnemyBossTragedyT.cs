@@ -160,7 +160,7 @@ public class EnemyBossTragedyT : Enemy {
 		if(mAttackMode == 0 || mAttackMode == 6){
 			Magic magic = new Magic();
 			
-			magic.setup("Witch Warp", 0, 0, EArea.SELF, EGraphicType.Smoke, EElemental.Dark, ((mAttackMode == 5) ? 1 : 0));
+			magic.setup("Witch Warp", 0, 0, EArea.SELF, EGraphicType.Smoke, EElemental.Dark, ((mAttackMode == 6) ? 1 : 0));
 			magic.addSpecial(ESpecial.Escape);
 			
 			attackSpell(magic, mpAkari);

@@ -410,7 +410,7 @@ public class Akari : CharaBase {
           int value = item.data.value;
           if ( getEquipItem() == EItemID.AvariceCross ) { value *= 2; }
           gainMoney( value );
-          mUI.addLog( openBalloon( 2003, item.data.value.ToString(), false ), false );
+          mUI.addLog( openBalloon( 2003, value.ToString(), false ), false );
           getAudio().playSE( ESeID.Coin );
         } else if ( ( !hasBadgePower( EItemID.BagBadge ) && getItemNum() >= cDefaultInventoryMax )
                     || ( getItemNum() >= cExpandInventoryMax ) ) {

@@ -79,8 +79,8 @@ public class CharaInput : MonoBehaviour {
     }
 
     // 入力カウント
-    h_count = horizon == 0 ? 0 : h_count + horizon;
-    v_count = vertical == 0 ? 0 : v_count + vertical;
+    h_count = horizon == 0 ? 0 : (h_count * horizon > 0 ? h_count : 0) + horizon;
+    v_count = vertical == 0 ? 0 : (v_count * vertical > 0 ? v_count : 0) + vertical;
 
     // @Rewired
     decide  = mInput.GetButton("Decide") ? (decide  + 1) : 0;

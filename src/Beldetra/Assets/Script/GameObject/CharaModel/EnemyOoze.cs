@@ -77,7 +77,7 @@ public class EnemyOoze : Enemy
 
 	public override void setParam (int param0, int param1 = 0, int param2 = 0)
 	{
-		mOuterOffset = new Vector3 (param0, param1);
+		mOuterOffset = new Vector3 (param0, 0, param1);
 		mIsBreakable = false;
 	}
 
