@@ -144,6 +144,24 @@ namespace Tests
 			Assert.DoesNotContain("Exception", GameRun.Output);
 		}
 
+		[Fact]
+		public void TheCoacherShowsTheAreaOfBothChargedAttacks()
+		{
+			World world = startWithPunch(() => { SaveDataManager.score_data.mAkariLevel = 99; SaveDataManager.score_data.mAkariMP = 400; });
+			Enemy coacher = world.getCharaManager().createEnemy(EEnemyID.Coacher, new Point2D(25, 33));
+
+			// アカリはレベル99で雷に耐える。詠唱の残りが 1 か 2 のターンには、2回続く攻撃のどちらでも範囲のパネルが出ている
+			int shown = 0, hidden = 0;
+			for (int i = 0; i < 400 && world.getDungeonManager().getTurn() < 12; i++) {
+				GameRun.Run(world.getAkari().isState(ECharaState.Idle) ? cCast : "wait 20");
+				if (coacher.getCastingTime() == 1 || coacher.getCastingTime() == 2) {
+					if (PlayerHost.ScreenPrint.Describe().Contains("Panel")) { shown++; } else { hidden++; }
+				}
+			}
+			Assert.True(shown > 0);
+			Assert.Equal(0, hidden);
+		}
+
 		static Magic magic(int power, EElemental element)
 		{
 			return new Magic().setup("テスト", power, 0, EArea.AREA1, EGraphicType.FireBall, element, 0);
@@ -191,6 +209,38 @@ namespace Tests
 			akari.dealDamage(angora, heavy);
 			Assert.Equal(1, akari.getStatus().MP);
 			Assert.False(akari.isBuffed(EBuff.GuardH));
+		}
+
+		[Fact]
+		public void AStrengthBuffAddsToAnEnemysAttackOnceUntilItEnds()
+		{
+			World world = startWithPunch();
+			Enemy angora = world.getCharaManager().createEnemy(EEnemyID.Angora, world.getDungeonManager().getEmptyPoint());
+
+			// 筋力強化 12 は攻撃力 2 に 6 を足す。何ターン続いても同じで、切れたら 2 に戻る
+			angora.addBuff(EBuff.Strength, 12);
+			for (int i = 0; i < 3; i++) {
+				GameRun.Run(cCast, "wait 90");
+			}
+			Assert.Equal(8, angora.getStatus().Attack);
+			angora.cure(EBuff.Strength);
+			GameRun.Run(cCast, "wait 90");
+			Assert.Equal(2, angora.getStatus().Attack);
+		}
+
+		[Fact]
+		public void StealingTakesTheRolledDropNotAlwaysTheCommonOne()
+		{
+			World world = startWithPunch();
+			Akari akari = world.getAkari();
+			Enemy angora = world.getCharaManager().createEnemy(EEnemyID.Angora, world.getDungeonManager().getEmptyPoint());
+
+			// アンゴラの戦利品は 腹持ちポテト / ミルク / いちごポテト。盗みの当たりが良ければ後の2つも出る
+			for (int i = 0; i < 40; i++) {
+				angora.dealSpecial(ESpecial.Steal, akari, magic(0, EElemental.None));
+			}
+			Assert.True(akari.hasItem(EItemID.HaramochiPotato));
+			Assert.True(akari.hasItem(EItemID.Milk) || akari.hasItem(EItemID.StrawberryPotato));
 		}
 
 		[Fact]
