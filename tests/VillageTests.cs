@@ -90,6 +90,26 @@ namespace Tests
 			Assert.DoesNotContain("Exception", GameRun.Output);
 		}
 
+		// 神の選択の前に村に来て、そのあと選択してから村に戻るとトラジディが立っている
+		[Fact]
+		public void TragedyStandsOnTheNextVisitAfterGodChoice()
+		{
+			GameRun.StartFromSlot(GameRun.NewDataDir(), () => {
+				SaveDataManager.score_data.mProgress = ~0ul & ~EStoryFlag.GodChoice;
+				SaveDataManager.score_data.mDungeonID = 1;
+				SaveDataManager.score_data.mFloor = 3;
+			});
+			Assert.Null(GameObject.Find("VillageBase(Clone)/Tragedy"));
+			DungeonManager dm = GameRun.World().getDungeonManager();
+			dm.enterNextFloor(4);
+			GameRun.Run("wait 200");
+			GameRun.World().doneProgress(EStoryFlag.GodChoice);
+			dm.enterNextFloor(3);
+			GameRun.Run("wait 200");
+			Assert.True(GameRun.World().isVillage());
+			Assert.NotNull(GameObject.Find("VillageBase(Clone)/Tragedy"));
+		}
+
 		[Fact]
 		public void WandererKeepsAnItemAndTheExitAsksForAFloor()
 		{

@@ -53,9 +53,7 @@ public class Village : MonoBehaviour {
         mVillageReactor.SetActive(false);
 
         mVillageTragedy = mVillageBase.transform.Find("Tragedy").gameObject;
-        if (!mpWorld.checkProgress(EStoryFlag.GodChoice)) {
-            mVillageTragedy.SetActive(false);
-        }
+        mVillageTragedy.SetActive(mpWorld.checkProgress(EStoryFlag.GodChoice));
 
         if (mExit == null) {
             mVillageObj.Add(new VillageObject(EVillagePeople.Wanderer, new Point2D(6, 4), EDirec10.Left));
