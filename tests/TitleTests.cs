@@ -96,6 +96,18 @@ namespace Tests
 		}
 
 		[Fact]
+		public void KoreanFallsBackToEnglishWhenTheDownloadFails()
+		{
+			GameRun.Start(GameRun.NewDataDir(), "wait 120");
+			EngineHost.FailDownloads("no network");
+			GameRun.Run(row(3, 1), "wait 40", row(5, 3), "wait 40", row(5, 0), "wait 60");
+			Assert.Equal(ELanguage.EN, SequenceData.GetInstance().getLanguage());
+			Assert.Equal((int)ELanguage.EN, SaveDataManager.config_data.mLanguage);
+			Assert.Equal("LANGUAGE: English", menu()[1]);
+			Assert.DoesNotContain("Exception", GameRun.Output);
+		}
+
+		[Fact]
 		public void FrenchAndChineseOnlyBeep()
 		{
 			string dir = GameRun.NewDataDir();

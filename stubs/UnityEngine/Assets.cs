@@ -181,24 +181,26 @@ namespace UnityEngine
         public Vector2 GetTextureOffset(string name) { return m_offsets.TryGetValue(name, out Vector2 v) ? v : Vector2.zero; }
     }
 
-    // The game's download server, without network: a bundle arrives after three frames and is cached from then on.
+    // The game's download server, without network: a bundle arrives after three frames and is cached from then on
+    // (after EngineHost.FailDownloads the next downloads end in that error instead).
     public sealed class WWW : CustomYieldInstruction, IDisposable
     {
         static readonly List<WWW> s_pending = new List<WWW>();
+        internal static string s_error;
         const int DownloadFrames = 3;
-        string m_url;
+        string m_url, m_error;
         int m_version, m_left;
         AssetBundle m_bundle;
 
         public static WWW LoadFromCacheOrDownload(string url, int version)
         {
             WWW w = new WWW { m_url = url, m_version = version };
-            if (!Caching.IsVersionCached(url, version)) { w.m_left = DownloadFrames; s_pending.Add(w); }
+            if (!Caching.IsVersionCached(url, version)) { w.m_left = DownloadFrames; w.m_error = s_error; s_pending.Add(w); }
             return w;
         }
         public bool isDone { get { return m_left == 0; } }
         public float progress { get { return (DownloadFrames - m_left) / (float)DownloadFrames; } }
-        public string error { get { return null; } }
+        public string error { get { return isDone ? m_error : null; } }
         public AssetBundle assetBundle { get { return isDone ? m_bundle ?? (m_bundle = new AssetBundle { m_name = m_url }) : null; } }
         public override bool keepWaiting { get { return !isDone; } }
         public void Dispose() { s_pending.Remove(this); }
@@ -206,9 +208,9 @@ namespace UnityEngine
         internal static void Tick()
         {
             foreach (WWW w in s_pending.ToArray())
-                if (--w.m_left == 0) { s_pending.Remove(w); Caching.Store(w.m_url, w.m_version); }
+                if (--w.m_left == 0) { s_pending.Remove(w); if (w.m_error == null) Caching.Store(w.m_url, w.m_version); }
         }
-        internal static void Reset() { s_pending.Clear(); Caching.s_memory.Clear(); }
+        internal static void Reset() { s_pending.Clear(); s_error = null; Caching.s_memory.Clear(); }
     }
 
     public static class Caching

@@ -14,6 +14,7 @@ namespace UnityEngine
         public static bool QuitRequested { get { return Engine.s_quit; } }
         public static void RegisterScene(string name, Action build) { Engine.s_builders[name] = build; }
         public static void RegisterAsset(string resourcesPath, Object asset) { Resources.s_registered[resourcesPath] = asset; }
+        public static void FailDownloads(string error) { WWW.s_error = error; }
         public static void BeginPrefabs() { Engine.s_prefabDepth++; Engine.s_deferDepth++; }
         public static void EndPrefabs() { Engine.s_prefabDepth--; Engine.EndDefer(); }
         public static IEnumerable<GameObject> AllGameObjects() { return Engine.s_objects.FindAll(g => !g.m_destroyed); }

@@ -383,6 +383,9 @@ public class TitleManager : MonoBehaviour {
 				ELanguage lang = (selected == (int)ECfgLanguage.Korean)? ELanguage.KO : (selected == (int)ECfgLanguage.Chinese)? ELanguage.CH : ELanguage.TW ;
 				yield return StartCoroutine(seq_loadAssetBundle(suffix,url,lang));
 				yield return null;
+				if(!Caching.IsVersionCached(url,cBundleVersion)){
+					selected = (int)ECfgLanguage.English;	//ダウンロードできなければ英語に戻す
+				}
 			}else{
 				mpMaster.getSequenceData().clearAltFont();
 				mpMaster.getSequenceData().clearTitleLogo();
@@ -427,7 +430,8 @@ public class TitleManager : MonoBehaviour {
 			}
 			if(www.error != null){
 				setToDefaultLanguage();
-				throw new Exception("WWW download had an error:" + www.error);
+				Debug.LogError("WWW download had an error:" + www.error);
+				yield break;
 			}else{
 				AssetBundle bundle= www.assetBundle;
 				mpMaster.getSequenceData().setAltFont( bundle.LoadAsset<Font>("font_" + suffix) );
