@@ -102,6 +102,24 @@ namespace Tests
 			assertAllReachable(dm.getFloorData(), GameRun.World().getAkari().getPosition());
 		}
 
+		// 池のフロア: 水のプレーンを消して同じフレームに作り直しても、フレームの後に水が残る
+		[Fact]
+		public void WaterPlaneMadeAgainInTheSameFrameStays()
+		{
+			GameRun.StartFromSlot(GameRun.NewDataDir(), () => {
+				SaveDataManager.score_data.mProgress = ~0ul;
+				SaveDataManager.score_data.mDungeonID = 2;
+				SaveDataManager.score_data.mFloor = 21;
+			});
+			Assert.NotNull(GameObject.Find("WaterPlane(Clone)"));
+			DungeonResource resource = GameRun.World().getDungeonManager().GetComponent<DungeonResource>();
+			resource.createUnknownPlane(null);
+			resource.createWaterPlane(GameRun.World().getRootDungeon());
+			GameRun.Run("wait 1");
+			Assert.NotNull(GameObject.Find("WaterPlane(Clone)"));
+			Assert.Null(GameObject.Find("UnknownPlane(Clone)"));
+		}
+
 		[Fact]
 		public void CreatorGivesConnectedFloorsAndTheSameFloorForASeed()
 		{

@@ -57,6 +57,7 @@ public class DungeonResource : MonoBehaviour
 	{
 		if(mUnknownPlane){
 			Destroy(mUnknownPlane);
+			mUnknownPlane = null;
 		}
 	}
 
@@ -72,6 +73,7 @@ public class DungeonResource : MonoBehaviour
 	{
 		if(mWaterPlane){
 			Destroy(mWaterPlane);
+			mWaterPlane = null;
 		}
 	}
 
