@@ -58,6 +58,13 @@ namespace Tests
 			Assert.NotEqual(maps[0], maps[1]);
 		}
 
+		// 今の時刻は UTC の 1970 年からの秒数
+		[Fact]
+		public void CurrentRawTimeCountsSecondsSinceTheEpoch()
+		{
+			Assert.InRange(Util.GetCurrentRawTime() - System.DateTimeOffset.UtcNow.ToUnixTimeSeconds(), -2, 2);
+		}
+
 		[Fact]
 		public void PrintOrCtrlPWritesTheNextSnapshotInTheWorkingFolder()
 		{

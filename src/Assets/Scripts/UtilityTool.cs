@@ -213,7 +213,7 @@ public class Util {
 			
 			switch(i) 
 			{
-			case 0 : col.g = t; col.b = p; break;
+			case 0 : case 6 : col.g = t; col.b = p; break;
 			case 1 : col.r = q; col.b = p; break;
 			case 2 : col.r = p; col.b = t; break;
 			case 3 : col.r = p; col.g = q; break;
@@ -237,7 +237,7 @@ public class Util {
 	}
 
 	public static long GetCurrentRawTime() {
-		return (long)(new System.DateTime(1970, 1, 1, 0, 0, 0, 0) - System.DateTime.Now).TotalSeconds;
+		return (long)(System.DateTime.UtcNow - new System.DateTime(1970, 1, 1, 0, 0, 0, 0)).TotalSeconds;
 	}
 
 	//
@@ -338,7 +338,7 @@ public class UtilTimer {
 		return string.Format("{0}:{1:00}.{2:000}", mMin, mSec, mMilisec);
 	}
 	public string ToStringAdded( int msecp ) {
-		return string.Format("{0}:{1:00}.{2:000}", mMin, mSec, mMilisec + msecp);
+		return new UtilTimer( mRawTime + msecp ).ToString();
 	}
 
 	public void addSecond( float second ) {
