@@ -27,6 +27,7 @@ public class TitleManager : MonoBehaviour {
 	private string mMenuTextAll = string.Empty;
 	private Text mKeyConfigHint = null;
 	private int mSelect = 0;
+	private int mPrevSaveDataNum = 0;
 	private int mMenuMode = 0; //0: MainMenu, 1: LanguageSubMenu, 3: SaveDataSubMenu, 4: ConfigMenu, 5: GraphicMenu, 6: DeleteSaveDataMenu, 7: ConfirmDialog, -1: starting game, -2: loading assetbundle
 	private int mSubMenuMode = 0; // mMenuMode = 1: 0 (Language Config Page 1), 1 (Language Config Page 2)
 	private int mSelectMax = 0;
@@ -321,6 +322,7 @@ public class TitleManager : MonoBehaviour {
 			//SAVE DATA FOLDER SELECTED
 			}else if (mMenuMode == (int)EMenuMode.DeleteSaveDataMenu) {
 				if (mSelect < 3) {
+					mPrevSaveDataNum = SaveDataManager.config_data.mSaveDataNum;
 					SaveDataManager.config_data.mSaveDataNum = mSelect;
 					mMenuMode = (int)EMenuMode.ConfirmDialog;
 					mSelect = (int)EConfirmMenuMode.Cancel;
@@ -340,6 +342,7 @@ public class TitleManager : MonoBehaviour {
 					SaveDataManager.saveScoreData();
 					playSE(ESeID.Decide2);
 				}else{
+					SaveDataManager.config_data.mSaveDataNum = mPrevSaveDataNum;
 					playSE(ESeID.Cancel);
 				}
 
