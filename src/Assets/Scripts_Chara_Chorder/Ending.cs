@@ -76,7 +76,7 @@ public class Ending : MonoBehaviour
             {
                 break;
             }
-            yield return new WaitForFixedUpdate();
+            yield return null;
         }
 
         Master master = Util.GetComponentSafe<Master>("_Master");

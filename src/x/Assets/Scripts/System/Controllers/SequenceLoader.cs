@@ -35,6 +35,8 @@ public class SequenceLoader : MonoBehaviour
     //-----------------------------------------------------------
     private IEnumerator seq_enterScene(ESceneID id, bool no_fader = false /*プログラム側からの暗転が必要ならば*/)
     {
+        // 前のシーンの読み込み中はその完了を待つ
+        while (mIsLoading) { yield return null; }
         mIsLoading = true;
         mpMaster.beginSceneFader(no_fader /*フェードBGMも鳴らさない*/);
         yield return new WaitForSeconds(1f /*FadeInTime*/);

@@ -55,7 +55,7 @@ public class DebugEngine : MonoBehaviour
                         mDebugConsoleText = Util.GetComponentSafe<Text>(obj.transform, "DebugConsole");
                     }
                     // シーン切り替え時に消さない
-                    DontDestroyOnLoad(obj);
+                    DontDestroyOnLoad(engine);
                     obj.transform.SetParent(engine.transform);
                 }
             }
