@@ -155,6 +155,54 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ASeedGivesTheSameRandomMagic()
+		{
+			GameRun.Start(GameRun.NewDataDir(), "wait 1");
+			MagicGenerator generator = new MagicGenerator();
+			generator.init(ELanguage.JP);
+			Random.InitState(1);
+			Magic first = generator.generateRandom(false, EBasicElemental.None, 5);
+			Random.InitState(2);
+			Assert.Equal(first.mName, generator.generateRandom(false, EBasicElemental.None, 5).mName);
+		}
+
+		[Fact]
+		public void CombiningKeepsTheCastTimeDiscountOfTheBase()
+		{
+			GameRun.Start(GameRun.NewDataDir(), "wait 1");
+			MagicGenerator generator = new MagicGenerator();
+			generator.init(ELanguage.JP);
+			Magic meteor = generator.generateFromName("超の流星"), bubble = generator.generateFromName("清流の水泡");
+			Assert.Equal(2, meteor.mCastTime);
+			Magic slow = generator.combineMagic(meteor, bubble);
+			meteor.mCastTime = 0;
+			Assert.True(slow.mUseMP < generator.combineMagic(meteor, bubble).mUseMP);
+		}
+
+		[Fact]
+		public void CombiningPutsTheNewPrefixBeforeWhatFollowsTheOldOne()
+		{
+			GameRun.Start(GameRun.NewDataDir(), "wait 1");
+			MagicGenerator generator = new MagicGenerator();
+			generator.init(ELanguage.EN);
+			Magic fireball = generator.generateFromName("Burning Fireball");
+			Assert.Equal("frozen Fireball", generator.combineMagic(fireball, generator.generateFromName("frozen wave")).mName);
+		}
+
+		[Fact]
+		public void AnEaseOutEffectFliesToItsTargetAndChainsItsHit()
+		{
+			startFacingRight();
+			MagicManager magic = GameRun.World().getMagicManager();
+			EffectBase effect = Object.Instantiate(magic.pfMagicEffects[(int)EGraphicType.FireBall]).GetComponent<EffectBase>();
+			effect.cType = EEffectType.EaseOut;
+			effect.setChainEffect(EAlterEffectID.HitIce, new Vector3(26, 0, 33));
+			effect.init(magic, EDirec10.Right, new Vector3(22, 0, 33), new Vector3(26, 0, 33));
+			GameRun.Run("wait 30");
+			Assert.Contains("HitIce (26,0,33)", screen());
+		}
+
+		[Fact]
 		public void WideLaserStepsItsPatternFramesInTheRowOfItsColour()
 		{
 			// 威力 40 を超えると 3 行目 (16～23 コマ)

@@ -304,6 +304,10 @@ public class MagicGenerator
 		{
 			UnityEngine.Random.InitState((int)(Time.realtimeSinceStartup * 70.0f));
 		}
+		else
+		{
+			UnityEngine.Random.InitState(seed);
+		}
 		suffixInfo finalSuffix = null;
 		if ((int)element > 0 && (int)element < 16)
 		{
@@ -447,7 +451,7 @@ public class MagicGenerator
 		if (isGodElemental(magic.mElemental))
 		{
 			int bonus = Mathf.RoundToInt((float)magic.mPower / 10.0f);
-			if (bonus < 3) bonus = 4;
+			if (bonus < 4) bonus = 4;
 			magic.mPower += bonus;
 		}
 
@@ -903,8 +907,8 @@ public class MagicGenerator
 			string name = magic_base.mName;
 			if (magic_base.mPrefixName.Length > 0 && magic_base.mPrefixName != magic_base.mName)
 			{
-				int pos = name.LastIndexOf(magic_base.mPrefixName) + magic_base.mPrefixName.Length;
-				if (pos >= 0 && pos < name.Length)
+				int pos = name.LastIndexOf(magic_base.mPrefixName, StringComparison.CurrentCultureIgnoreCase) + magic_base.mPrefixName.Length;
+				if (pos >= magic_base.mPrefixName.Length && pos < name.Length)
 				{
 					name = name.Substring(pos);
 				}
@@ -1009,12 +1013,12 @@ public class MagicGenerator
 				sp_bonus = 1.0f;
 		}
 		magic.mUseMP = calcUseMP(magic, power_base, sp_bonus);
-		magic.mBaseUseMP = magic.mUseMP;
 		magic.mCastTime = magic_base.mCastTime;
 		if (magic.mCastTime > 0)
 		{
-			magic.mUseMP -= (magic.mCastTime == 2 ? 13 : 5);
+			magic.mUseMP = Mathf.Max(1, magic.mUseMP - (magic.mCastTime == 2 ? 13 : 5));
 		}
+		magic.mBaseUseMP = magic.mUseMP;
 
 		growMagic(magic, magic.mLevel);
 

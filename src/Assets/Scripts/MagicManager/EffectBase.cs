@@ -91,7 +91,7 @@ public class EffectBase : MonoBehaviour
 		else if (cType == EEffectType.Parabolic)
 		{
 			mVelocity = (dest - src) / cLife;
-			mVelocity.y = -(dest.y - src.y) + 0.5f * cLife * cLife * cGravity / cLife;
+			mVelocity.y = (dest.y - src.y) / cLife + 0.5f * cLife * cLife * cGravity / cLife;
 		}
 
 	}
@@ -130,7 +130,7 @@ public class EffectBase : MonoBehaviour
 			}
 		}
 
-		if (cType == EEffectType.Linear || cType == EEffectType.EaseIn)
+		if (cType == EEffectType.Linear || cType == EEffectType.EaseIn || cType == EEffectType.EaseOut)
 		{
 			if (cType == EEffectType.Linear)
 			{
@@ -139,6 +139,11 @@ public class EffectBase : MonoBehaviour
 			else if (cType == EEffectType.EaseIn)
 			{
 				mVelocity = Vector3.Lerp(mVelocity, mTargetVelocity, 0.1f);
+			}
+			else if (cType == EEffectType.EaseOut)
+			{
+				// 着弾地点の手前 2 で減速する
+				mVelocity = Vector3.Lerp(Vector3.zero, mTargetVelocity, (mDestination - mEffectEntity.position).magnitude * 0.5f);
 			}
 
 			mEffectEntity.position += mVelocity;

@@ -245,7 +245,7 @@ public class MagicManager : MonoBehaviour
             case EElemental.Fire:
                 return EAlterEffectID.HitFire;
             case EElemental.Weapon:
-                return EAlterEffectID.HitFire;
+                return EAlterEffectID.HitWeapon;
             case EElemental.Water:
                 return EAlterEffectID.HitWater;
             case EElemental.Ice:
