@@ -37,28 +37,37 @@ namespace Tests
 			Assert.False(sprite.GetComponent<Image>().enabled);
 		}
 
-		// 緩急つき (EaseInOut の Cube) でも最後は To で止まる
-		[Fact]
-		public void AnEaseInOutCubeTimelineEndsAtItsTargets()
+		// 1 秒の役者の絵に動きを付けて、frames だけ流す
+		static GameObject playSprite(System.Action<GameObject> animate, int frames)
 		{
 			EngineHost.Reset(GameRun.NewDataDir());
 			GameObject sprite = new GameObject("Sprite", typeof(Image), typeof(SMCUISpriteActor));
 			sprite.GetComponent<SMCUISpriteActor>().Duration = 1f;
-			SELLEZOAnimAlpha alpha = sprite.AddComponent<SELLEZOAnimAlpha>();
-			alpha.TweenType = SELLEZO.ETweenType.EaseInOut;
-			alpha.EaseType = EEaseType.Cube;
-			SELLEZOAnimSize size = sprite.AddComponent<SELLEZOAnimSize>();
-			size.TweenType = SELLEZO.ETweenType.EaseInOut;
-			size.EaseType = EEaseType.Cube;
-			size.To = new Vector3(200f, 100f, 0f);
+			animate(sprite);
 			GameObject timeline = new GameObject("Timeline");
 			sprite.transform.SetParent(timeline.transform, false);
 			SELLEZOManager manager = timeline.AddComponent<SELLEZOManager>();
 			EngineHost.Step();
 			manager.playAllThrough();
-			for (int i = 0; i < 70; i++) {
+			for (int i = 0; i < frames; i++) {
 				EngineHost.Step();
 			}
+			return sprite;
+		}
+
+		// 緩急つき (EaseInOut の Cube) でも最後は To で止まる
+		[Fact]
+		public void AnEaseInOutCubeTimelineEndsAtItsTargets()
+		{
+			GameObject sprite = playSprite(s => {
+				SELLEZOAnimAlpha alpha = s.AddComponent<SELLEZOAnimAlpha>();
+				alpha.TweenType = SELLEZO.ETweenType.EaseInOut;
+				alpha.EaseType = EEaseType.Cube;
+				SELLEZOAnimSize size = s.AddComponent<SELLEZOAnimSize>();
+				size.TweenType = SELLEZO.ETweenType.EaseInOut;
+				size.EaseType = EEaseType.Cube;
+				size.To = new Vector3(200f, 100f, 0f);
+			}, 70);
 			Assert.Equal(1f, sprite.GetComponent<CanvasGroup>().alpha);
 			Assert.Equal(new Vector2(200f, 100f), sprite.GetComponent<RectTransform>().sizeDelta);
 		}
@@ -67,22 +76,13 @@ namespace Tests
 		[Fact]
 		public void AnExpoFadeOutStartsFromItsFromAlpha()
 		{
-			EngineHost.Reset(GameRun.NewDataDir());
-			GameObject sprite = new GameObject("Sprite", typeof(Image), typeof(SMCUISpriteActor));
-			sprite.GetComponent<SMCUISpriteActor>().Duration = 1f;
-			SELLEZOAnimAlpha alpha = sprite.AddComponent<SELLEZOAnimAlpha>();
-			alpha.TweenType = SELLEZO.ETweenType.EaseIn;
-			alpha.EaseType = EEaseType.Expo;
-			alpha.From = 1f;
-			alpha.To = 0f;
-			GameObject timeline = new GameObject("Timeline");
-			sprite.transform.SetParent(timeline.transform, false);
-			SELLEZOManager manager = timeline.AddComponent<SELLEZOManager>();
-			EngineHost.Step();
-			manager.playAllThrough();
-			for (int i = 0; i < 30; i++) {
-				EngineHost.Step();
-			}
+			GameObject sprite = playSprite(s => {
+				SELLEZOAnimAlpha alpha = s.AddComponent<SELLEZOAnimAlpha>();
+				alpha.TweenType = SELLEZO.ETweenType.EaseIn;
+				alpha.EaseType = EEaseType.Expo;
+				alpha.From = 1f;
+				alpha.To = 0f;
+			}, 30);
 			Assert.InRange(sprite.GetComponent<CanvasGroup>().alpha, 0.9f, 1f);
 		}
 
