@@ -12,6 +12,15 @@ namespace Tests
 
 		static string screen() { return PlayerHost.ScreenPrint.Describe(); }
 
+		// ゲームを起こして魔法の生成器を用意する
+		static MagicGenerator startGenerator(ELanguage language)
+		{
+			GameRun.Start(GameRun.NewDataDir(), "wait 1");
+			MagicGenerator generator = new MagicGenerator();
+			generator.init(language);
+			return generator;
+		}
+
 		// 最初の階 (22,33) で右を向き、右の敵に魔法を撃つ
 		static Akari startFacingRight(System.Action edit = null)
 		{
@@ -147,9 +156,7 @@ namespace Tests
 		[Fact]
 		public void ANameGivesTheSameMagicInEveryRun()
 		{
-			GameRun.Start(GameRun.NewDataDir(), "wait 1");
-			MagicGenerator generator = new MagicGenerator();
-			generator.init(ELanguage.JP);
+			MagicGenerator generator = startGenerator(ELanguage.JP);
 			Magic toxic = generator.generateFromName("猛毒の爆炎");
 			Assert.Equal((12, 10, EArea.AREA2), (toxic.mPower, toxic.mUseMP, toxic.mArea));
 		}
@@ -157,9 +164,7 @@ namespace Tests
 		[Fact]
 		public void ASeedGivesTheSameRandomMagic()
 		{
-			GameRun.Start(GameRun.NewDataDir(), "wait 1");
-			MagicGenerator generator = new MagicGenerator();
-			generator.init(ELanguage.JP);
+			MagicGenerator generator = startGenerator(ELanguage.JP);
 			Random.InitState(1);
 			Magic first = generator.generateRandom(false, EBasicElemental.None, 5);
 			Random.InitState(2);
@@ -169,9 +174,7 @@ namespace Tests
 		[Fact]
 		public void CombiningKeepsTheCastTimeDiscountOfTheBase()
 		{
-			GameRun.Start(GameRun.NewDataDir(), "wait 1");
-			MagicGenerator generator = new MagicGenerator();
-			generator.init(ELanguage.JP);
+			MagicGenerator generator = startGenerator(ELanguage.JP);
 			Magic meteor = generator.generateFromName("超の流星"), bubble = generator.generateFromName("清流の水泡");
 			Assert.Equal(2, meteor.mCastTime);
 			Magic slow = generator.combineMagic(meteor, bubble);
@@ -182,9 +185,7 @@ namespace Tests
 		[Fact]
 		public void CombiningPutsTheNewPrefixBeforeWhatFollowsTheOldOne()
 		{
-			GameRun.Start(GameRun.NewDataDir(), "wait 1");
-			MagicGenerator generator = new MagicGenerator();
-			generator.init(ELanguage.EN);
+			MagicGenerator generator = startGenerator(ELanguage.EN);
 			Magic fireball = generator.generateFromName("Burning Fireball");
 			Assert.Equal("frozen Fireball", generator.combineMagic(fireball, generator.generateFromName("frozen wave")).mName);
 		}
