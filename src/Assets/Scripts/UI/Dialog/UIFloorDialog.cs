@@ -1,18 +1,27 @@
 using UnityEngine;
-using UnityEngine.UI;
 
-public class UIFontChanger : MonoBehaviour {
-    public float SpaceKO = 1.0f;
-    public float SpaceCH = 1.0f;
+public class UIFloorDialog : UIDialog
+{
+	private UIMultiNumber7 mFloorNum;
+	private GameObject mFloorUnit;
 
-	private void Start()
+	protected override void setupImpl()
 	{
-        // 代替フォント対応
-        SequenceData seq_data = SequenceData.GetInstance();
-        if(seq_data.hasAltFont()) {
-            Text cText = GetComponent<Text>();
-            cText.font = seq_data.getAltFont();
-            cText.lineSpacing = (seq_data.getLanguage() == ELanguage.KO) ? SpaceKO : SpaceCH;
-        }
+		mFloorNum = Util.GetComponentSafe<UIMultiNumber7>(transform, "FloorNum");
+		mFloorUnit = transform.Find("FloorUnit").gameObject;
+		mFloorNum.setup(
+			Util.GetComponentSafe<UIResourceManager>("UIManager"),
+			UINumberType.FloorNum, 40);
+	}
+
+	public void setFloor(int floor, ELanguage lang)
+	{
+		mFloorNum.setNumber(floor);
+		mFloorUnit.SetActive(lang == ELanguage.JP);
+	}
+
+	public void setScale(float scale)
+	{
+		mFloorNum.transform.localScale = Vector3.one * scale;
 	}
 }

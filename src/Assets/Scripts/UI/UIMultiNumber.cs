@@ -2,11 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 
-// 自動再生の効果音
-public class AutoAudio : MonoBehaviour
-{
-}
-
 // 複数桁の数字表示 (ダメージ): 桁ごとの子の画像に数字のスプライトを出す
 public class UIMultiNumber : MonoBehaviour
 {
