@@ -78,19 +78,19 @@ namespace SELLEZO
 		{
 			mState = EActorState.Wait;
 
-			for (var i = 0; i < 7; i++)
+			for (var i = 0; i < cAnimTypeMax; i++)
 			{
 				mpSELLEZOAnimatorArray[i] = new List<SELLEZOAnimator>();
 			}
 
-			var pc = GetComponents<SELLEZOAnimator>();
-			for (int i = 0, j = pc.Length; i < j; i++)
+			var animators = GetComponents<SELLEZOAnimator>();
+			for (int i = 0, j = animators.Length; i < j; i++)
 			{
-				pc[i].setup(this);
-				mpSELLEZOAnimatorArray[(int)pc[i].getAnimType()].Add(pc[i]);
+				animators[i].setup(this);
+				mpSELLEZOAnimatorArray[(int)animators[i].getAnimType()].Add(animators[i]);
 			}
 
-			for (var i = 0; i < 7; i++)
+			for (var i = 0; i < cAnimTypeMax; i++)
 			{
 				mpSELLEZOAnimatorArray[i].Sort(((r, l) => (int)((r.WaitTime + r.Duration - (l.WaitTime + l.Duration)) * 1000f)));
 			}
@@ -143,7 +143,7 @@ namespace SELLEZO
 
 		private void updateAllAnim(float time)
 		{
-			for (var i = 0; i < 7; i++)
+			for (var i = 0; i < cAnimTypeMax; i++)
 			{
 				for (int j = 0, k = mpSELLEZOAnimatorArray[i].Count; j < k; j++)
 				{
@@ -180,7 +180,7 @@ namespace SELLEZO
 
 			if (localTime >= 0)
 			{
-				for (var i = 0; i < 7; i++)
+				for (var i = 0; i < cAnimTypeMax; i++)
 				{
 					for (int j = 0, k = mpSELLEZOAnimatorArray[i].Count; j < k; j++)
 					{
@@ -269,7 +269,7 @@ namespace SELLEZO
 
 		protected SELLEZOActor mpParent;
 
-		protected List<SELLEZOAnimator>[] mpSELLEZOAnimatorArray = new List<SELLEZOAnimator>[7];
+		protected List<SELLEZOAnimator>[] mpSELLEZOAnimatorArray = new List<SELLEZOAnimator>[cAnimTypeMax];
 
 		protected EActorState mState;
 
