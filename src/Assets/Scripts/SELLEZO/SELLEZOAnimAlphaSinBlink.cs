@@ -17,7 +17,7 @@ namespace SELLEZO
 		public override void update(float time)
 		{
 			time -= WaitTime;
-			mGroup.alpha = (AlphaA + AlphaB) / 2f + Mathf.Abs(AlphaB - AlphaA) / 2f * Mathf.Cos(time * Speed * 2f * 3.1415927f);
+			mGroup.alpha = (AlphaA + AlphaB) / 2f + Mathf.Abs(AlphaB - AlphaA) / 2f * Mathf.Cos(time * Speed * 2f * Mathf.PI);
 		}
 
 		public SELLEZOAnimAlphaSinBlink()

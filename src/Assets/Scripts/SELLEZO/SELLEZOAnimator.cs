@@ -97,7 +97,7 @@ namespace SELLEZO
 				case ETweenType.Jump:
 					return from;
 				case ETweenType.SinCurve:
-					return (to - from) / 2f * Mathf.Sin(ratio * (float)Mathf.PI) + (to + from) / 2f;
+					return (to - from) / 2f * Mathf.Sin(ratio * Mathf.PI) + (to + from) / 2f;
 				default:
 					return from;
 			}
@@ -155,7 +155,7 @@ namespace SELLEZO
 				case ETweenType.Jump:
 					return from;
 				case ETweenType.SinCurve:
-					return (to - from) / 2f * Mathf.Sin(ratio * (float)Mathf.PI) + (to + from) / 2f;
+					return (to - from) / 2f * Mathf.Sin(ratio * Mathf.PI) + (to + from) / 2f;
 				default:
 					return from;
 			}
