@@ -12,14 +12,14 @@ namespace SELLEZO
 
 			mGroup = mpActor.GetComponent<CanvasGroup>();
 			mGroup.alpha = AlphaA;
-			this.cCycle = (Speed + Interval) * 2f;
+			mCycle = (Speed + Interval) * 2f;
 		}
 
 		public override void update(float time)
 		{
 			time -= WaitTime;
 
-			time = time % this.cCycle;
+			time = time % mCycle;
 
 			if (time < Speed)
 			{
@@ -53,6 +53,6 @@ namespace SELLEZO
 
 		public float Interval = 1f;
 
-		private float cCycle;
+		private float mCycle;
 	}
 }
