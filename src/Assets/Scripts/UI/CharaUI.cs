@@ -40,7 +40,7 @@ public class CharaUI : MonoBehaviour
 	private float mTargetBar = 1.0f;
 
 	// バフエフェクト.
-    private GameObject[] mBuffEffectList = new GameObject[24];
+    private GameObject[] mBuffEffectList = new GameObject[(int)EBuff.MAX];
 	
 	// アカリの術術者演出
 	private UIAnimatedImageEX[] mCastSoul = new UIAnimatedImageEX[3];
@@ -160,12 +160,12 @@ public class CharaUI : MonoBehaviour
     // バフ効果の開始と終了.
     public void showBuff( EBuff buff )
     {
-        mBuffEffectList[(int)buff] = (GameObject)Instantiate( mpResourceManager.getBuffEffect( buff ), mTransform, false );
+        mBuffEffectList[(int)buff] = Instantiate( mpResourceManager.getBuffEffect( buff ), mTransform, false );
     }
 
     public void deleteBuff( EBuff buff )
     {
-        if( (bool)mBuffEffectList[(int)buff] )
+        if( mBuffEffectList[(int)buff] )
         {
             Destroy( mBuffEffectList[(int)buff] );
         }
