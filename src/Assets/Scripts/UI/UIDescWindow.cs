@@ -36,14 +36,14 @@ public class UIDescWindow : MonoBehaviour
 
 		foreach (UIController controller in upper.GetComponents<UIController>())
 		{
-			if (controller.ControllerID == 1201)
+			if (controller.ControllerID == (int)UIAnimID.UIDescOff)
 			{
 				mUpperEnd = controller;
 			}
 		}
 		foreach (UIController controller in below.GetComponents<UIController>())
 		{
-			if (controller.ControllerID == 1201)
+			if (controller.ControllerID == (int)UIAnimID.UIDescOff)
 			{
 				mBelowEnd = controller;
 			}
