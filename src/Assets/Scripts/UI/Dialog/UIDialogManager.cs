@@ -97,7 +97,7 @@ public class UIDialogManager : MonoBehaviour
         default:                      prefab = pfDialogOK;    break;
         }
 		
-        GameObject dialog = Instantiate(prefab, mUIRootCommon, false) as GameObject;
+        GameObject dialog = Instantiate(prefab, mUIRootCommon, false);
         mCurrentDialog = dialog.GetComponent<UIDialog>();
         // メッセージを差し込む
         mCurrentDialog.setText(message);
