@@ -61,15 +61,11 @@ public class UIMessages : MonoBehaviour
 	
 	public string getReplacedMessage(int id, string text)
 	{
-		string str = mMessages[id];
-		
-		return str.Replace("###", text);
+		return mMessages[id].Replace("###", text);
 	}
 	
 	public string getReplacedMessage2(int id, string text, string text2)
 	{
-		string str = mMessages[id];
-		
-		return str.Replace("#1#", text).Replace("#2#", text2);
+		return mMessages[id].Replace("#1#", text).Replace("#2#", text2);
 	}
 }
