@@ -299,8 +299,8 @@ public class UI2DMap : MonoBehaviour {
 		}
 		
 		//NPC位置
-		int fdif = mMapEnemies.Count - mpCharaManager.getEnemyNum();
-		if(fdif != 0) adjustEnemyBlock(fdif);
+		int enemy_dif = mMapEnemies.Count - mpCharaManager.getEnemyNum();
+		if(enemy_dif != 0) adjustEnemyBlock(enemy_dif);
 		for( int i = 0, imax = mpCharaManager.getEnemyNum(); i < imax; ++i )
 		{
 			if( !mIsHidden || mpCharaManager.getEnemy(i).getAkariDistance() <= viewdistance )
@@ -310,15 +310,15 @@ public class UI2DMap : MonoBehaviour {
 		}
 		
 		//フレンド分、ブロックの数を補正
-		int ndif = mMapFriends.Count - mpCharaManager.getFriendNum();
-		if(ndif != 0) adjustFriendBlock(ndif);
+		int friend_dif = mMapFriends.Count - mpCharaManager.getFriendNum();
+		if(friend_dif != 0) adjustFriendBlock(friend_dif);
 		for( int i = 0, imax = mpCharaManager.getFriendNum(); i < imax; ++i )
 		{
 			mMapFriends[i].TF.localPosition = getMapPos( mpCharaManager.getFriend(i).getPosition() );
 		}
 		
-		int idif = mMapItems.Count - mpWorld.getItemManager().getFloorItemNum();
-		if(idif != 0) adjustItemBlock(idif);
+		int item_dif = mMapItems.Count - mpWorld.getItemManager().getFloorItemNum();
+		if(item_dif != 0) adjustItemBlock(item_dif);
 		
 		
 		ItemManager itemmanager = mpWorld.getItemManager();
