@@ -23,7 +23,7 @@ public class UIController : MonoBehaviour
 	Image mImage;
 
 	//-------------------------------------------------------------------
-	const int cTaskMax = 10;
+	const int cTaskMax = (int)TweenTask._TASK_END;
 	List<UITween>[] TweenList = new List<UITween>[cTaskMax];
 
 	UITween[] AllTweenList;
