@@ -16,8 +16,7 @@ public class UIAnimManager : MonoBehaviour
 	{
 		foreach(GameObject entity in UIColletion)
 		{
-			UIController[] ctrl = entity.GetComponents<UIController>();
-			mControllerList.AddRange(ctrl);
+			mControllerList.AddRange(entity.GetComponents<UIController>());
 		}
 	}
 
