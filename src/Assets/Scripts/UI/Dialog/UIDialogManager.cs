@@ -127,15 +127,15 @@ public class UIDialogManager : MonoBehaviour
             yield break;
         }
 
-		TouchInput mTouch = mpWorld.getAkari().getTouchInput();
+		TouchInput touch = mpWorld.getAkari().getTouchInput();
 		
 		Rect br = mCurrentDialog.getButtonOK().getTransform().rect;
 		Rect2D button_ok = new Rect2D((int)br.xMin - 20, (int)br.yMin - 20, (int)br.width + 40, (int)br.height + 40);
-		button_ok.translate((int)(mTouch.getSWRatio() * mCurrentDialog.getButtonOK().getTransform().position.x), (int)(mTouch.getSHRatio() * mCurrentDialog.getButtonOK().getTransform().position.y));
+		button_ok.translate((int)(touch.getSWRatio() * mCurrentDialog.getButtonOK().getTransform().position.x), (int)(touch.getSHRatio() * mCurrentDialog.getButtonOK().getTransform().position.y));
    
 		// ウインドウが閉じられるタッチ座標
-        float cWindowMin = mTouch.getSHRatio() * mCurrentDialog.transform.position.y - (128.0f);
-        float cWindowMax = mTouch.getSHRatio() * mCurrentDialog.transform.position.y + (147.0f);
+        float window_min = touch.getSHRatio() * mCurrentDialog.transform.position.y - (128.0f);
+        float window_max = touch.getSHRatio() * mCurrentDialog.transform.position.y + (147.0f);
 			
 		while(true)
 		{
@@ -148,9 +148,9 @@ public class UIDialogManager : MonoBehaviour
                 bool decide = false;
                 bool cancel = false;
                             
-                Vector2 press = mTouch.getPressPositionBased();
+                Vector2 press = touch.getPressPositionBased();
                 
-                if(mTouch.isPressing()) {
+                if(touch.isPressing()) {
                     // OKボタン押し中表示
                     if(mCurrentDialog.getDialogType() == EDialogType.DialogOK || button_ok.isHit(new Point2D(press))) {
                         mCurrentDialog.getButtonOK().setScale(new Vector3(1.2f,1.2f,1f));
@@ -158,10 +158,10 @@ public class UIDialogManager : MonoBehaviour
                         mCurrentDialog.getButtonOK().setScale(Vector3.one);
                     }
                     
-                } else if(mTouch.isReleased()) {	//タッチ終了
+                } else if(touch.isReleased()) {	//タッチ終了
 					if(mCurrentDialog.getDialogType() == EDialogType.DialogOK || button_ok.isHit(new Point2D(press))) {
 						decide = true;
-					} else if(press.y < cWindowMin || press.y > cWindowMax) {
+					} else if(press.y < window_min || press.y > window_max) {
 						cancel = true;
                     }
                 } else {
@@ -203,17 +203,17 @@ public class UIDialogManager : MonoBehaviour
 	private IEnumerator dialogFloorSelect()
 	{
 		// クリア階層を超えないように電卓ダイアログの最大値と現在値を設定
-		int cMaxFloor = Mathf.Min(SaveDataManager.score_data.mMaxFloor, 99);
-		int cMinFloor = 1;
+		int max_floor = Mathf.Min(SaveDataManager.score_data.mMaxFloor, 99);
+		int min_floor = 1;
 		int floor = ((SaveDataManager.score_data.mMaxFloor / 4) * 4);
 		floor = Mathf.Clamp(floor, 4, 100);
 
-		TouchInput mTouch = mpWorld.getAkari().getTouchInput();
+		TouchInput touch = mpWorld.getAkari().getTouchInput();
 		Rect2D button_ok = new Rect2D(298, 468, 100, 200);
 		
         // ウインドウが閉じられるタッチ座標
-        float cWindowMin = mCurrentDialog ? mTouch.getSHRatio() * mCurrentDialog.transform.position.y - (128.0f) : 0.0f;
-        float cWindowMax = mCurrentDialog ? mTouch.getSHRatio() * mCurrentDialog.transform.position.y + (147.0f) : 0.0f;
+        float window_min = mCurrentDialog ? touch.getSHRatio() * mCurrentDialog.transform.position.y - (128.0f) : 0.0f;
+        float window_max = mCurrentDialog ? touch.getSHRatio() * mCurrentDialog.transform.position.y + (147.0f) : 0.0f;
 
 		// 条件が揃わなくなるまでループ
 		UIFloorDialog dialog = mCurrentDialog as UIFloorDialog;
@@ -231,8 +231,8 @@ public class UIDialogManager : MonoBehaviour
 			bool is_decide = false;
 			bool is_cancel = false;
 			
-			Vector2 press = mTouch.getPressPositionBased();
-			if(mTouch.isPressing()) {
+			Vector2 press = touch.getPressPositionBased();
+			if(touch.isPressing()) {
 				// OKボタン押し中表示
 				if(button_ok.isHit(new Point2D(press))) {
 					dialog.setScale(1.2f);
@@ -240,10 +240,10 @@ public class UIDialogManager : MonoBehaviour
 					dialog.setScale(1.0f);
 				}
 				
-			} else if(mTouch.isReleased()) {	//タッチ終了
+			} else if(touch.isReleased()) {	//タッチ終了
 				if(button_ok.isHit(new Point2D(press))) {
 					is_decide = true;
-				} else if(press.y < cWindowMin || press.y > cWindowMax) {
+				} else if(press.y < window_min || press.y > window_max) {
 					is_cancel = true;
 				} else {
 					if(press.x < 320) {
@@ -264,7 +264,7 @@ public class UIDialogManager : MonoBehaviour
 			if((floor + offset >= 0) && (floor + offset <= SaveDataManager.score_data.mMaxFloor) && (floor + offset <= 100)) {
 				floor += offset;
 			}
-			dialog.setFloor(Mathf.Clamp(floor, cMinFloor, cMaxFloor), mpWorld.getLang());
+			dialog.setFloor(Mathf.Clamp(floor, min_floor, max_floor), mpWorld.getLang());
 
 			if(is_decide) {
 				mpAudio.playSE(ESeID.Decide);
@@ -281,7 +281,7 @@ public class UIDialogManager : MonoBehaviour
 		}
 		
 		// 戻し値設定
-		mLastNumber = floor < 0 ? -1 : Mathf.Clamp(floor, cMinFloor, cMaxFloor);
+		mLastNumber = floor < 0 ? -1 : Mathf.Clamp(floor, min_floor, max_floor);
 		
 		yield return null;
 		yield return null;
