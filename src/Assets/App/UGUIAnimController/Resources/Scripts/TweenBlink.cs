@@ -39,11 +39,11 @@ public class TweenBlink : UITween
 	//-------------------------------------------------------------------
 	protected override void updateImpl()
 	{
-		bool mIsEnable = true;
+		bool flip = true;
 
 		if(Time.time >= mNext) {
 			mNext = Time.time + Interval;
-			mIsEnabled ^= mIsEnable;
+			mIsEnabled ^= flip;
 			if(mRenderer) {
 				mRenderer.enabled = mIsEnabled;
 			}
