@@ -28,8 +28,8 @@ public class BasicStatus
 	public EEnemyID Evolusion;
 
 	public int[] DropItem = new int[3];
-	public int[] BuffState = new int[24];
-	public float[] ElementBonus = new float[5];
+	public int[] BuffState = new int[(int)EBuff.MAX];
+	public float[] ElementBonus = new float[(int)EElemental.NumOf];
 
 	public BasicStatus()
 	{ }
@@ -50,9 +50,9 @@ public class BasicStatus
 		for (int i = 0; i < 3; ++i)
 			DropItem[i] = -1;
 		Evolusion = EEnemyID.Invalid;
-		for (int i = 0; i < 24; ++i)
+		for (int i = 0; i < (int)EBuff.MAX; ++i)
 			BuffState[i] = 0;
-		for (int i = 0; i < 5; ++i)
+		for (int i = 0; i < (int)EElemental.NumOf; ++i)
 			ElementBonus[i] = 1.0f;
 	}
 	public void copyFrom(BasicStatus src)
@@ -74,9 +74,9 @@ public class BasicStatus
 		for (int i = 0; i < 3; ++i)
 			DropItem[i] = src.DropItem[i];
 		Evolusion = src.Evolusion;
-		for (int i = 0; i < 24; ++i)
+		for (int i = 0; i < (int)EBuff.MAX; ++i)
 			BuffState[i] = src.BuffState[i];
-		for (int i = 0; i < 5; ++i)
+		for (int i = 0; i < (int)EElemental.NumOf; ++i)
 			ElementBonus[i] = src.ElementBonus[i];
 	}
 

@@ -777,7 +777,7 @@ public class Akari : CharaBase {
     mStatus.Reversal = 0;
     mStatus.Element = EElemental.None;
     mStatus.WeakElement = EElemental.None;
-    for ( int n = 0; n < 5; n++ ) { mStatus.ElementBonus[ n ] = 1f; }
+    for ( int n = 0; n < (int)EElemental.NumOf; n++ ) { mStatus.ElementBonus[ n ] = 1f; }
     if ( isBuffed( EBuff.Strength ) ) { mStatus.Attack = mStatus.BuffState[ 19 ] / 2; }
     adjustEquipItem();
     if ( mStatus.MaxMP > 999 ) { mStatus.MaxMP = 999; }
