@@ -1108,14 +1108,14 @@ public class CharaBase : MonoBehaviour
 				break;
 
 			case ESpecial.Crazy:
-				if( Random.Range( 0, 100 ) < cDebuffChanceResist ){ caster.gainMP( (int)((float)-getLastDamage()/Random.Range(2.0f,4.0f)), false, true ); }
+				if( Random.Range( 0, 100 ) < 10 ){ caster.gainMP( (int)((float)-getLastDamage()/Random.Range(2.0f,4.0f)), false, true ); }
 				break;
 
 			case ESpecial.Push:
 			if( getStatus().hasReversal( EBuff.Stun ) || getStatus().hasResistance( EBuff.Stun ) ){ break; }
 			
 
-			if( magic.mArea == EArea.AREA3 ) { setPush( getPosition() + GameUtil.GetHVFromEDirec( (EDirec10)Random.Range( 1, cDebuffChanceResist ) ) ); }
+			if( magic.mArea == EArea.AREA3 ) { setPush( getPosition() + GameUtil.GetHVFromEDirec( (EDirec10)Random.Range( 1, 10 ) ) ); }
 				else { setPush( getPosition() + GameUtil.GetHVFromEDirec( caster.mDirec ) ); }
 				break;
 
@@ -1217,8 +1217,8 @@ public class CharaBase : MonoBehaviour
 		if( getStatus().hasResistance( buff ) ){ chance = cDebuffChanceResist; }
 		else if( buff == EBuff.Blitz ) { chance = 100; }
 		else if( buff == EBuff.Sleep ){ chance = cDebuffChanceSleep; }
-		else if( buff == EBuff.Stun || buff == EBuff.Freeze || buff == EBuff.Silence ) { chance = 20; }
-		if( is_pbuff ) { chance += 20; }
+		else if( buff == EBuff.Stun || buff == EBuff.Freeze || buff == EBuff.Silence ) { chance = cDebuffChanceDiff; }
+		if( is_pbuff ) { chance += cDebuffAddChance; }
 
 		if( checkBuffImpl( buff ) ) { chance = 100; }
 
@@ -1696,7 +1696,7 @@ public class CharaBase : MonoBehaviour
 		Item item = getItem( index );
 		removeItem( index );
 		mpWorld.getItemManager().throwItem( item, getPosition(), GameUtil.GetHVFromEDirec( mDirec ) );
-		getCharaManager().setAttackWait( cDebuffChanceSleep );
+		getCharaManager().setAttackWait( 30 );
 		endTurn();
 	}
 
