@@ -697,7 +697,7 @@ public class CharaBase : MonoBehaviour
 	{
 		//表示しているスプライトをスクロールさせている
 		getMaterial().mainTextureOffset = new Vector2( cAnimBaseSize * (mImageID % cImageRow),
-													  -0.0625f * (mImageID / cImageRow) );
+													  -cAnimBaseSize * (mImageID / cImageRow) );
 	}
 
 	/// <summary>
@@ -966,7 +966,7 @@ public class CharaBase : MonoBehaviour
 		int count = mIsDoubleHit ? 2 : 1;
 		for( int c = 0; c < count; ++c )
 		{
-			for( int i = 0; i < 5; ++i )
+			for( int i = 0; i < Magic.cSpecialMax; ++i )
 			{
 				if( magic.mSpecial[i] != ESpecial.Invalid ) { mReservedSpecial.Add( new ReserveSP( magic.mSpecial[i], caster, magic, set_debuff ) ); }
 			}
@@ -1195,7 +1195,7 @@ public class CharaBase : MonoBehaviour
 		mReservedSpecial.Clear();
 
 		bool set_debuff = magic.hasSpecial( ESpecial.Debuff ) || caster.getEquipItem() == EItemID.EnvyCross;
-		for( int i = 0; i < 5; ++i )
+		for( int i = 0; i < Magic.cSpecialMax; ++i )
 		{
 			if( magic.mSpecial[i] != ESpecial.Invalid ) { mReservedSpecial.Add( new ReserveSP( magic.mSpecial[i], caster, magic, set_debuff ) ); }
 		}
