@@ -383,7 +383,7 @@ public class Akari : CharaBase {
       }
       if ( mStatus.MP < mStatus.MaxMP && mStatus.HP > 0f ) {
         if ( getDungeonManager().getTurn() % cDefaultHealSpeed == 0 && getStatus().MP > 0 ) {
-          float heal_speed = cMagicStoneFlickDistance / ( mStatus.MaxMP * cHPMPConvertRatio );
+          float heal_speed = 100.0f / ( mStatus.MaxMP * cHPMPConvertRatio );
           int progress_speed = ( hasBadgePower( EItemID.CoolBadge ) ? 2 : 1 );
           if ( !isBuffed( EBuff.Burned ) ) {
             mStatus.MP += progress_speed;
@@ -729,12 +729,12 @@ public class Akari : CharaBase {
     if ( getDungeonManager().getDungeonID() == 0 ) {
       if ( enemy_level >= getStatus().Level + 3 ) { gainexp = cLevelUpEXP; }
       else if ( enemy_level >= getStatus().Level + 2 ) { gainexp = 4000; }
-      else if ( enemy_level < getStatus().Level - 3 ) { gainexp = cMagicLevelUpEXP; }
+      else if ( enemy_level < getStatus().Level - 3 ) { gainexp = 100; }
       else if ( enemy_level < getStatus().Level ) { gainexp = 250; }
     } else {
       if ( enemy_level >= getStatus().Level + 15 ) { gainexp = cLevelUpEXP; }
       else if ( enemy_level >= getStatus().Level + 5 ) { gainexp = 4000; }
-      else if ( enemy_level < getStatus().Level - 2 ) { gainexp = cMagicLevelUpEXP; }
+      else if ( enemy_level < getStatus().Level - 2 ) { gainexp = 100; }
       else if ( enemy_level < getStatus().Level ) { gainexp = 250; }
     }
     if ( mEquipItem == EItemID.ShugyouCross ) { gainexp = (int)( gainexp * 1.1f ); }
@@ -748,7 +748,7 @@ public class Akari : CharaBase {
     if ( mStatus.EXP < 0 ) { mStatus.EXP = 0; }
     adjustStatus();
     if ( mStatus.MP <= 0 ) { setNormalColor(); }
-    mStatus.HP = Mathf.Min( mStatus.MaxHP, mStatus.HP + cMagicStoneFlickDistance );
+    mStatus.HP = Mathf.Min( mStatus.MaxHP, mStatus.HP + 100.0f );
     mStatus.MP = mStatus.MaxMP;
     cureAllImpl( false );
     mLevelUpEffect = mUI.emitAkariAlterEffect( EAkariAlter.LevelUp );
@@ -767,9 +767,9 @@ public class Akari : CharaBase {
     adjustBadgePower();
     mStatus.MaxMP = GetMaxMPFromLevel( mStatus.Level );
     mStatus.MaxHP = cMaxHP * 50;
-    if ( hasBadgePower( EItemID.SoulBadge ) ) { mStatus.MaxHP += cMagicLevelUpEXP; }
-    if ( hasBadgePower( EItemID.SoulBadge2 ) ) { mStatus.MaxHP += cMagicLevelUpEXP; }
-    if ( hasBadgePower( EItemID.SoulBadge3 ) ) { mStatus.MaxHP += cMagicLevelUpEXP; }
+    if ( hasBadgePower( EItemID.SoulBadge ) ) { mStatus.MaxHP += 100; }
+    if ( hasBadgePower( EItemID.SoulBadge2 ) ) { mStatus.MaxHP += 100; }
+    if ( hasBadgePower( EItemID.SoulBadge3 ) ) { mStatus.MaxHP += 100; }
     if ( hasBadgePower( EItemID.KnowBadge ) ) { knowAll(); }
     mStatus.Attack = 3;
     mStatus.Defense = 0;
@@ -809,7 +809,7 @@ public class Akari : CharaBase {
       case EItemID.SlothCross: break;
       case EItemID.LustCross: break;
       case EItemID.WrathCross: getStatus().Attack = 55; break;
-      case EItemID.GluttonyCross: getStatus().MaxMP = (int)(getStatus().MaxMP*cCrossElementBonus); break;
+      case EItemID.GluttonyCross: getStatus().MaxMP = (int)(getStatus().MaxMP*1.2f); break;
       case EItemID.EnvyCross:  break;
       case EItemID.AvariceCross:break;
       case EItemID.StubbornCross: getStatus().Resistance = uint.MaxValue; break;
@@ -858,7 +858,7 @@ public class Akari : CharaBase {
     mCurrentMagic = magic;
     if ( mCurrentMagic == null ) { return false; }
     if ( !is_magicite && !mIsVillageMode ) {
-      if ( magic.hasSpecial( ESpecial.Heal ) ) { if ( mStatus.HP < magic.mUseMP * cMagicLevelUpEXP ) { return false; } mStatus.HP -= magic.mUseMP * cMagicLevelUpEXP; }
+      if ( magic.hasSpecial( ESpecial.Heal ) ) { if ( mStatus.HP < magic.mUseMP * 100 ) { return false; } mStatus.HP -= magic.mUseMP * 100; }
       else {
         int current_usemp = getCurrentUseMP( mCurrentMagic.mUseMP );
         if ( mStatus.MP <= current_usemp ) { return false; }
