@@ -4,7 +4,7 @@ using System.Collections;
 public class Akari : CharaBase {
   private CharaInput mInput;
   private Magic[] mMagicSlot = new Magic[cMagicSlotMax];
-  private bool[] mItemIdentified = new bool[98];
+  private bool[] mItemIdentified = new bool[(int)EItemID.UnknownItemMax];
   private bool mIsAlerted = false;
   private bool mIsAlertedWalk = false;
   private bool mIsFreezed = false;
@@ -127,7 +127,7 @@ public class Akari : CharaBase {
         setAttackAnim();
         return;
       } else {
-        getCharaManager().setAttackWait( 60 );
+        getCharaManager().setAttackWait( cCastWaitFrame );
         endTurn();
         return;
       }
@@ -524,7 +524,7 @@ public class Akari : CharaBase {
     mUI.setVisibleUIRoot2D( false );
     mUI.setVisibleUIRootMap( false );
     if ( clear_item ) {
-      if ( hasBadgePower( EItemID.UnknownItemMax ) ) {
+      if ( hasBadgePower( EItemID.MemoryBadge ) ) {
         mItems.RemoveAll( (Item i) => i.data.type < EItemType.None );
       } else { mItems.Clear(); }
     }
@@ -606,7 +606,7 @@ public class Akari : CharaBase {
     mUI.updateMagicStone();
   }
   void updateDamageMotion() {
-    float mixeds = Mathf.Lerp( cDamageShake, 0, Util.GetRatio( 35 - mDamageTime, 20 ) );
+    float mixeds = Mathf.Lerp( cDamageShake, 0, Util.GetRatio( cDamageFrame - mDamageTime, cDamageMotionFrame ) );
     mOuterOffset = new Vector3( mixeds * UnityEngine.Random.Range( -1, 2 ), 0, mixeds * UnityEngine.Random.Range( -1, 2 ) );
     updatePosition();
     mDamageTime--;
@@ -778,7 +778,7 @@ public class Akari : CharaBase {
     mStatus.Element = EElemental.None;
     mStatus.WeakElement = EElemental.None;
     for ( int n = 0; n < (int)EElemental.NumOf; n++ ) { mStatus.ElementBonus[ n ] = 1f; }
-    if ( isBuffed( EBuff.Strength ) ) { mStatus.Attack = mStatus.BuffState[ 19 ] / 2; }
+    if ( isBuffed( EBuff.Strength ) ) { mStatus.Attack = mStatus.BuffState[ (int)EBuff.Strength ] / 2; }
     adjustEquipItem();
     if ( mStatus.MaxMP > 999 ) { mStatus.MaxMP = 999; }
     if ( mStatus.MP > mStatus.MaxMP ) { mStatus.MP = mStatus.MaxMP; }
@@ -870,7 +870,7 @@ public class Akari : CharaBase {
     if ( !from_menu ) {
       if ( hasBadgePower( EItemID.AmplifyBadge ) && !mIsVillageMode ) {
         magic.mEXP += ( magic.hasSpecial( ESpecial.Heal ) ) ? magic.mPower / 2 : magic.mUseMP;
-        if ( magic.mEXP >= cMagicLevelUpEXP + ( magic.mLevel * 10 ) && magic.mLevel < magic.mMaxLevel ) {
+        if ( magic.mEXP >= cMagicLevelUpEXP + ( magic.mLevel * cMagicLevelUpEXPEach ) && magic.mLevel < magic.mMaxLevel ) {
           magic.mLevel++;
           magic.mEXP = 0;
           getAudio().playSE( ESeID.MagicCharge );
