@@ -216,7 +216,7 @@ public class Enemy : CharaBase
         mStrengthBonus = 0;
         if (isBuffed( EBuff.Strength ) )
         {
-            mStrengthBonus = mStatus.BuffState[19] / 2;
+            mStrengthBonus = mStatus.BuffState[(int)EBuff.Strength] / 2;
             mStatus.Attack += mStrengthBonus;
         }
 
@@ -537,7 +537,7 @@ public class Enemy : CharaBase
     // ダメージ中の動作を制御する
     private void updateDamageMotion()
     {
-        float damage = Mathf.Lerp( cDamageShake, 0, Util.GetRatio( (35-mDamageTime), 20 ) );
+        float damage = Mathf.Lerp( cDamageShake, 0, Util.GetRatio( (cDamageFrame-mDamageTime), cDamageMotionFrame ) );
         mOuterOffset = new Vector3( damage * Random.Range( -1, 2 ), 0, damage * Random.Range( -1, 2 ) );
         updatePosition();
 

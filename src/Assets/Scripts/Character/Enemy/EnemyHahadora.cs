@@ -66,7 +66,7 @@ public class EnemyHahadora : Enemy
 				};
 			}
 			getCharaManager().tryCreateEnemy (slist [UnityEngine.Random.Range (0, 4)], getFront (1));
-			if ((int)mEnemyID >= 57) {
+			if (mEnemyID >= EEnemyID.HahadoragoraB) {
 				getCharaManager().tryCreateEnemy (slist [UnityEngine.Random.Range (0, 4)], getFront (-1));
 			}
 			getAudio ().playSE (ESeID.Smoke);
