@@ -473,8 +473,7 @@ public class CharaManager : MonoBehaviour
 			(id >= EEnemyID.MartaAndRiFrenzied && id <= EEnemyID.Wanderer ? ECharacterType.Boss : ECharacterType.Enemy));
 		enemy.setPos (pos);
 		enemy.setParent(mpWorld.getRootField());
-        bool isBoss = enemy.isBoss();
-        enemy.setAnimData(isBoss ? (id >= EEnemyID.Majo_Sigh ? (int)EChipSetID.Majo : (int)EChipSetID.Boss00) : (int)getEnemyData(id).ObjID);
+        enemy.setAnimData(enemy.isBoss() ? (id >= EEnemyID.Majo_Sigh ? (int)EChipSetID.Majo : (int)EChipSetID.Boss00) : (int)getEnemyData(id).ObjID);
 		
 		// UIバインド
 		Transform info = mpWorld.getUIManager().createCharaUI();
@@ -491,8 +490,7 @@ public class CharaManager : MonoBehaviour
 	
 	public Enemy tryCreateEnemy(EEnemyID id, Point2D pos)
 	{
-		bool ret = getEmptyAround(ref pos);
-		if (ret) {
+		if (getEmptyAround(ref pos)) {
 			return createEnemy(id, pos);
 		}
 		else {
@@ -571,9 +569,9 @@ public class CharaManager : MonoBehaviour
 		enemy.init(this, mCurrentCharaID++, getEnemyData(id).Name, ECharacterType.Friend);
 		enemy.setPos (pos);
 		enemy.setParent(mpWorld.getRootField());
-        int setAnimDataType = (id >= EEnemyID.Majo_Sigh && id <= EEnemyID.Wanderer) ? (int)EChipSetID.Majo : enemy.isBoss() ? (int)EChipSetID.Boss00 : (int)getEnemyData(id).ObjID;
-        if (setAnimDataType >= mEnemyAnimData.Length) { setAnimDataType = mEnemyAnimData.Length - 1; }
-        enemy.setAnimData(setAnimDataType);
+        int anim_index = (id >= EEnemyID.Majo_Sigh && id <= EEnemyID.Wanderer) ? (int)EChipSetID.Majo : enemy.isBoss() ? (int)EChipSetID.Boss00 : (int)getEnemyData(id).ObjID;
+        if (anim_index >= mEnemyAnimData.Length) { anim_index = mEnemyAnimData.Length - 1; }
+        enemy.setAnimData(anim_index);
 
 		// UIバインド
 		Transform info = mpWorld.getUIManager().createCharaUI();
