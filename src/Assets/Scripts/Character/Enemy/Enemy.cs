@@ -470,7 +470,7 @@ public class Enemy : CharaBase
             {
                 if (getStatus().DropItem[i] >= 0)
                 {
-                    drop_item = getWorld().getItemManager().createItem( (EItemID)getStatus().DropItem[i], (Magic)null );
+                    drop_item = getWorld().getItemManager().createItem( (EItemID)getStatus().DropItem[i], null );
                     break;
                 }
             }

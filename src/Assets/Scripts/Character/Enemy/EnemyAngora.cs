@@ -47,7 +47,7 @@ public class EnemyAngora : Enemy
             if( isCastReady(6) && Util.ODDS100(20) )
             {
                 mAttackMode = 1;
-                castCharge( (Magic)null, 2 );
+                castCharge( null, 2 );
                 return true;
             }
         }
@@ -58,12 +58,12 @@ public class EnemyAngora : Enemy
                 if( Util.ODDS100(50) )
                 {
                     mAttackMode = 2;
-                    castCharge( (Magic)null, 2 );
+                    castCharge( null, 2 );
                 }
                 else
                 {
                     mAttackMode = 3;
-                    castCharge( (Magic)null, 3 );
+                    castCharge( null, 3 );
                 }
                 return true;
             }

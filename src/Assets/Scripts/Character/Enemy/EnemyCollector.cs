@@ -112,8 +112,7 @@ public class EnemyCollector : Enemy
 			Enemy target = getCharaManager().findNearEnemy (getPosition (), 2, getID ());
 			if (target != null) {
 				Point2D pos = mpAkari.getFront (1);
-				bool result = getCharaManager().getEmptyAround (ref pos);
-				if (result) {
+				if (getCharaManager().getEmptyAround (ref pos)) {
 					lookAkari ();				
 					getMagicManager().emitAlterEffect (EAlterEffectID.SmokeWhite, target.getPositionDirect ());
 					target.setPos (pos);
