@@ -201,14 +201,14 @@ public class EnemyBossCoacher : Enemy
         {
             mUI.showArea(getPosition(), getDirec(), mCurrentMagic.mArea, true, false);
         } else if (mAttackMode >= 2 ) {
-            int tmp = GameUtil.GetDistanceSkew(getPosition(), mpAkari.getPosition());
-            if (tmp <= 2 && !select_meteor) {
+            int distance = GameUtil.GetDistanceSkew(getPosition(), mpAkari.getPosition());
+            if (distance <= 2 && !select_meteor) {
                 mUI.showArea(getPosition(), getDirec(), EArea.AREA2, true, false);
             }
-            else if (tmp <= 3 && select_meteor) {
+            else if (distance <= 3 && select_meteor) {
                 mUI.showArea(getPosition(), getDirec(), EArea.FORWARD, true, false);
             }
-            else if (tmp <= 4) {
+            else if (distance <= 4) {
                 mUI.showArea(getPosition(), getDirec(), EArea.THROW, true, false);
             }
 			else if (getStatus().MP < getStatus().MaxMP / 3)
@@ -224,7 +224,7 @@ public class EnemyBossCoacher : Enemy
     }
     override protected Magic castEnemyAttack()
     {
-        int tmp = GameUtil.GetDistanceSkew(getPosition(), mpAkari.getPosition());
+        int distance = GameUtil.GetDistanceSkew(getPosition(), mpAkari.getPosition());
         if (mAttackMode == 1) {
             // HPが半分以下になったら4つ召喚
             if (getStatus().MP < getStatus().MaxMP / 2) { 
@@ -241,18 +241,18 @@ public class EnemyBossCoacher : Enemy
             Magic magic = new Magic();
 
             // ２ｘ２
-            if (tmp <= 2 && !select_meteor) {
+            if (distance <= 2 && !select_meteor) {
                 magic.setup("Explosion", 85, 0, EArea.AREA2, EGraphicType.Thunder, EElemental.Thunder, 0);
                 magic.addSpecial(ESpecial.Burn);
                 attackSpell(magic, getCharaManager().getAkari());
             }
             // メテオ
-            else if (tmp <= 3 && select_meteor) {
+            else if (distance <= 3 && select_meteor) {
                 magic.setup("Meteor", 50, 0, EArea.FORWARD, EGraphicType.Thunder, EElemental.Thunder, 0);
                 attackSpell(magic, getCharaManager().getAkari());
             }
             // アカリの後ろのみに当たる魔法
-            else if (tmp <= 4) {
+            else if (distance <= 4) {
                 magic.setup("Bomb", 55, 0, EArea.THROW, EGraphicType.Cbullet, EElemental.Thunder, 0);
                 magic.addSpecial(ESpecial.Burn);
             }

@@ -39,11 +39,11 @@ public class EnemyMajoWanderer : Enemy
 	protected override bool moveFriend ()
 	{
 		if (mTempPos.x >= 0) {
-			int x = mTempPos.x - getPosition ().x;
-			int y = mTempPos.y - getPosition ().y;
-			int dx2 = x < 0 ? -1 : x > 0 ? 1 : 0;
-			int dy2 = y < 0 ? -1 : y > 0 ? 1 : 0;		
-			tryMove (dx2, dy2, null, false);
+			int dx = mTempPos.x - getPosition ().x;
+			int dy = mTempPos.y - getPosition ().y;
+			int h = dx < 0 ? -1 : dx > 0 ? 1 : 0;
+			int v = dy < 0 ? -1 : dy > 0 ? 1 : 0;		
+			tryMove (h, v, null, false);
 			mTempPos.set (-1, -1);
 			return true;
 		}
