@@ -401,12 +401,12 @@ public class Akari : CharaBase {
     }
     if ( getLastState() == ECharaState.Move ) {
       Item item;
-      int num = getWorld().getItemManager().checkFloorItem( getPosition(), out item );
-      if ( num >= 0 ) {
+      int index = getWorld().getItemManager().checkFloorItem( getPosition(), out item );
+      if ( index >= 0 ) {
         if ( mIsDashed ) {
           openBalloon( 2002, item.data.name, true );
         } else if ( (int)item.data.effect00 == 0 ) {
-          getWorld().getItemManager().pickFloorItem( num );
+          getWorld().getItemManager().pickFloorItem( index );
           int value = item.data.value;
           if ( getEquipItem() == EItemID.AvariceCross ) { value *= 2; }
           gainMoney( value );
@@ -416,7 +416,7 @@ public class Akari : CharaBase {
                     || ( getItemNum() >= cExpandInventoryMax ) ) {
           openBalloon( 2025, item.data.name, true );
         } else {
-          getWorld().getItemManager().pickFloorItem( num );
+          getWorld().getItemManager().pickFloorItem( index );
           addItem( item );
           mUI.addLog( openBalloon( 2001, item.data.name, false ), false );
           getAudio().playSE( ESeID.Pick );
@@ -442,7 +442,7 @@ public class Akari : CharaBase {
       }
     }
   }
-  System.Collections.IEnumerator seq_askNextFloor() {
+  IEnumerator seq_askNextFloor() {
     setFreeze( true );
     mTouchInput.clearInput();
     UIAnswers answers = mUI.openAnswers();
@@ -606,8 +606,8 @@ public class Akari : CharaBase {
     mUI.updateMagicStone();
   }
   void updateDamageMotion() {
-    float mixeds = Mathf.Lerp( cDamageShake, 0, Util.GetRatio( cDamageFrame - mDamageTime, cDamageMotionFrame ) );
-    mOuterOffset = new Vector3( mixeds * UnityEngine.Random.Range( -1, 2 ), 0, mixeds * UnityEngine.Random.Range( -1, 2 ) );
+    float shake = Mathf.Lerp( cDamageShake, 0, Util.GetRatio( cDamageFrame - mDamageTime, cDamageMotionFrame ) );
+    mOuterOffset = new Vector3( shake * UnityEngine.Random.Range( -1, 2 ), 0, shake * UnityEngine.Random.Range( -1, 2 ) );
     updatePosition();
     mDamageTime--;
     if ( mDamageTime <= 0 ) {
@@ -957,7 +957,7 @@ public class Akari : CharaBase {
   public void magicCreation() {
     StartCoroutine( seq_magicCreation() );
   }
-  System.Collections.IEnumerator seq_magicCreation() {
+  IEnumerator seq_magicCreation() {
     getWorld().setDialogFreeze( true );
     UIDialogManager dmanager = mUI.getDialogManager();
     dmanager.openDialog( EDialogType.DialogInput, 2001, mUI.getMessage( 2000 ), null, false );
