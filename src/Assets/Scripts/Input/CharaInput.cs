@@ -65,12 +65,12 @@ public class CharaInput : MonoBehaviour {
 
   public void updateInput() {
     // @Rewired
-    float __h = mInput.GetAxisRaw("XHorizontal");
-    float __v = mInput.GetAxisRaw("XVertical");
+    float h = mInput.GetAxisRaw("XHorizontal");
+    float v = mInput.GetAxisRaw("XVertical");
 
     vec = new Vector2(mInput.GetAxis("XHorizontal"), mInput.GetAxis("XVertical"));
-    horizon = (__h > 0f) ? 1 : ((__h < 0f) ? -1 : 0);
-    vertical = (__v > 0f) ? 1 : ((__v < 0f) ? -1 : 0);
+    horizon = (h > 0f) ? 1 : ((h < 0f) ? -1 : 0);
+    vertical = (v > 0f) ? 1 : ((v < 0f) ? -1 : 0);
 
     // コンフィグで反転
     if (SaveDataManager.config_data.isMiscOn(EConfig.InversePitch)) {
