@@ -34,10 +34,8 @@ public class CameraUnit : MonoBehaviour
 	void Update()
 	{
 		// TOGGLE CONTROL SCHEME
-		bool KEYCODE_ME = true;
-		
 		if (Input.GetKeyDown(KeyCode.E)) {
-			mIsFreeCursor ^= KEYCODE_ME;
+			mIsFreeCursor ^= true;
 		}
 
 		if (mIsFreeCursor) {
