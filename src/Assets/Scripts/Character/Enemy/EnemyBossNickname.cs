@@ -96,13 +96,13 @@ public class EnemyBossNickname : Enemy {
 			
 			changeDirec(EDirec10.Bottom);
 			
-			Enemy obj;
+			Enemy enemy;
 			
-			obj = getCharaManager().tryCreateEnemy(EEnemyID.Wormhole, getSide(1, false));
-			obj.setParam(0,0,0);
+			enemy = getCharaManager().tryCreateEnemy(EEnemyID.Wormhole, getSide(1, false));
+			enemy.setParam(0,0,0);
 			
-			obj = getCharaManager().tryCreateEnemy(EEnemyID.Wormhole, getSide(1, true));
-			obj.setParam(0,0,0);
+			enemy = getCharaManager().tryCreateEnemy(EEnemyID.Wormhole, getSide(1, true));
+			enemy.setParam(0,0,0);
 			
 			getAudio().playSE(ESeID.Smoke);
 			

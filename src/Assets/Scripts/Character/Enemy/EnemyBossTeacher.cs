@@ -193,26 +193,26 @@ public class EnemyBossTeacher : Enemy {
 	{
 		
 		if(mAttackMode == 1){
-			Enemy obj = null;
+			Enemy enemy = null;
 			
 			if(mpAkari.getStatus().Level >= 12){
-				obj = getCharaManager().tryCreateEnemy(EEnemyID.Skelton, getPosition().offset(0, -2));
+				enemy = getCharaManager().tryCreateEnemy(EEnemyID.Skelton, getPosition().offset(0, -2));
 				
-				if(obj != null){
-					obj.setParam(0,0,0);
+				if(enemy != null){
+					enemy.setParam(0,0,0);
 				}
 			}
 			
-			obj = getCharaManager().tryCreateEnemy(EEnemyID.Skelton, getPosition().offset(2, 0));
+			enemy = getCharaManager().tryCreateEnemy(EEnemyID.Skelton, getPosition().offset(2, 0));
 			
-			if(obj != null){
-				obj.setParam(0,0,0);
+			if(enemy != null){
+				enemy.setParam(0,0,0);
 			}
 			
-			obj = getCharaManager().tryCreateEnemy(EEnemyID.Skelton, getPosition().offset(-2, 0));
+			enemy = getCharaManager().tryCreateEnemy(EEnemyID.Skelton, getPosition().offset(-2, 0));
 			
-			if(obj != null){
-				obj.setParam(0,0,0);
+			if(enemy != null){
+				enemy.setParam(0,0,0);
 			}
 			
 			getAudio().playSE(ESeID.Smoke);
