@@ -4,7 +4,7 @@ using System.Collections;
 public class Akari : CharaBase {
   private CharaInput mInput;
   private Magic[] mMagicSlot = new Magic[cMagicSlotMax];
-  private bool[] mItemIdentified = new bool[98];
+  private bool[] mItemIdentified = new bool[(int)EItemID.UnknownItemMax];
   private bool mIsAlerted = false;
   private bool mIsAlertedWalk = false;
   private bool mIsFreezed = false;
@@ -127,7 +127,7 @@ public class Akari : CharaBase {
         setAttackAnim();
         return;
       } else {
-        getCharaManager().setAttackWait( 60 );
+        getCharaManager().setAttackWait( cCastWaitFrame );
         endTurn();
         return;
       }
@@ -383,7 +383,7 @@ public class Akari : CharaBase {
       }
       if ( mStatus.MP < mStatus.MaxMP && mStatus.HP > 0f ) {
         if ( getDungeonManager().getTurn() % cDefaultHealSpeed == 0 && getStatus().MP > 0 ) {
-          float heal_speed = cMagicStoneFlickDistance / ( mStatus.MaxMP * cHPMPConvertRatio );
+          float heal_speed = 100.0f / ( mStatus.MaxMP * cHPMPConvertRatio );
           int progress_speed = ( hasBadgePower( EItemID.CoolBadge ) ? 2 : 1 );
           if ( !isBuffed( EBuff.Burned ) ) {
             mStatus.MP += progress_speed;
@@ -401,12 +401,12 @@ public class Akari : CharaBase {
     }
     if ( getLastState() == ECharaState.Move ) {
       Item item;
-      int num = getWorld().getItemManager().checkFloorItem( getPosition(), out item );
-      if ( num >= 0 ) {
+      int index = getWorld().getItemManager().checkFloorItem( getPosition(), out item );
+      if ( index >= 0 ) {
         if ( mIsDashed ) {
           openBalloon( 2002, item.data.name, true );
         } else if ( (int)item.data.effect00 == 0 ) {
-          getWorld().getItemManager().pickFloorItem( num );
+          getWorld().getItemManager().pickFloorItem( index );
           int value = item.data.value;
           if ( getEquipItem() == EItemID.AvariceCross ) { value *= 2; }
           gainMoney( value );
@@ -416,7 +416,7 @@ public class Akari : CharaBase {
                     || ( getItemNum() >= cExpandInventoryMax ) ) {
           openBalloon( 2025, item.data.name, true );
         } else {
-          getWorld().getItemManager().pickFloorItem( num );
+          getWorld().getItemManager().pickFloorItem( index );
           addItem( item );
           mUI.addLog( openBalloon( 2001, item.data.name, false ), false );
           getAudio().playSE( ESeID.Pick );
@@ -442,7 +442,7 @@ public class Akari : CharaBase {
       }
     }
   }
-  System.Collections.IEnumerator seq_askNextFloor() {
+  IEnumerator seq_askNextFloor() {
     setFreeze( true );
     mTouchInput.clearInput();
     UIAnswers answers = mUI.openAnswers();
@@ -524,7 +524,7 @@ public class Akari : CharaBase {
     mUI.setVisibleUIRoot2D( false );
     mUI.setVisibleUIRootMap( false );
     if ( clear_item ) {
-      if ( hasBadgePower( EItemID.UnknownItemMax ) ) {
+      if ( hasBadgePower( EItemID.MemoryBadge ) ) {
         mItems.RemoveAll( (Item i) => i.data.type < EItemType.None );
       } else { mItems.Clear(); }
     }
@@ -606,8 +606,8 @@ public class Akari : CharaBase {
     mUI.updateMagicStone();
   }
   void updateDamageMotion() {
-    float mixeds = Mathf.Lerp( cDamageShake, 0, Util.GetRatio( 35 - mDamageTime, 20 ) );
-    mOuterOffset = new Vector3( mixeds * UnityEngine.Random.Range( -1, 2 ), 0, mixeds * UnityEngine.Random.Range( -1, 2 ) );
+    float shake = Mathf.Lerp( cDamageShake, 0, Util.GetRatio( cDamageFrame - mDamageTime, cDamageMotionFrame ) );
+    mOuterOffset = new Vector3( shake * UnityEngine.Random.Range( -1, 2 ), 0, shake * UnityEngine.Random.Range( -1, 2 ) );
     updatePosition();
     mDamageTime--;
     if ( mDamageTime <= 0 ) {
@@ -729,12 +729,12 @@ public class Akari : CharaBase {
     if ( getDungeonManager().getDungeonID() == 0 ) {
       if ( enemy_level >= getStatus().Level + 3 ) { gainexp = cLevelUpEXP; }
       else if ( enemy_level >= getStatus().Level + 2 ) { gainexp = 4000; }
-      else if ( enemy_level < getStatus().Level - 3 ) { gainexp = cMagicLevelUpEXP; }
+      else if ( enemy_level < getStatus().Level - 3 ) { gainexp = 100; }
       else if ( enemy_level < getStatus().Level ) { gainexp = 250; }
     } else {
       if ( enemy_level >= getStatus().Level + 15 ) { gainexp = cLevelUpEXP; }
       else if ( enemy_level >= getStatus().Level + 5 ) { gainexp = 4000; }
-      else if ( enemy_level < getStatus().Level - 2 ) { gainexp = cMagicLevelUpEXP; }
+      else if ( enemy_level < getStatus().Level - 2 ) { gainexp = 100; }
       else if ( enemy_level < getStatus().Level ) { gainexp = 250; }
     }
     if ( mEquipItem == EItemID.ShugyouCross ) { gainexp = (int)( gainexp * 1.1f ); }
@@ -748,7 +748,7 @@ public class Akari : CharaBase {
     if ( mStatus.EXP < 0 ) { mStatus.EXP = 0; }
     adjustStatus();
     if ( mStatus.MP <= 0 ) { setNormalColor(); }
-    mStatus.HP = Mathf.Min( mStatus.MaxHP, mStatus.HP + cMagicStoneFlickDistance );
+    mStatus.HP = Mathf.Min( mStatus.MaxHP, mStatus.HP + 100.0f );
     mStatus.MP = mStatus.MaxMP;
     cureAllImpl( false );
     mLevelUpEffect = mUI.emitAkariAlterEffect( EAkariAlter.LevelUp );
@@ -767,9 +767,9 @@ public class Akari : CharaBase {
     adjustBadgePower();
     mStatus.MaxMP = GetMaxMPFromLevel( mStatus.Level );
     mStatus.MaxHP = cMaxHP * 50;
-    if ( hasBadgePower( EItemID.SoulBadge ) ) { mStatus.MaxHP += cMagicLevelUpEXP; }
-    if ( hasBadgePower( EItemID.SoulBadge2 ) ) { mStatus.MaxHP += cMagicLevelUpEXP; }
-    if ( hasBadgePower( EItemID.SoulBadge3 ) ) { mStatus.MaxHP += cMagicLevelUpEXP; }
+    if ( hasBadgePower( EItemID.SoulBadge ) ) { mStatus.MaxHP += 100; }
+    if ( hasBadgePower( EItemID.SoulBadge2 ) ) { mStatus.MaxHP += 100; }
+    if ( hasBadgePower( EItemID.SoulBadge3 ) ) { mStatus.MaxHP += 100; }
     if ( hasBadgePower( EItemID.KnowBadge ) ) { knowAll(); }
     mStatus.Attack = 3;
     mStatus.Defense = 0;
@@ -777,8 +777,8 @@ public class Akari : CharaBase {
     mStatus.Reversal = 0;
     mStatus.Element = EElemental.None;
     mStatus.WeakElement = EElemental.None;
-    for ( int n = 0; n < 5; n++ ) { mStatus.ElementBonus[ n ] = 1f; }
-    if ( isBuffed( EBuff.Strength ) ) { mStatus.Attack = mStatus.BuffState[ 19 ] / 2; }
+    for ( int n = 0; n < (int)EElemental.NumOf; n++ ) { mStatus.ElementBonus[ n ] = 1f; }
+    if ( isBuffed( EBuff.Strength ) ) { mStatus.Attack = mStatus.BuffState[ (int)EBuff.Strength ] / 2; }
     adjustEquipItem();
     if ( mStatus.MaxMP > 999 ) { mStatus.MaxMP = 999; }
     if ( mStatus.MP > mStatus.MaxMP ) { mStatus.MP = mStatus.MaxMP; }
@@ -809,7 +809,7 @@ public class Akari : CharaBase {
       case EItemID.SlothCross: break;
       case EItemID.LustCross: break;
       case EItemID.WrathCross: getStatus().Attack = 55; break;
-      case EItemID.GluttonyCross: getStatus().MaxMP = (int)(getStatus().MaxMP*cCrossElementBonus); break;
+      case EItemID.GluttonyCross: getStatus().MaxMP = (int)(getStatus().MaxMP*1.2f); break;
       case EItemID.EnvyCross:  break;
       case EItemID.AvariceCross:break;
       case EItemID.StubbornCross: getStatus().Resistance = uint.MaxValue; break;
@@ -858,7 +858,7 @@ public class Akari : CharaBase {
     mCurrentMagic = magic;
     if ( mCurrentMagic == null ) { return false; }
     if ( !is_magicite && !mIsVillageMode ) {
-      if ( magic.hasSpecial( ESpecial.Heal ) ) { if ( mStatus.HP < magic.mUseMP * cMagicLevelUpEXP ) { return false; } mStatus.HP -= magic.mUseMP * cMagicLevelUpEXP; }
+      if ( magic.hasSpecial( ESpecial.Heal ) ) { if ( mStatus.HP < magic.mUseMP * 100 ) { return false; } mStatus.HP -= magic.mUseMP * 100; }
       else {
         int current_usemp = getCurrentUseMP( mCurrentMagic.mUseMP );
         if ( mStatus.MP <= current_usemp ) { return false; }
@@ -870,7 +870,7 @@ public class Akari : CharaBase {
     if ( !from_menu ) {
       if ( hasBadgePower( EItemID.AmplifyBadge ) && !mIsVillageMode ) {
         magic.mEXP += ( magic.hasSpecial( ESpecial.Heal ) ) ? magic.mPower / 2 : magic.mUseMP;
-        if ( magic.mEXP >= cMagicLevelUpEXP + ( magic.mLevel * 10 ) && magic.mLevel < magic.mMaxLevel ) {
+        if ( magic.mEXP >= cMagicLevelUpEXP + ( magic.mLevel * cMagicLevelUpEXPEach ) && magic.mLevel < magic.mMaxLevel ) {
           magic.mLevel++;
           magic.mEXP = 0;
           getAudio().playSE( ESeID.MagicCharge );
@@ -957,7 +957,7 @@ public class Akari : CharaBase {
   public void magicCreation() {
     StartCoroutine( seq_magicCreation() );
   }
-  System.Collections.IEnumerator seq_magicCreation() {
+  IEnumerator seq_magicCreation() {
     getWorld().setDialogFreeze( true );
     UIDialogManager dmanager = mUI.getDialogManager();
     dmanager.openDialog( EDialogType.DialogInput, 2001, mUI.getMessage( 2000 ), null, false );
