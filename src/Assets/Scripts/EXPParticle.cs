@@ -33,7 +33,7 @@ public class EXPParticle : MonoBehaviour
 		float timeout = Time.time + cDeleteSpeed;
 		while(Time.time < timeout)
 		{			
-			int num = (int)mSystem.GetParticles(particles);
+			int num = mSystem.GetParticles(particles);
 			int startmove = (int)((float)num * Mathf.Min(1.0f, (1.0f - (timeout - Time.time)/cDeleteSpeed) * 2.0f));
 			for(int i = 0; i < startmove; ++i)
 			{

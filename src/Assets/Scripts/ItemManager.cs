@@ -260,7 +260,7 @@ public class ItemManager : MonoBehaviour
 		if(getEmptyAround(ref pos) == false)
 			return;
 
-		GameObject go        = Instantiate(pfItemEntity) as GameObject;
+		GameObject go        = Instantiate(pfItemEntity);
 		FloorItem  floorItem = go.GetComponent<FloorItem>();
 		floorItem.setup(item, pos, mpWorld.getRootField(), mpWorld.getDungeonManager().getFloorData().findRoomID(pos));
 		mFloorItems.Add(floorItem);
@@ -288,7 +288,7 @@ public class ItemManager : MonoBehaviour
 			pos = targetPos;
 		}
 
-		GameObject go        = Instantiate(pfItemEntity) as GameObject;
+		GameObject go        = Instantiate(pfItemEntity);
 		FloorItem  floorItem = go.GetComponent<FloorItem>();
 		floorItem.setup(item, pos, mpWorld.getRootField(), mpWorld.getDungeonManager().getFloorData().findRoomID(pos));
 

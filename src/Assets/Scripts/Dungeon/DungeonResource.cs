@@ -32,14 +32,14 @@ public class DungeonResource : MonoBehaviour
 		}
 		else
 		{
-			piece = Instantiate(piece, parent) as GameObject;
+			piece = Instantiate(piece, parent);
 		}
 		mPieceField[(int)id].AddLast(piece);
 	}
 
 	public void createBossFloor(Transform parent)
 	{
-		mBossFloor = Instantiate(cPiecesBossFloor, parent) as GameObject;
+		mBossFloor = Instantiate(cPiecesBossFloor, parent);
 	}
 
 	public void createUnknownPlane(Transform parent)

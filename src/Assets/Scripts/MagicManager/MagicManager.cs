@@ -188,7 +188,7 @@ public class MagicManager : MonoBehaviour
             return;
         }
 
-        GameObject obj = Instantiate(pfAlterEffects[(int)chain.mEffectID ]) as GameObject;
+        GameObject obj = Instantiate(pfAlterEffects[(int)chain.mEffectID ]);
         EffectBase effect = obj.GetComponent<EffectBase>();
 
         effect.init(this, chain.mPosition);
@@ -276,7 +276,7 @@ public class MagicManager : MonoBehaviour
 
     public void emitAlterEffectRaw(EAlterEffectID id, Vector3 position)
     {
-        GameObject obj = Instantiate(pfAlterEffects[(int)id], getWorld().getRootEffect()) as GameObject;
+        GameObject obj = Instantiate(pfAlterEffects[(int)id], getWorld().getRootEffect());
         obj.transform.position = position;
     }
 
@@ -284,7 +284,7 @@ public class MagicManager : MonoBehaviour
     {
         if (mEXPParticles[mCurrentEXPParticle] == null )
         {
-            GameObject obj = Instantiate(pfEXPParticles, getWorld().getRootEffect()) as GameObject;
+            GameObject obj = Instantiate(pfEXPParticles, getWorld().getRootEffect());
 
             mEXPParticles[mCurrentEXPParticle] = obj.GetComponent<EXPParticle>();
             obj.transform.rotation = Quaternion.Euler(-90.0f,0.0f,0.0f);
@@ -1047,7 +1047,7 @@ public class MagicManager : MonoBehaviour
             {
                 if (mpWorld.getFloorObjManager().getFloorObj(pos) == null)
                 {
-                    FloorObj obj = mpWorld.getFloorObjManager().createFloorObj(type, pos, false, EFloorTheme.City) as FloorObj;
+                    FloorObj obj = mpWorld.getFloorObjManager().createFloorObj(type, pos, false, EFloorTheme.City);
                     if (obj != null)
                     {
                         obj.setMagic(magic);
