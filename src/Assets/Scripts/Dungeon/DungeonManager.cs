@@ -195,7 +195,7 @@ public class DungeonManager : MonoBehaviour
 
     public bool isNormalFloor()
     {
-        return (int)this.getCurrentFloorInfo().FloorType < 50;
+        return this.getCurrentFloorInfo().FloorType < EFloorType.HiddenRoom_Start;
     }
 
     public bool isVillageFloor()
@@ -226,7 +226,7 @@ public class DungeonManager : MonoBehaviour
     private void loadFloorInfo()
     {
         Dictionary<string, EEnemyID> eny_tbl = new Dictionary<string, EEnemyID>();
-        for (EEnemyID eid = EEnemyID.Invalid; (int)eid < 84; eid++)
+        for (EEnemyID eid = EEnemyID.Invalid; eid < EEnemyID.Max; eid++)
         {
             eny_tbl.Add(eid.ToString(), eid);
         }
@@ -764,7 +764,7 @@ public class DungeonManager : MonoBehaviour
             if (new_floor != 114 && Util.ODDS100(10))
             {
                 // 突然変異
-                this.mCurrentFloorInfo.FloorType = (EFloorType)(Util.ODDS100(50) ? 15 : 14);
+                this.mCurrentFloorInfo.FloorType = Util.ODDS100(50) ? EFloorType.Big1CityNight : EFloorType.Big4CityNight;
                 this.mCurrentFloorInfo.EnemyNum = 35;
             }
         }
@@ -934,7 +934,7 @@ public class DungeonManager : MonoBehaviour
                 }
                 pt = new Point2D(46, 17);
             }
-            else if ((int)ffinfo.FloorType >= 11 && (int)ffinfo.FloorType <= 16)
+            else if (ffinfo.FloorType >= EFloorType.Big4Floor && ffinfo.FloorType <= EFloorType.BigLvMaxFloor)
             {
                 // 大型ダンジョン(１部屋)
                 // いつも通り生成
@@ -1389,7 +1389,7 @@ public class DungeonManager : MonoBehaviour
     /// </summary>
     public bool isWall(Point2D pos)
     {
-        return (int)this.getFloorData().getCellType(pos.x, pos.y) >= 3;
+        return (int)this.getFloorData().getCellType(pos.x, pos.y) >= (int)ECellType.Wall;
     }
 
     /// <summary>
@@ -1397,7 +1397,7 @@ public class DungeonManager : MonoBehaviour
     /// </summary>
     public bool isSolidWall(Point2D pos)
     {
-        return (int)this.getFloorData().getCellType(pos.x, pos.y) >= 3 && (int)this.getFloorData().getCellType(pos.x, pos.y) < 6;
+        return (int)this.getFloorData().getCellType(pos.x, pos.y) >= (int)ECellType.Wall && (int)this.getFloorData().getCellType(pos.x, pos.y) < (int)ECellType.Water;
     }
     #endregion
 }

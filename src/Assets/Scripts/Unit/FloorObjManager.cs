@@ -85,7 +85,7 @@ public class FloorObjManager : MonoBehaviour
 		if(pos.y < 0 || pos.y >= 50){
 			return;
 		}
-		if((int)fd.getCellType(pos.x, pos.y) >= 0 && (int)fd.getCellType(pos.x, pos.y) < 3)
+		if((int)fd.getCellType(pos.x, pos.y) >= 0 && (int)fd.getCellType(pos.x, pos.y) < (int)ECellType.Wall)
 		{
 			FloorObj obj = createFloorObj(EObjType.Wall, pos, false, EFloorTheme.City);
 			obj.setMagic(m);
