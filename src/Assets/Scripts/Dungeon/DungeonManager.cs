@@ -235,7 +235,6 @@ public class DungeonManager : MonoBehaviour
         List<string> info_row = text.text.Split('\n').ToList<string>();
         info_row.RemoveAt(0);
         info_row.RemoveAt(0);
-        int num = 0;
         foreach (string str_line in info_row)
         {
             List<string> str_list = str_line.Split(',').ToList<string>();
@@ -271,8 +270,6 @@ public class DungeonManager : MonoBehaviour
             floor_data.EnemyNum = Util.SmartParse(str_list[8]);
 
             mFloorInfoArray[floor_data.DungeonID * 1000 + floor_data.Floor] = floor_data;
-
-            num++;
         }
     }
 
@@ -949,8 +946,8 @@ public class DungeonManager : MonoBehaviour
                     this.mpDungeonCreator.createBig4Floor(this.mCurrentFloorData);
                 }
 
-                int roomid1;
-                Rect2D room = this.getFreeRoom(out roomid1);
+                int roomid;
+                Rect2D room = this.getFreeRoom(out roomid);
 
                 // 主人公をランダムな部屋の空き地点に配置する
                 pt = this.getFreeRoomPoint(room);
@@ -969,9 +966,9 @@ public class DungeonManager : MonoBehaviour
                     }
 
                     // 先に主人公を配置して、アイテムを置かないことを保証する
-                    int roomid2;
-                    Rect2D exroom = this.getFreeRoom(out roomid2);
-                    Rect2D entroom = this.mCurrentFloorData.getEntranceUnSafe(roomid2);
+                    int roomid;
+                    Rect2D exroom = this.getFreeRoom(out roomid);
+                    Rect2D entroom = this.mCurrentFloorData.getEntranceUnSafe(roomid);
                     pt = this.getFreeRoomPoint(exroom);
 
                     // 上下から貫通していなければやり直し
@@ -1236,7 +1233,7 @@ public class DungeonManager : MonoBehaviour
     /// <summary>
     /// 夕方を演出をする
     /// </summary>
-    public void setAsSunSet() { this.setLights(false, false, true, false); ; }
+    public void setAsSunSet() { this.setLights(false, false, true, false); }
 
     /// <summary>
     /// 焼野原の反射へセットアップ
