@@ -25,7 +25,7 @@ public class MagicManager : MonoBehaviour
     float mShakeSec;
 
     // グラフィックごとの特性フラグ
-    int[] mGraphicProperty = new int[58];
+    int[] mGraphicProperty = new int[(int)EGraphicType.Max];
     const int cIsStand = 1;      // 敵を中心に出現するか
     const int cIsSingleton = 2;  // 単一エフェクトで発射地点＝着弾地点であるもの
     const int cIsGroundShake = 4; //　地上で効果があり、指向参照になるもの
@@ -59,39 +59,39 @@ public class MagicManager : MonoBehaviour
 
     void setupGraphicProperty()
     {
-        for (int i = 0, imax = 58; i < imax; i++)
+        for (int i = 0, imax = (int)EGraphicType.Max; i < imax; i++)
         {
             mGraphicProperty[i] = 0;
         }
-        mGraphicProperty[13] |= cIsStand;
-        mGraphicProperty[20] |= cIsStand;
-        mGraphicProperty[28] |= cIsStand;
-        mGraphicProperty[25] |= cIsStand;
-        mGraphicProperty[26] |= cIsStand;
-        mGraphicProperty[49] |= cIsStand;
-        mGraphicProperty[50] |= cIsStand;
-        mGraphicProperty[29] |= cIsStand | cIsBreath;
-        mGraphicProperty[21] |= cIsStand;
-        mGraphicProperty[11] |= cIsStand;
+        mGraphicProperty[(int)EGraphicType.Smoke] |= cIsStand;
+        mGraphicProperty[(int)EGraphicType.Cchain] |= cIsStand;
+        mGraphicProperty[(int)EGraphicType.Wind] |= cIsStand;
+        mGraphicProperty[(int)EGraphicType.Effect] |= cIsStand;
+        mGraphicProperty[(int)EGraphicType.EffectT] |= cIsStand;
+        mGraphicProperty[(int)EGraphicType.Mount] |= cIsStand;
+        mGraphicProperty[(int)EGraphicType.MountI] |= cIsStand;
+        mGraphicProperty[(int)EGraphicType.Thunder] |= cIsStand | cIsBreath;
+        mGraphicProperty[(int)EGraphicType.Ctarai] |= cIsStand;
+        mGraphicProperty[(int)EGraphicType.Freeze] |= cIsStand;
 
-        mGraphicProperty[5] |= cIsSingleton | cIsGroundShake;
-        mGraphicProperty[2] |= cIsSingleton | cIsGroundShake;
-        mGraphicProperty[15] |= cIsSingleton;
-        mGraphicProperty[12] |= cIsSingleton | cHasScreen;
+        mGraphicProperty[(int)EGraphicType.WideLaser] |= cIsSingleton | cIsGroundShake;
+        mGraphicProperty[(int)EGraphicType.Explosion] |= cIsSingleton | cIsGroundShake;
+        mGraphicProperty[(int)EGraphicType.Blade] |= cIsSingleton;
+        mGraphicProperty[(int)EGraphicType.Fog] |= cIsSingleton | cHasScreen;
 
-        mGraphicProperty[41] |= cIsSingleton | cIsGroundShake | cHasScreen;
-        mGraphicProperty[42] |= cIsSingleton | cIsGroundShake | cHasScreen;
-        mGraphicProperty[43] |= cIsSingleton | cIsGroundShake | cHasScreen;
-        mGraphicProperty[44] |= cIsSingleton | cIsGroundShake | cHasScreen;
-        mGraphicProperty[45] |= cIsSingleton | cIsGroundShake | cHasScreen;
+        mGraphicProperty[(int)EGraphicType.StormF] |= cIsSingleton | cIsGroundShake | cHasScreen;
+        mGraphicProperty[(int)EGraphicType.StormI] |= cIsSingleton | cIsGroundShake | cHasScreen;
+        mGraphicProperty[(int)EGraphicType.StormW] |= cIsSingleton | cIsGroundShake | cHasScreen;
+        mGraphicProperty[(int)EGraphicType.StormH] |= cIsSingleton | cIsGroundShake | cHasScreen;
+        mGraphicProperty[(int)EGraphicType.StormD] |= cIsSingleton | cIsGroundShake | cHasScreen;
 
-        mGraphicProperty[51] |= cIsStand | cIsSingleton | cIsQuake;
-        mGraphicProperty[52] |= cIsStand | cIsSingleton | cIsQuake;
-        mGraphicProperty[53] |= cIsStand | cIsSingleton | cIsQuake;
+        mGraphicProperty[(int)EGraphicType.Quake] |= cIsStand | cIsSingleton | cIsQuake;
+        mGraphicProperty[(int)EGraphicType.QuakeS] |= cIsStand | cIsSingleton | cIsQuake;
+        mGraphicProperty[(int)EGraphicType.QuakeW] |= cIsStand | cIsSingleton | cIsQuake;
 
-        mGraphicProperty[37] |= cIsBreath;
-        mGraphicProperty[36] |= cIsBreath;
-        mGraphicProperty[38] |= cIsBreath;
+        mGraphicProperty[(int)EGraphicType.ShowerB] |= cIsBreath;
+        mGraphicProperty[(int)EGraphicType.ShowerF] |= cIsBreath;
+        mGraphicProperty[(int)EGraphicType.ShowerW] |= cIsBreath;
     }
 
     public void setupShake(EShakePower shake)
@@ -120,7 +120,7 @@ public class MagicManager : MonoBehaviour
     public EffectBase castEffect(Magic magic, EDirec10 direc, Vector3 src, Vector3 dest)
     {
         EGraphicType type = magic.mGraphic ;
-        UnityEngine.Object obj = Instantiate(pfMagicEffects[(int)type ] != null ? pfMagicEffects[(int)type ] : pfMagicEffects[26]);
+        UnityEngine.Object obj = Instantiate(pfMagicEffects[(int)type ] != null ? pfMagicEffects[(int)type ] : pfMagicEffects[(int)EGraphicType.EffectT]);
         if (obj == null) return null;
 
         EffectBase effect = ((GameObject)obj).GetComponent<EffectBase>();
@@ -572,7 +572,7 @@ public class MagicManager : MonoBehaviour
         // 揺れ設定
         if (is_main)
         {
-            setupShake((EShakePower)((ongrid == EHitType.NoHit || powerless == 1) ? 0 : (magic.mPower > 20 ? 2 : 1)));
+            setupShake((ongrid == EHitType.NoHit || powerless == 1) ? EShakePower.None : (magic.mPower > 20 ? EShakePower.Weak : EShakePower.Ping));
         }
 
         // ボスの魔法は魔物に当たらない
@@ -674,7 +674,7 @@ public class MagicManager : MonoBehaviour
             main_effect.setChainEffect(EAlterEffectID.SmokeBlack, endpos.ToVec3 ());
             main_effect.setChainSound(ESeID.Smoke);
             // 召喚チェイン
-            for (int i = 0; i < 5; i++)
+            for (int i = 0; i < Magic.cSpecialMax; i++)
             {
                 switch (magic.mSpecial[i])
                 {
@@ -1230,7 +1230,7 @@ public class MagicManager : MonoBehaviour
                 {
                     none_magic = new Magic();
                     none_magic.setup(mpWorld.getUIManager().getMessage(9004), 0, 0, EArea.AREA1, EGraphicType.Smoke, EElemental.Earth, 0);
-                    none_magic.addSpecial((ESpecial)UnityEngine.Random.Range(77, 83));
+                    none_magic.addSpecial((ESpecial)UnityEngine.Random.Range((int)ESpecial.S_angora, (int)ESpecial.S_tank));
                     return none_magic;
                 }
             case ERandomEffect.SummonEnemy:
