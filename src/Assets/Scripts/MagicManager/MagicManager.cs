@@ -160,12 +160,12 @@ public class MagicManager : MonoBehaviour
                     if (adjust_col > 0)
                     {
                         Transform objMesh = effect.transform.Find("plane");
-                        UVPatternAnim comError0 = Util.GetComponentSafe<UVPatternAnim>(objMesh, "mesh0");
-                        comError0.cBegin += adjust_col * 8;
-                        comError0.cEnd += adjust_col * 8;
-                        UVPatternAnim comError1 = Util.GetComponentSafe<UVPatternAnim>(objMesh, "mesh1");
-                        comError1.cBegin += adjust_col * 8;
-                        comError1.cEnd += adjust_col * 8;
+                        UVPatternAnim anim0 = Util.GetComponentSafe<UVPatternAnim>(objMesh, "mesh0");
+                        anim0.cBegin += adjust_col * 8;
+                        anim0.cEnd += adjust_col * 8;
+                        UVPatternAnim anim1 = Util.GetComponentSafe<UVPatternAnim>(objMesh, "mesh1");
+                        anim1.cBegin += adjust_col * 8;
+                        anim1.cEnd += adjust_col * 8;
                     }
                 }
                 break;
@@ -1064,7 +1064,7 @@ public class MagicManager : MonoBehaviour
     // ランダム効果
     public Magic castRandomEffect(ERandomType random_type, CharaBase caster )
     {
-        Magic none_magic = null;
+        Magic magic = null;
 
         ERandomEffect[] ids = null;
         if (random_type == ERandomType.Normal)
@@ -1222,16 +1222,16 @@ public class MagicManager : MonoBehaviour
                 break;
             case ERandomEffect.Meteorstorm:
                 {
-                    none_magic = new Magic();
-                    none_magic.setup(mpWorld.getUIManager().getMessage(9002), 40, 0, EArea.AREA3, EGraphicType.Meteor, EElemental.Fire, 0);
-                    return none_magic;
+                    magic = new Magic();
+                    magic.setup(mpWorld.getUIManager().getMessage(9002), 40, 0, EArea.AREA3, EGraphicType.Meteor, EElemental.Fire, 0);
+                    return magic;
                 }
             case ERandomEffect.SummonRandom:
                 {
-                    none_magic = new Magic();
-                    none_magic.setup(mpWorld.getUIManager().getMessage(9004), 0, 0, EArea.AREA1, EGraphicType.Smoke, EElemental.Earth, 0);
-                    none_magic.addSpecial((ESpecial)UnityEngine.Random.Range((int)ESpecial.S_angora, (int)ESpecial.S_tank));
-                    return none_magic;
+                    magic = new Magic();
+                    magic.setup(mpWorld.getUIManager().getMessage(9004), 0, 0, EArea.AREA1, EGraphicType.Smoke, EElemental.Earth, 0);
+                    magic.addSpecial((ESpecial)UnityEngine.Random.Range((int)ESpecial.S_angora, (int)ESpecial.S_tank));
+                    return magic;
                 }
             case ERandomEffect.SummonEnemy:
                 {
@@ -1246,25 +1246,25 @@ public class MagicManager : MonoBehaviour
                 break;
             case ERandomEffect.Diamonddust:
                 {
-                    none_magic = new Magic();
-                    none_magic.setup(mpWorld.getUIManager().getMessage(9005), 10, 0, EArea.AREA3, EGraphicType.StormI, EElemental.Ice, 0);
-                    none_magic.addSpecial(ESpecial.Freeze);
-                    none_magic.addSpecial(ESpecial.Debuff);
+                    magic = new Magic();
+                    magic.setup(mpWorld.getUIManager().getMessage(9005), 10, 0, EArea.AREA3, EGraphicType.StormI, EElemental.Ice, 0);
+                    magic.addSpecial(ESpecial.Freeze);
+                    magic.addSpecial(ESpecial.Debuff);
 
-                    return none_magic;
+                    return magic;
                 }
             case ERandomEffect.Magiccopy:
                 {
                     for (int i = 0; i < 100; i++)
                     {
-                        none_magic = caster.getMagic(UnityEngine.Random.Range(0, caster.getMagicNum()));
-                        if (none_magic.mGraphic != EGraphicType.Invalid)
+                        magic = caster.getMagic(UnityEngine.Random.Range(0, caster.getMagicNum()));
+                        if (magic.mGraphic != EGraphicType.Invalid)
                         {
                             break;
                         }
                     }
                     caster.openBalloon(2417);
-                    return none_magic;
+                    return magic;
                 }
             case ERandomEffect.BeMilk:
                 {
@@ -1287,9 +1287,9 @@ public class MagicManager : MonoBehaviour
                 break;
             case ERandomEffect.Tarai:
                 {
-                    none_magic = new Magic();
-                    none_magic.setup(mpWorld.getUIManager().getMessage(9003), 10, 0, EArea.SELF, EGraphicType.Ctarai, EElemental.Metal, 0);
-                    return none_magic;
+                    magic = new Magic();
+                    magic.setup(mpWorld.getUIManager().getMessage(9003), 10, 0, EArea.SELF, EGraphicType.Ctarai, EElemental.Metal, 0);
+                    return magic;
                 }
         }
         return null;
