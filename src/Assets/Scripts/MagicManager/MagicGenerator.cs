@@ -513,7 +513,7 @@ public class MagicGenerator
 
 		for (int i = 0; i < magic.mSpecialNum; ++i)
 		{
-			if ((int)magic.mSpecial[i] > 76 && (int)magic.mSpecial[i] > (int)godSp)
+			if ((int)magic.mSpecial[i] > (int)ESpecial.ForceOne && (int)magic.mSpecial[i] > (int)godSp)
 			{
 				godSp = magic.mSpecial[i];
 			}
@@ -986,7 +986,7 @@ public class MagicGenerator
 		}
 		var finalSpecialsNewList = finalSpecials.OrderBy(i => Guid.NewGuid()).ToArray();
 
-		magic.mSpecialNum = (finalSpecialsNewList.Count() < 5 ? finalSpecialsNewList.Count() : 5);
+		magic.mSpecialNum = (finalSpecialsNewList.Count() < Magic.cSpecialMax ? finalSpecialsNewList.Count() : Magic.cSpecialMax);
 		for (int i = 0; i < magic.mSpecialNum; ++i)
 		{
 			magic.mSpecial[i] = finalSpecialsNewList[i];
