@@ -93,8 +93,8 @@ public struct Point2D
 		{
 			return false;
 		}
-		Point2D point2D = (Point2D)obj;
-		return point2D.x == this.x && point2D.y == this.y;
+		Point2D other = (Point2D)obj;
+		return other.x == this.x && other.y == this.y;
 	}
 
 	public override int GetHashCode()
