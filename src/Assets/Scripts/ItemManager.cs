@@ -141,7 +141,7 @@ public class ItemManager : MonoBehaviour
 		float miutenAyaka = 30.0f/maxMP;
 		float miutenAkari = 1.0f;
 		bool isDungeon0   = info.DungeonID == 0;
-		bool isCave       = info.DungeonID >= 4 && info.DungeonID <= 8;
+		bool isCave       = info.DungeonID >= (int)EMySubDungeonList.DiamondCrevasse && info.DungeonID <= (int)EMySubDungeonList.OneShotKitchen;
 
 		//挑戦状
 		if(isDungeon0 == false && info.Floor == 1)
@@ -640,7 +640,7 @@ public class ItemManager : MonoBehaviour
 					chara.openBalloon(2429, true);
 					return 4;
 				}
-				else if(mpWorld.getDungeonManager().getDungeonID() >= 4 && mpWorld.getDungeonManager().getDungeonID() <= 8)
+				else if(mpWorld.getDungeonManager().getDungeonID() >= (int)EMySubDungeonList.DiamondCrevasse && mpWorld.getDungeonManager().getDungeonID() <= (int)EMySubDungeonList.OneShotKitchen)
 				{
 					mpWorld.mergeSubData();
 					mpWorld.getDungeonManager().setupDungeon(3, 1, 1);

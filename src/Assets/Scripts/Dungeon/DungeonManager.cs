@@ -581,7 +581,7 @@ public class DungeonManager : MonoBehaviour
     /// </summary>
     public void gameover()
     {
-        if (this.mDungeonParam.dungeon_id >= 4 && this.mDungeonParam.dungeon_id <= 8)
+        if (this.mDungeonParam.dungeon_id >= (int)EMySubDungeonList.DiamondCrevasse && this.mDungeonParam.dungeon_id <= (int)EMySubDungeonList.OneShotKitchen)
         {
             // オマケダンジョンクリア情報の保存
             StartCoroutine(this.seq_SecretClear(false));
@@ -636,11 +636,11 @@ public class DungeonManager : MonoBehaviour
             this.mpWorld.getAkari().saveDeath(false);
             this.mpWorld.getAkari().clearItem();
         }
-        else if (dungeonid >= 4 && dungeonid <= 8)
+        else if (dungeonid >= (int)EMySubDungeonList.DiamondCrevasse && dungeonid <= (int)EMySubDungeonList.OneShotKitchen)
         {
             // アイテム追加
             // オマケダンジョンの全クリで、追加アイテムを入手する
-            this.mpWorld.getAkari().addItemByEvent((EItemID)(128 + (dungeonid - 4)));
+            this.mpWorld.getAkari().addItemByEvent((EItemID)(128 + (dungeonid - (int)EMySubDungeonList.DiamondCrevasse)));
 
             this.mpWorld.getAkari().saveDeath(false);
 
