@@ -195,7 +195,7 @@ public class DungeonManager : MonoBehaviour
 
     public bool isNormalFloor()
     {
-        return (int)this.getCurrentFloorInfo().FloorType < 50;
+        return this.getCurrentFloorInfo().FloorType < EFloorType.HiddenRoom_Start;
     }
 
     public bool isVillageFloor()
@@ -226,7 +226,7 @@ public class DungeonManager : MonoBehaviour
     private void loadFloorInfo()
     {
         Dictionary<string, EEnemyID> eny_tbl = new Dictionary<string, EEnemyID>();
-        for (EEnemyID eid = EEnemyID.Invalid; (int)eid < 84; eid++)
+        for (EEnemyID eid = EEnemyID.Invalid; eid < EEnemyID.Max; eid++)
         {
             eny_tbl.Add(eid.ToString(), eid);
         }
@@ -235,7 +235,6 @@ public class DungeonManager : MonoBehaviour
         List<string> info_row = text.text.Split('\n').ToList<string>();
         info_row.RemoveAt(0);
         info_row.RemoveAt(0);
-        int num = 0;
         foreach (string str_line in info_row)
         {
             List<string> str_list = str_line.Split(',').ToList<string>();
@@ -271,8 +270,6 @@ public class DungeonManager : MonoBehaviour
             floor_data.EnemyNum = Util.SmartParse(str_list[8]);
 
             mFloorInfoArray[floor_data.DungeonID * 1000 + floor_data.Floor] = floor_data;
-
-            num++;
         }
     }
 
@@ -584,7 +581,7 @@ public class DungeonManager : MonoBehaviour
     /// </summary>
     public void gameover()
     {
-        if (this.mDungeonParam.dungeon_id >= 4 && this.mDungeonParam.dungeon_id <= 8)
+        if (this.mDungeonParam.dungeon_id >= (int)EMySubDungeonList.DiamondCrevasse && this.mDungeonParam.dungeon_id <= (int)EMySubDungeonList.OneShotKitchen)
         {
             // オマケダンジョンクリア情報の保存
             StartCoroutine(this.seq_SecretClear(false));
@@ -639,11 +636,11 @@ public class DungeonManager : MonoBehaviour
             this.mpWorld.getAkari().saveDeath(false);
             this.mpWorld.getAkari().clearItem();
         }
-        else if (dungeonid >= 4 && dungeonid <= 8)
+        else if (dungeonid >= (int)EMySubDungeonList.DiamondCrevasse && dungeonid <= (int)EMySubDungeonList.OneShotKitchen)
         {
             // アイテム追加
             // オマケダンジョンの全クリで、追加アイテムを入手する
-            this.mpWorld.getAkari().addItemByEvent((EItemID)(128 + (dungeonid - 4)));
+            this.mpWorld.getAkari().addItemByEvent((EItemID)(128 + (dungeonid - (int)EMySubDungeonList.DiamondCrevasse)));
 
             this.mpWorld.getAkari().saveDeath(false);
 
@@ -764,7 +761,7 @@ public class DungeonManager : MonoBehaviour
             if (new_floor != 114 && Util.ODDS100(10))
             {
                 // 突然変異
-                this.mCurrentFloorInfo.FloorType = (EFloorType)(Util.ODDS100(50) ? 15 : 14);
+                this.mCurrentFloorInfo.FloorType = Util.ODDS100(50) ? EFloorType.Big1CityNight : EFloorType.Big4CityNight;
                 this.mCurrentFloorInfo.EnemyNum = 35;
             }
         }
@@ -934,7 +931,7 @@ public class DungeonManager : MonoBehaviour
                 }
                 pt = new Point2D(46, 17);
             }
-            else if ((int)ffinfo.FloorType >= 11 && (int)ffinfo.FloorType <= 16)
+            else if (ffinfo.FloorType >= EFloorType.Big4Floor && ffinfo.FloorType <= EFloorType.BigLvMaxFloor)
             {
                 // 大型ダンジョン(１部屋)
                 // いつも通り生成
@@ -949,8 +946,8 @@ public class DungeonManager : MonoBehaviour
                     this.mpDungeonCreator.createBig4Floor(this.mCurrentFloorData);
                 }
 
-                int roomid1;
-                Rect2D room = this.getFreeRoom(out roomid1);
+                int roomid;
+                Rect2D room = this.getFreeRoom(out roomid);
 
                 // 主人公をランダムな部屋の空き地点に配置する
                 pt = this.getFreeRoomPoint(room);
@@ -969,9 +966,9 @@ public class DungeonManager : MonoBehaviour
                     }
 
                     // 先に主人公を配置して、アイテムを置かないことを保証する
-                    int roomid2;
-                    Rect2D exroom = this.getFreeRoom(out roomid2);
-                    Rect2D entroom = this.mCurrentFloorData.getEntranceUnSafe(roomid2);
+                    int roomid;
+                    Rect2D exroom = this.getFreeRoom(out roomid);
+                    Rect2D entroom = this.mCurrentFloorData.getEntranceUnSafe(roomid);
                     pt = this.getFreeRoomPoint(exroom);
 
                     // 上下から貫通していなければやり直し
@@ -1236,7 +1233,7 @@ public class DungeonManager : MonoBehaviour
     /// <summary>
     /// 夕方を演出をする
     /// </summary>
-    public void setAsSunSet() { this.setLights(false, false, true, false); ; }
+    public void setAsSunSet() { this.setLights(false, false, true, false); }
 
     /// <summary>
     /// 焼野原の反射へセットアップ
@@ -1389,7 +1386,7 @@ public class DungeonManager : MonoBehaviour
     /// </summary>
     public bool isWall(Point2D pos)
     {
-        return (int)this.getFloorData().getCellType(pos.x, pos.y) >= 3;
+        return (int)this.getFloorData().getCellType(pos.x, pos.y) >= (int)ECellType.Wall;
     }
 
     /// <summary>
@@ -1397,7 +1394,7 @@ public class DungeonManager : MonoBehaviour
     /// </summary>
     public bool isSolidWall(Point2D pos)
     {
-        return (int)this.getFloorData().getCellType(pos.x, pos.y) >= 3 && (int)this.getFloorData().getCellType(pos.x, pos.y) < 6;
+        return (int)this.getFloorData().getCellType(pos.x, pos.y) >= (int)ECellType.Wall && (int)this.getFloorData().getCellType(pos.x, pos.y) < (int)ECellType.Water;
     }
     #endregion
 }

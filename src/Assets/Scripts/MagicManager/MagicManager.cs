@@ -25,7 +25,7 @@ public class MagicManager : MonoBehaviour
     float mShakeSec;
 
     // グラフィックごとの特性フラグ
-    int[] mGraphicProperty = new int[58];
+    int[] mGraphicProperty = new int[(int)EGraphicType.Max];
     const int cIsStand = 1;      // 敵を中心に出現するか
     const int cIsSingleton = 2;  // 単一エフェクトで発射地点＝着弾地点であるもの
     const int cIsGroundShake = 4; //　地上で効果があり、指向参照になるもの
@@ -59,39 +59,39 @@ public class MagicManager : MonoBehaviour
 
     void setupGraphicProperty()
     {
-        for (int i = 0, imax = 58; i < imax; i++)
+        for (int i = 0, imax = (int)EGraphicType.Max; i < imax; i++)
         {
             mGraphicProperty[i] = 0;
         }
-        mGraphicProperty[13] |= cIsStand;
-        mGraphicProperty[20] |= cIsStand;
-        mGraphicProperty[28] |= cIsStand;
-        mGraphicProperty[25] |= cIsStand;
-        mGraphicProperty[26] |= cIsStand;
-        mGraphicProperty[49] |= cIsStand;
-        mGraphicProperty[50] |= cIsStand;
-        mGraphicProperty[29] |= cIsStand | cIsBreath;
-        mGraphicProperty[21] |= cIsStand;
-        mGraphicProperty[11] |= cIsStand;
+        mGraphicProperty[(int)EGraphicType.Smoke] |= cIsStand;
+        mGraphicProperty[(int)EGraphicType.Cchain] |= cIsStand;
+        mGraphicProperty[(int)EGraphicType.Wind] |= cIsStand;
+        mGraphicProperty[(int)EGraphicType.Effect] |= cIsStand;
+        mGraphicProperty[(int)EGraphicType.EffectT] |= cIsStand;
+        mGraphicProperty[(int)EGraphicType.Mount] |= cIsStand;
+        mGraphicProperty[(int)EGraphicType.MountI] |= cIsStand;
+        mGraphicProperty[(int)EGraphicType.Thunder] |= cIsStand | cIsBreath;
+        mGraphicProperty[(int)EGraphicType.Ctarai] |= cIsStand;
+        mGraphicProperty[(int)EGraphicType.Freeze] |= cIsStand;
 
-        mGraphicProperty[5] |= cIsSingleton | cIsGroundShake;
-        mGraphicProperty[2] |= cIsSingleton | cIsGroundShake;
-        mGraphicProperty[15] |= cIsSingleton;
-        mGraphicProperty[12] |= cIsSingleton | cHasScreen;
+        mGraphicProperty[(int)EGraphicType.WideLaser] |= cIsSingleton | cIsGroundShake;
+        mGraphicProperty[(int)EGraphicType.Explosion] |= cIsSingleton | cIsGroundShake;
+        mGraphicProperty[(int)EGraphicType.Blade] |= cIsSingleton;
+        mGraphicProperty[(int)EGraphicType.Fog] |= cIsSingleton | cHasScreen;
 
-        mGraphicProperty[41] |= cIsSingleton | cIsGroundShake | cHasScreen;
-        mGraphicProperty[42] |= cIsSingleton | cIsGroundShake | cHasScreen;
-        mGraphicProperty[43] |= cIsSingleton | cIsGroundShake | cHasScreen;
-        mGraphicProperty[44] |= cIsSingleton | cIsGroundShake | cHasScreen;
-        mGraphicProperty[45] |= cIsSingleton | cIsGroundShake | cHasScreen;
+        mGraphicProperty[(int)EGraphicType.StormF] |= cIsSingleton | cIsGroundShake | cHasScreen;
+        mGraphicProperty[(int)EGraphicType.StormI] |= cIsSingleton | cIsGroundShake | cHasScreen;
+        mGraphicProperty[(int)EGraphicType.StormW] |= cIsSingleton | cIsGroundShake | cHasScreen;
+        mGraphicProperty[(int)EGraphicType.StormH] |= cIsSingleton | cIsGroundShake | cHasScreen;
+        mGraphicProperty[(int)EGraphicType.StormD] |= cIsSingleton | cIsGroundShake | cHasScreen;
 
-        mGraphicProperty[51] |= cIsStand | cIsSingleton | cIsQuake;
-        mGraphicProperty[52] |= cIsStand | cIsSingleton | cIsQuake;
-        mGraphicProperty[53] |= cIsStand | cIsSingleton | cIsQuake;
+        mGraphicProperty[(int)EGraphicType.Quake] |= cIsStand | cIsSingleton | cIsQuake;
+        mGraphicProperty[(int)EGraphicType.QuakeS] |= cIsStand | cIsSingleton | cIsQuake;
+        mGraphicProperty[(int)EGraphicType.QuakeW] |= cIsStand | cIsSingleton | cIsQuake;
 
-        mGraphicProperty[37] |= cIsBreath;
-        mGraphicProperty[36] |= cIsBreath;
-        mGraphicProperty[38] |= cIsBreath;
+        mGraphicProperty[(int)EGraphicType.ShowerB] |= cIsBreath;
+        mGraphicProperty[(int)EGraphicType.ShowerF] |= cIsBreath;
+        mGraphicProperty[(int)EGraphicType.ShowerW] |= cIsBreath;
     }
 
     public void setupShake(EShakePower shake)
@@ -120,7 +120,7 @@ public class MagicManager : MonoBehaviour
     public EffectBase castEffect(Magic magic, EDirec10 direc, Vector3 src, Vector3 dest)
     {
         EGraphicType type = magic.mGraphic ;
-        UnityEngine.Object obj = Instantiate(pfMagicEffects[(int)type ] != null ? pfMagicEffects[(int)type ] : pfMagicEffects[26]);
+        UnityEngine.Object obj = Instantiate(pfMagicEffects[(int)type ] != null ? pfMagicEffects[(int)type ] : pfMagicEffects[(int)EGraphicType.EffectT]);
         if (obj == null) return null;
 
         EffectBase effect = ((GameObject)obj).GetComponent<EffectBase>();
@@ -160,12 +160,12 @@ public class MagicManager : MonoBehaviour
                     if (adjust_col > 0)
                     {
                         Transform objMesh = effect.transform.Find("plane");
-                        UVPatternAnim comError0 = Util.GetComponentSafe<UVPatternAnim>(objMesh, "mesh0");
-                        comError0.cBegin += adjust_col * 8;
-                        comError0.cEnd += adjust_col * 8;
-                        UVPatternAnim comError1 = Util.GetComponentSafe<UVPatternAnim>(objMesh, "mesh1");
-                        comError1.cBegin += adjust_col * 8;
-                        comError1.cEnd += adjust_col * 8;
+                        UVPatternAnim anim0 = Util.GetComponentSafe<UVPatternAnim>(objMesh, "mesh0");
+                        anim0.cBegin += adjust_col * 8;
+                        anim0.cEnd += adjust_col * 8;
+                        UVPatternAnim anim1 = Util.GetComponentSafe<UVPatternAnim>(objMesh, "mesh1");
+                        anim1.cBegin += adjust_col * 8;
+                        anim1.cEnd += adjust_col * 8;
                     }
                 }
                 break;
@@ -188,7 +188,7 @@ public class MagicManager : MonoBehaviour
             return;
         }
 
-        GameObject obj = Instantiate(pfAlterEffects[(int)chain.mEffectID ]) as GameObject;
+        GameObject obj = Instantiate(pfAlterEffects[(int)chain.mEffectID ]);
         EffectBase effect = obj.GetComponent<EffectBase>();
 
         effect.init(this, chain.mPosition);
@@ -276,7 +276,7 @@ public class MagicManager : MonoBehaviour
 
     public void emitAlterEffectRaw(EAlterEffectID id, Vector3 position)
     {
-        GameObject obj = Instantiate(pfAlterEffects[(int)id], getWorld().getRootEffect()) as GameObject;
+        GameObject obj = Instantiate(pfAlterEffects[(int)id], getWorld().getRootEffect());
         obj.transform.position = position;
     }
 
@@ -284,7 +284,7 @@ public class MagicManager : MonoBehaviour
     {
         if (mEXPParticles[mCurrentEXPParticle] == null )
         {
-            GameObject obj = Instantiate(pfEXPParticles, getWorld().getRootEffect()) as GameObject;
+            GameObject obj = Instantiate(pfEXPParticles, getWorld().getRootEffect());
 
             mEXPParticles[mCurrentEXPParticle] = obj.GetComponent<EXPParticle>();
             obj.transform.rotation = Quaternion.Euler(-90.0f,0.0f,0.0f);
@@ -572,7 +572,7 @@ public class MagicManager : MonoBehaviour
         // 揺れ設定
         if (is_main)
         {
-            setupShake((EShakePower)((ongrid == EHitType.NoHit || powerless == 1) ? 0 : (magic.mPower > 20 ? 2 : 1)));
+            setupShake((ongrid == EHitType.NoHit || powerless == 1) ? EShakePower.None : (magic.mPower > 20 ? EShakePower.Weak : EShakePower.Ping));
         }
 
         // ボスの魔法は魔物に当たらない
@@ -674,7 +674,7 @@ public class MagicManager : MonoBehaviour
             main_effect.setChainEffect(EAlterEffectID.SmokeBlack, endpos.ToVec3 ());
             main_effect.setChainSound(ESeID.Smoke);
             // 召喚チェイン
-            for (int i = 0; i < 5; i++)
+            for (int i = 0; i < Magic.cSpecialMax; i++)
             {
                 switch (magic.mSpecial[i])
                 {
@@ -1047,7 +1047,7 @@ public class MagicManager : MonoBehaviour
             {
                 if (mpWorld.getFloorObjManager().getFloorObj(pos) == null)
                 {
-                    FloorObj obj = mpWorld.getFloorObjManager().createFloorObj(type, pos, false, EFloorTheme.City) as FloorObj;
+                    FloorObj obj = mpWorld.getFloorObjManager().createFloorObj(type, pos, false, EFloorTheme.City);
                     if (obj != null)
                     {
                         obj.setMagic(magic);
@@ -1064,7 +1064,7 @@ public class MagicManager : MonoBehaviour
     // ランダム効果
     public Magic castRandomEffect(ERandomType random_type, CharaBase caster )
     {
-        Magic none_magic = null;
+        Magic magic = null;
 
         ERandomEffect[] ids = null;
         if (random_type == ERandomType.Normal)
@@ -1222,16 +1222,16 @@ public class MagicManager : MonoBehaviour
                 break;
             case ERandomEffect.Meteorstorm:
                 {
-                    none_magic = new Magic();
-                    none_magic.setup(mpWorld.getUIManager().getMessage(9002), 40, 0, EArea.AREA3, EGraphicType.Meteor, EElemental.Fire, 0);
-                    return none_magic;
+                    magic = new Magic();
+                    magic.setup(mpWorld.getUIManager().getMessage(9002), 40, 0, EArea.AREA3, EGraphicType.Meteor, EElemental.Fire, 0);
+                    return magic;
                 }
             case ERandomEffect.SummonRandom:
                 {
-                    none_magic = new Magic();
-                    none_magic.setup(mpWorld.getUIManager().getMessage(9004), 0, 0, EArea.AREA1, EGraphicType.Smoke, EElemental.Earth, 0);
-                    none_magic.addSpecial((ESpecial)UnityEngine.Random.Range(77, 83));
-                    return none_magic;
+                    magic = new Magic();
+                    magic.setup(mpWorld.getUIManager().getMessage(9004), 0, 0, EArea.AREA1, EGraphicType.Smoke, EElemental.Earth, 0);
+                    magic.addSpecial((ESpecial)UnityEngine.Random.Range((int)ESpecial.S_angora, (int)ESpecial.S_tank));
+                    return magic;
                 }
             case ERandomEffect.SummonEnemy:
                 {
@@ -1246,25 +1246,25 @@ public class MagicManager : MonoBehaviour
                 break;
             case ERandomEffect.Diamonddust:
                 {
-                    none_magic = new Magic();
-                    none_magic.setup(mpWorld.getUIManager().getMessage(9005), 10, 0, EArea.AREA3, EGraphicType.StormI, EElemental.Ice, 0);
-                    none_magic.addSpecial(ESpecial.Freeze);
-                    none_magic.addSpecial(ESpecial.Debuff);
+                    magic = new Magic();
+                    magic.setup(mpWorld.getUIManager().getMessage(9005), 10, 0, EArea.AREA3, EGraphicType.StormI, EElemental.Ice, 0);
+                    magic.addSpecial(ESpecial.Freeze);
+                    magic.addSpecial(ESpecial.Debuff);
 
-                    return none_magic;
+                    return magic;
                 }
             case ERandomEffect.Magiccopy:
                 {
                     for (int i = 0; i < 100; i++)
                     {
-                        none_magic = caster.getMagic(UnityEngine.Random.Range(0, caster.getMagicNum()));
-                        if (none_magic.mGraphic != EGraphicType.Invalid)
+                        magic = caster.getMagic(UnityEngine.Random.Range(0, caster.getMagicNum()));
+                        if (magic.mGraphic != EGraphicType.Invalid)
                         {
                             break;
                         }
                     }
                     caster.openBalloon(2417);
-                    return none_magic;
+                    return magic;
                 }
             case ERandomEffect.BeMilk:
                 {
@@ -1287,9 +1287,9 @@ public class MagicManager : MonoBehaviour
                 break;
             case ERandomEffect.Tarai:
                 {
-                    none_magic = new Magic();
-                    none_magic.setup(mpWorld.getUIManager().getMessage(9003), 10, 0, EArea.SELF, EGraphicType.Ctarai, EElemental.Metal, 0);
-                    return none_magic;
+                    magic = new Magic();
+                    magic.setup(mpWorld.getUIManager().getMessage(9003), 10, 0, EArea.SELF, EGraphicType.Ctarai, EElemental.Metal, 0);
+                    return magic;
                 }
         }
         return null;
