@@ -71,10 +71,10 @@ public class SaveDataManager
         score_data.mAkariHP = 300;
         score_data.mAkariMP = 40;
         score_data.mAkariEquipItem = -1;  // -1: なし
-        score_data.mItemIdentified = new bool[98];
+        score_data.mItemIdentified = new bool[(int)EItemID.UnknownItemMax];
         score_data.mHash = getHash();
 
-        score_data.mReputation = new int[10];
+        score_data.mReputation = new int[ScoreData.cCharacterMax];
         score_data.mReservedGoods = -1; // -1:なし  
         score_data.mThrowMagics = 0;
         score_data.mDepositItem = 0;
@@ -86,7 +86,7 @@ public class SaveDataManager
         score_data.mUsedMagics = 0;
         score_data.mUsedItems = 0;
 
-        score_data.mUnknownReserved = new int[123];
+        score_data.mUnknownReserved = new int[ScoreData.cReserveMax];
 
         score_data.mItems = new List<ItemScore>();
         score_data.mMagics = new List<Magic>();
@@ -137,15 +137,15 @@ public class SaveDataManager
             w.Write(score_data.mAkariHP);
             w.Write(score_data.mAkariMP);
             w.Write(score_data.mAkariEquipItem); //-1: なし
-            w.Write(98);  // アイテムの総数
-            for (int i = 0, i_max = 98; i < i_max; ++i)
+            w.Write((int)EItemID.UnknownItemMax);  // アイテムの総数
+            for (int i = 0, i_max = (int)EItemID.UnknownItemMax; i < i_max; ++i)
             {
                 w.Write(score_data.mItemIdentified[i]);
             }
             score_data.mHash = getHash();
             w.Write(score_data.mHash);
 
-            for (int i = 0; i < 10; ++i)
+            for (int i = 0; i < ScoreData.cCharacterMax; ++i)
             {
                 w.Write(score_data.mReputation[i]);
             }
@@ -160,8 +160,7 @@ public class SaveDataManager
             w.Write(score_data.mUsedMagics);
             w.Write(score_data.mUsedItems);
 
-            const int cBufferNum = 123;           // Ver.101
-            for (int i = 0; i < cBufferNum; ++i)
+            for (int i = 0; i < ScoreData.cReserveMax; ++i)   // Ver.101
             {
                 w.Write(score_data.mUnknownReserved[i]);
             }
@@ -179,8 +178,7 @@ public class SaveDataManager
             w.Write(score_data.mMagics.Count);
             for (int i = 0, i_max = score_data.mMagics.Count; i < i_max; ++i)
             {
-                Magic m = score_data.mMagics[i];
-                WriteMagic(w, m);
+                WriteMagic(w, score_data.mMagics[i]);
             }
 
             DebugEngine.SYS_REPORT("[SaveDataManager] Successfully saved.");
@@ -263,7 +261,7 @@ public class SaveDataManager
             }
             score_data.mHash = r.ReadInt32();
 
-            for (int i = 0, i_max = 10; i < i_max; ++i)
+            for (int i = 0, i_max = ScoreData.cCharacterMax; i < i_max; ++i)
             {
                 score_data.mReputation[i] = r.ReadInt32();
             }
@@ -277,7 +275,7 @@ public class SaveDataManager
             score_data.mUsedMagics = r.ReadInt32();
             score_data.mUsedItems = r.ReadInt32();
 
-            for (int i = 0; i < 123; ++i)               // Ver.101
+            for (int i = 0; i < ScoreData.cReserveMax; ++i)   // Ver.101
             {
                 score_data.mUnknownReserved[i] = r.ReadInt32();
             }
@@ -329,7 +327,7 @@ public class SaveDataManager
         w.Write((int)magic.mGraphic);
         w.Write((int)magic.mElemental);
         w.Write((int)magic.mElemental2);
-        for (int i = 0; i < 5; ++i)
+        for (int i = 0; i < Magic.cSpecialMax; ++i)
         {
             w.Write((int)magic.mSpecial[i]);
         }
@@ -355,7 +353,7 @@ public class SaveDataManager
         magic.mGraphic = (EGraphicType)r.ReadInt32();
         magic.mElemental = (EElemental)r.ReadInt32();
         magic.mElemental2 = (EElemental)r.ReadInt32();
-        for (int i = 0; i < 5; ++i)
+        for (int i = 0; i < Magic.cSpecialMax; ++i)
         {
             magic.mSpecial[i] = (ESpecial)r.ReadInt32();
         }
