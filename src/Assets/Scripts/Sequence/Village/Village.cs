@@ -107,17 +107,17 @@ public class Village : MonoBehaviour {
         }
         // リアクター専用商品
         if (SaveDataManager.getReputation(ETalkCharacter.Reactor) >= 10) {
-            int MIN_ITEM = UnityEngine.Random.Range(1, 4);
-            for (int i = 0; i < MIN_ITEM; ++i) {
-                Magic BUFF = mpWorld.getMagicManager().getGenerator().generateRandom(false, EBasicElemental.None,
+            int magicite_num = UnityEngine.Random.Range(1, 4);
+            for (int i = 0; i < magicite_num; ++i) {
+                Magic magic = mpWorld.getMagicManager().getGenerator().generateRandom(false, EBasicElemental.None,
                     i > 0 ? UnityEngine.Random.Range(0, int.MaxValue) : -1);
-                Item TMP = mpItemManager.createItem(ItemManager.GetMagiciteFromElemental(BUFF.mElemental), BUFF, false);
-                mGreedBag.Add(TMP);
+                Item item = mpItemManager.createItem(ItemManager.GetMagiciteFromElemental(magic.mElemental), magic, false);
+                mGreedBag.Add(item);
             }
         }
         UnityEngine.Random.InitState(SaveDataManager.score_data.mGreedSeed);
         if (SaveDataManager.getReputation(ETalkCharacter.Reactor) >= 50) {
-            EItemID[] MERGE_LIST = new EItemID[] {
+            EItemID[] merge_list = new EItemID[] {
                 EItemID.MergeLevel,
                 EItemID.MergePower,
                 EItemID.MergeEco,
@@ -128,10 +128,10 @@ public class Village : MonoBehaviour {
                 EItemID.MergePierce,
                 EItemID.MergeName
             };
-            int MIN_ITEM = UnityEngine.Random.Range(0, 3);
-            for (int i = 0; i < MIN_ITEM; ++i) {
-                EItemID RESULT = MERGE_LIST[UnityEngine.Random.Range(0, MERGE_LIST.Length)];
-                mGreedBag.Add(mpItemManager.createItem(RESULT, null, false));
+            int merge_num = UnityEngine.Random.Range(0, 3);
+            for (int i = 0; i < merge_num; ++i) {
+                EItemID item_id = merge_list[UnityEngine.Random.Range(0, merge_list.Length)];
+                mGreedBag.Add(mpItemManager.createItem(item_id, null, false));
             }
         }
         // 日常用品
@@ -140,30 +140,30 @@ public class Village : MonoBehaviour {
         }
         mGreedBag.Add(mpItemManager.createItem(EItemID.Milk, null, false));
         // その他アイテム
-        int MIN_OTHER = UnityEngine.Random.Range(3, 10);
-        for (int i = 0; i < MIN_OTHER; ++i) {
-            EItemID RESULT = (EItemID)UnityEngine.Random.Range(8, 96);
-            Item TMP = mpItemManager.createItem(RESULT, null, false);
-            if (TMP.data.rarity == EItemRarity.NeverSpawn) { continue; }
-            mGreedBag.Add(TMP);
+        int other_num = UnityEngine.Random.Range(3, 10);
+        for (int i = 0; i < other_num; ++i) {
+            EItemID item_id = (EItemID)UnityEngine.Random.Range(8, 96);
+            Item item = mpItemManager.createItem(item_id, null, false);
+            if (item.data.rarity == EItemRarity.NeverSpawn) { continue; }
+            mGreedBag.Add(item);
         }
         // 能力強化バッジ
         mpAkari.adjustBadgePower();
         // 特殊商品
         if (SaveDataManager.getReputation(ETalkCharacter.Greed) >= 10) {
-            int MIN_SPECIAL = UnityEngine.Random.Range(1, 3);
-            EItemID FIRST_SPECIAL = EItemID.Invalid;
+            int special_num = UnityEngine.Random.Range(1, 3);
+            EItemID first_special = EItemID.Invalid;
             for (int i = 0; i < 100; ++i) {
-                EItemID RESULT = (EItemID)UnityEngine.Random.Range(101, 112);
-                Item TMP = mpItemManager.createItem(RESULT, null, false);
-                if (TMP.data.price == 0) { continue; }
-                if (mpAkari.hasBadgePower(TMP.id)) { continue; }
-                if ((int)TMP.id == SaveDataManager.score_data.mReservedGoods) { continue; }
-                if (FIRST_SPECIAL == EItemID.Invalid) {
-                    FIRST_SPECIAL = TMP.id;
-                } else if (TMP.id == FIRST_SPECIAL) { continue; } // 同一アイテム抑止
-                mGreedBag.Add(TMP);
-                if (--MIN_SPECIAL <= 0) { break; }
+                EItemID item_id = (EItemID)UnityEngine.Random.Range(101, 112);
+                Item item = mpItemManager.createItem(item_id, null, false);
+                if (item.data.price == 0) { continue; }
+                if (mpAkari.hasBadgePower(item.id)) { continue; }
+                if ((int)item.id == SaveDataManager.score_data.mReservedGoods) { continue; }
+                if (first_special == EItemID.Invalid) {
+                    first_special = item.id;
+                } else if (item.id == first_special) { continue; } // 同一アイテム抑止
+                mGreedBag.Add(item);
+                if (--special_num <= 0) { break; }
             }
         }
         // オワリ商品
@@ -193,8 +193,8 @@ public class Village : MonoBehaviour {
         mpAkari.forgetAll();
 
         for (int i = 0, iEnd = mpAkari.getItemNum(); i < iEnd; ++i) {
-            EItemID ID = mpAkari.getItem(i).id;
-            if ((int)ID >= 98) { continue; }
+            EItemID id = mpAkari.getItem(i).id;
+            if (id >= EItemID.UnknownItemMax) { continue; }
             mpAkari.setIdentified(mpAkari.getItem(i).id, true);
         }
         mpAkari.setVillageMode(false);
@@ -230,8 +230,8 @@ public class Village : MonoBehaviour {
                 if (direc == it.mAkariDirec
                     || direc == GameUtil.RotateRight(it.mAkariDirec)
                     || direc == GameUtil.RotateLeft(it.mAkariDirec)) {
-                    Point2D HV = GameUtil.GetHVFromEDirec(it.mAkariDirec);
-                    mpAkari.changeDirec(HV.x, HV.y);
+                    Point2D hv = GameUtil.GetHVFromEDirec(it.mAkariDirec);
+                    mpAkari.changeDirec(hv.x, hv.y);
                     mReservedSecret = 0;
                     switch (it.mType) {
                         case EVillagePeople.Greed: actGreed(); break;
@@ -491,7 +491,7 @@ public class Village : MonoBehaviour {
                     yield return StartCoroutine(waitTalk());
                     mpTalkDialogue.close();
                 } else {
-                    EItemID CATALYST = EItemID.Invalid;
+                    EItemID catalyst = EItemID.Invalid;
                     int catalyst_index = -1;
                     bool has_extra = false;
                     for (int i = 0; i < mpAkari.getItemNum(); ++i) {
@@ -515,11 +515,11 @@ public class Village : MonoBehaviour {
                         mUI.openMenu(EMenuMode.SelectItem, catalyst_list);
                         yield return new WaitUntil(() => { return !mUI.isMenuOpen(); });
                         if (mUI.getLastMenuSelected() >= 0) {
-                            EItemID TARGET = catalyst_list[mUI.getLastMenuSelected()].id;
+                            EItemID target = catalyst_list[mUI.getLastMenuSelected()].id;
                             for (int i = 0; i < mpAkari.getItemNum(); ++i) {
-                                if (mpAkari.getItem(i).id == TARGET) {
+                                if (mpAkari.getItem(i).id == target) {
                                     catalyst_index = i;
-                                    CATALYST = mpAkari.getItem(catalyst_index).id;
+                                    catalyst = mpAkari.getItem(catalyst_index).id;
                                 }
                             }
                         }
@@ -529,7 +529,7 @@ public class Village : MonoBehaviour {
                     yield return StartCoroutine(waitTalk());
 
                     mpTalkDialogue.close();
-                    Magic C = mpWorld.getMagicManager().getGenerator().combineMagic(A, B, CATALYST);
+                    Magic C = mpWorld.getMagicManager().getGenerator().combineMagic(A, B, catalyst);
                     mUI.openDescription(C, -1, A);
                     ans = mUI.openAnswers();
                     ans.setupBase(2);
@@ -556,9 +556,9 @@ public class Village : MonoBehaviour {
                         if (catalyst_index >= 0) {
                             mpAkari.removeItem(catalyst_index);
                         }
-                        Item TMP = mpItemManager.createItem(ItemManager.GetMagiciteFromElemental(C.mElemental), C, false);
-                        TMP.data.name = C.mName;
-                        mpAkari.addItemByEvent(TMP);
+                        Item item = mpItemManager.createItem(ItemManager.GetMagiciteFromElemental(C.mElemental), C, false);
+                        item.data.name = C.mName;
+                        mpAkari.addItemByEvent(item);
                         // 実験の印象上書き
                         if (celebe < 30) { mpAkari.gainMoney(-10); }
                         if (celebe < 10
@@ -590,8 +590,7 @@ public class Village : MonoBehaviour {
                 yield return new WaitForSeconds(0.5f);
                 mVillageReactor.SetActive(false);
 
-                int i;
-                i = mpAkari.findItem(EItemID.Niboshi);
+                int i = mpAkari.findItem(EItemID.Niboshi);
                 if (i >= 0) { mpAkari.removeItem(i); }
                 mpAkari.addItemByEvent(EItemID.Bone);
             } else if (1 < celebe && celebe < 10) {
@@ -604,10 +603,10 @@ public class Village : MonoBehaviour {
                 mUI.openMenu(EMenuMode.SelectItem);
                 yield return new WaitUntil(() => { return !mUI.isMenuOpen(); });
                 if (mUI.getLastMenuSelected() < 0) { goto L_END; }
-                Item SB = mpAkari.getItem(mUI.getLastMenuSelected());
-                if (ItemManager.IsMagicMagicite(SB.id)) {
-                    if (SB.magic != null
-                        && (SB.magic.mElemental == EElemental.Fire || SB.magic.mElemental2 == EElemental.Fire)
+                Item item = mpAkari.getItem(mUI.getLastMenuSelected());
+                if (ItemManager.IsMagicMagicite(item.id)) {
+                    if (item.magic != null
+                        && (item.magic.mElemental == EElemental.Fire || item.magic.mElemental2 == EElemental.Fire)
                         ) { // ナガレ√の名残
                         mpAkari.removeItem(mUI.getLastMenuSelected());
                         mpTalkDialogue.talk(1, mUI.getMessage(7132), ETalkCharacter.Reactor);
@@ -636,11 +635,11 @@ public class Village : MonoBehaviour {
                 mUI.openMenu(EMenuMode.SelectItem);
                 yield return new WaitUntil(() => { return !mUI.isMenuOpen(); });
                 if (mUI.getLastMenuSelected() < 0) { goto L_END; }
-                Item SB = mpAkari.getItem(mUI.getLastMenuSelected());
-                if (ItemManager.IsMagicMagicite(SB.id)) {
-                    if (SB.magic != null
-                        && (SB.magic.mGraphic == EGraphicType.Bomb || SB.magic.hasSpecial(ESpecial.Bomb))
-                        && SB.magic.mPower >= 30) { // ハイエロファントの青
+                Item item = mpAkari.getItem(mUI.getLastMenuSelected());
+                if (ItemManager.IsMagicMagicite(item.id)) {
+                    if (item.magic != null
+                        && (item.magic.mGraphic == EGraphicType.Bomb || item.magic.hasSpecial(ESpecial.Bomb))
+                        && item.magic.mPower >= 30) { // ハイエロファントの青
                         mpAkari.removeItem(mUI.getLastMenuSelected());
                         mpTalkDialogue.talk(1, mUI.getMessage(7137), ETalkCharacter.Reactor);
                         yield return StartCoroutine(waitTalk());
@@ -668,9 +667,9 @@ public class Village : MonoBehaviour {
                 mUI.openMenu(EMenuMode.SelectItem);
                 yield return new WaitUntil(() => { return !mUI.isMenuOpen(); });
                 if (mUI.getLastMenuSelected() < 0) { goto L_END; }
-                Item SB = mpAkari.getItem(mUI.getLastMenuSelected());
-                if (ItemManager.IsMagicMagicite(SB.id)
-                    && SB.magic != null && SB.magic.hasBasicElement(EBasicElemental.Fire) && SB.magic.mPower >= 50) {
+                Item item = mpAkari.getItem(mUI.getLastMenuSelected());
+                if (ItemManager.IsMagicMagicite(item.id)
+                    && item.magic != null && item.magic.hasBasicElement(EBasicElemental.Fire) && item.magic.mPower >= 50) {
                     mpAkari.removeItem(mUI.getLastMenuSelected());
                     mpTalkDialogue.talk(1, mUI.getMessage(7143), ETalkCharacter.Reactor);
                     yield return StartCoroutine(waitTalk());
@@ -1143,16 +1142,16 @@ public class Village : MonoBehaviour {
                 giveSummonMagic(7487, 9016, EStoryFlag.Badge30)
             );
         } else {
-            Point2D SUB_LIST;
-            int DUNGEON_SENSITIVE = mGossipTalked++;
-            if (DUNGEON_SENSITIVE == 1 || Util.ODDS100(20)) {
-                SUB_LIST = new Point2D(7450,
+            Point2D message_range;
+            int talk_count = mGossipTalked++;
+            if (talk_count == 1 || Util.ODDS100(20)) {
+                message_range = new Point2D(7450,
                         mpWorld.getDungeonManager().getDungeonID() == 1 ? 7455 : 7460); // ダンジョン別
             } else {
-                SUB_LIST = new Point2D(7401, 7436);
+                message_range = new Point2D(7401, 7436);
             }
             mUI.getScenarioManager().talkSingle(1,
-                mUI.getMessage(UnityEngine.Random.Range(SUB_LIST.x, SUB_LIST.y + 1)), ETalkCharacter.Gossip, -1);
+                mUI.getMessage(UnityEngine.Random.Range(message_range.x, message_range.y + 1)), ETalkCharacter.Gossip, -1);
         }
         SaveDataManager.addReputation(ETalkCharacter.Gossip);
         mpWorld.saveData(true);
@@ -1162,8 +1161,8 @@ public class Village : MonoBehaviour {
         mUI.getScenarioManager().talkSingle(1, mUI.getMessage(message_id), ETalkCharacter.Gossip); // フォーマットつき
         yield return StartCoroutine(waitTalk());
         Magic magic = mpWorld.getMagicManager().getGenerator().generateFromName(mUI.getMessage(magicname_id));
-        Item TMP = mpItemManager.createItem(ItemManager.GetMagiciteFromElemental(magic.mElemental), magic, false);
-        mpAkari.addItemByEvent(TMP);
+        Item item = mpItemManager.createItem(ItemManager.GetMagiciteFromElemental(magic.mElemental), magic, false);
+        mpAkari.addItemByEvent(item);
         mpWorld.doneProgress(flag);
     }
 
