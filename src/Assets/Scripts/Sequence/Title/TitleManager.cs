@@ -125,7 +125,7 @@ public class TitleManager : MonoBehaviour {
 	private void Start(){
 		mSelect = 0;
 		StartCoroutine(seq_loadLanguage());
-		mMenuMode = 0;
+		mMenuMode = (int)EMenuMode.MainMenu;
 
 		adjustMenu(true);
 	}
@@ -376,12 +376,12 @@ public class TitleManager : MonoBehaviour {
 
 	private IEnumerator seq_setLanguage(int selected){
 		//French and Chinese are not selectable
-		if(selected==2 || selected==4){
+		if(selected==(int)ECfgLanguage.French || selected==(int)ECfgLanguage.Chinese){
 			playSE(ESeID.Beep);
 		}else{
 			yield return null;
 			if(selected >= (int)ECfgLanguage.Korean && selected <= (int)ECfgLanguage.Taiwanese){
-				string suffix = (selected == 3 ? "ko" : "ch");
+				string suffix = (selected == (int)ECfgLanguage.Korean ? "ko" : "ch");
 				string url = getBundleURL(suffix);
 				ELanguage lang = (selected == (int)ECfgLanguage.Korean)? ELanguage.KO : (selected == (int)ECfgLanguage.Chinese)? ELanguage.CH : ELanguage.TW ;
 				yield return StartCoroutine(seq_loadAssetBundle(suffix,url,lang));
@@ -407,7 +407,7 @@ public class TitleManager : MonoBehaviour {
 			playSE(ESeID.Decide2);
 		}
 		loadTitleLogo();
-		mMenuMode = 0;
+		mMenuMode = (int)EMenuMode.MainMenu;
 		mSelect = 2;
 		adjustMenu(true);
 	}
@@ -443,7 +443,7 @@ public class TitleManager : MonoBehaviour {
 				if(lang == ELanguage.TW){
 					suffix="tw";
 				}
-				for(int i=1;i<7;i++){
+				for(int i=1;i<SequenceData.cAltSpriteMax;i++){
 					mpMaster.getSequenceData().setAltSprite( bundle.LoadAsset<Sprite>("name_" + suffix + "_0" + i),i);
 				}
 				bundle.Unload(false);
@@ -536,8 +536,8 @@ public class TitleManager : MonoBehaviour {
             mSelectMax = (int)EConfirmMenuMode.MAX;
 
         //DOWNLOADING ASSETBUNDLE
-		}else if(mMenuMode == -2){
-			mMenuText.setText("DOWNLOADING...\n- "+(mDownloadProgress*cYSpace).ToString("F1")+"% -");
+		}else if(mMenuMode == (int)EMenuMode.OnLoading){
+			mMenuText.setText("DOWNLOADING...\n- "+(mDownloadProgress*100f).ToString("F1")+"% -");
 			mMenuBack.position = new Vector3(-10000,0,0);
 		}
 
@@ -672,7 +672,7 @@ public class TitleManager : MonoBehaviour {
 		///////////////
 		// END CONFIG
 		//////
-		mMenuMode = 0;
+		mMenuMode = (int)EMenuMode.MainMenu;
 		mSelect = 0;
 		adjustMenu(true);
 		mKeyConfigHint.gameObject.SetActive(false);
