@@ -39,12 +39,12 @@ public class Scenario : MonoBehaviour
     public void load()
     {
         var talktypes = new Dictionary<string, ETalkType>();
-        for (var type = ETalkType.BEGIN; (int)type < 11; type++) {
+        for (var type = ETalkType.BEGIN; type < ETalkType.End; type++) {
             talktypes.Add(type.ToString(), type);
         }
 
         var chartypes = new Dictionary<string, ETalkCharacter>();
-        for (var chara = ETalkCharacter.None; (int)chara < 8; chara++) {
+        for (var chara = ETalkCharacter.None; chara < ETalkCharacter.Max; chara++) {
             chartypes.Add(chara.ToString(), chara);
         }
         chartypes.Add(string.Empty, ETalkCharacter.None);
@@ -205,7 +205,7 @@ public class Scenario : MonoBehaviour
             var sceneui_tr = mScenarioObj[0].transform;
 
             var title_logo_img = Util.GetComponentSafe<Image>(sceneui_tr, "TitleLogo");
-            title_logo_img.sprite = mpWorld.getSequenceData().hasTitleLogo() ? mpWorld.getSequenceData().getTitleLogo() : Resources.Load((int)mpWorld.getLang() == 0 ? "TitleLogo" : "TitleLogo_en", typeof(Sprite)) as Sprite;
+            title_logo_img.sprite = mpWorld.getSequenceData().hasTitleLogo() ? mpWorld.getSequenceData().getTitleLogo() : Resources.Load(mpWorld.getLang() == ELanguage.JP ? "TitleLogo" : "TitleLogo_en", typeof(Sprite)) as Sprite;
             title_logo_img.SetNativeSize();
 
             var mess_text = Util.GetComponentSafe<Text>(sceneui_tr, "Text");
