@@ -12,24 +12,24 @@ public class AudioManager : MonoBehaviour
     bool mWalkFlag;
 
     private const int cSEMax = (int)ESeID.Max;
-    private CriAtomSource[] mBGMList = new CriAtomSource[6];
+    private CriAtomSource[] mBGMList = new CriAtomSource[cBGMMax];
     private const int cBGMMax = 6;
     private CriAtomSource[] mSEList = new CriAtomSource[cSEMax];
 
     private void Awake()
     {
-        Dictionary<string, ESeID> d = new Dictionary<string, ESeID>();
-        for (ESeID i = ESeID.None; i < (ESeID)cSEMax; ++i)
+        Dictionary<string, ESeID> se_ids = new Dictionary<string, ESeID>();
+        for (ESeID i = ESeID.None; i < ESeID.Max; ++i)
         {
-            d.Add(i.ToString(), i);
+            se_ids.Add(i.ToString(), i);
         }
 
-        CriAtomSource[] sc = GetComponents<CriAtomSource>();
-        foreach (CriAtomSource c in sc)
+        CriAtomSource[] sources = GetComponents<CriAtomSource>();
+        foreach (CriAtomSource source in sources)
         {
-            if (d.ContainsKey(c.cueName))
+            if (se_ids.ContainsKey(source.cueName))
             {
-                mSEList[(int)(d[c.cueName])] = c;
+                mSEList[(int)se_ids[source.cueName]] = source;
             }
         }
 
