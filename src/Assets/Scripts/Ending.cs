@@ -18,13 +18,13 @@ public class Ending : MonoBehaviour
         List<string> lines = msg_data.text.Split('\n').ToList();
         lines.RemoveAt(0);      // 0.TextData ID
         lines.RemoveAt(0);      // 1. 
-        int l = (int)lang + 2;  // cf. Language
+        int lang_column = (int)lang + 2;  // cf. Language
         foreach (string line in lines)
         {
             List<string> word = line.Replace("@", "\n").Split(',').ToList();
             if (word.Count < 3 || word[0] == string.Empty) { continue; }
             // 0.Id, 1.SE, 2.メッセージ
-            mMessages.Add(Util.SmartParse(word[0]), word[l]);
+            mMessages.Add(Util.SmartParse(word[0]), word[lang_column]);
         }
 
         //--- エンディング文

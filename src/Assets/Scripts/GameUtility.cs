@@ -289,11 +289,11 @@ public class GameUtil {
 	}
 
 	public static bool isSameBasicElemental( EElemental base_element, EElemental e0, EElemental e1 ) {
-		EBasicElemental bbb = MagicGenerator.GetBasicElemental(base_element);
-		if ( e0 != 0 && bbb == MagicGenerator.GetBasicElemental(e0) ) {
+		EBasicElemental base_basic = MagicGenerator.GetBasicElemental(base_element);
+		if ( e0 != 0 && base_basic == MagicGenerator.GetBasicElemental(e0) ) {
 			return true;
 		}
-		if ( e1 != 0 && bbb == MagicGenerator.GetBasicElemental(e1) ) {
+		if ( e1 != 0 && base_basic == MagicGenerator.GetBasicElemental(e1) ) {
 			return true;
 		}
 		return false;
