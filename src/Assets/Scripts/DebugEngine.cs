@@ -49,7 +49,7 @@ public class DebugEngine : MonoBehaviour
                 GameObject prefab = Resources.Load("_DebugCanvas") as GameObject;
                 if (prefab)
                 {
-                    GameObject obj = GameObject.Instantiate(prefab) as GameObject;
+                    GameObject obj = GameObject.Instantiate(prefab);
                     if (obj)
                     {
                         mDebugConsoleText = Util.GetComponentSafe<Text>(obj.transform, "DebugConsole");

@@ -135,7 +135,7 @@ public class Util {
 	public static Type GetPermanent<Type>( string gameobject_name, GameObject prefab, bool dont_destroy = true ) where Type : Component {
 		GameObject obj = GameObject.Find( gameobject_name );
 		if ( obj == null ) {
-			obj = GameObject.Instantiate( prefab ) as GameObject;
+			obj = GameObject.Instantiate( prefab );
 			obj.name = gameobject_name;
 			if ( dont_destroy ) {
 				GameObject.DontDestroyOnLoad( obj );
