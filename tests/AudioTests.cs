@@ -10,7 +10,7 @@ namespace Tests
 			GameRun.EnterDungeon(GameRun.NewDataDir());
 			World world = GameRun.World();
 			Assert.Equal(new[] { "DungeonBGM00" }, CriAtom.CueSheets());
-			// テュートリアルは済んだことにする (会話は別の課題)
+			// テュートリアルは済んだことにする
 			world.doneProgress((ulong)EFlagDepot.AttackTutorial | (ulong)EProgressCode.COMMON_AFTER_TUTORIAL | (ulong)EProgressCode.COMMON_AFTER_TUTORIAL2);
 
 			// 歩くと足音が交互に鳴り、隣の敵に殴られると打撃音
