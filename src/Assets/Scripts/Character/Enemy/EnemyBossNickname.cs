@@ -148,7 +148,7 @@ public class EnemyBossNickname : Enemy {
 		}
 		
 		if(GameUtil.GetDistanceSkew(getPosition(), mpAkari.getPosition()) <= 2 
-				|| (getCharaManager().findNearFriend(getPosition(), 2))
+				|| getCharaManager().findNearFriend(getPosition(), 2)
 		){
 			Magic magic = new Magic();
 			magic.setup("Greed Thunder", 999, 0, EArea.AREA2, EGraphicType.Explosion, EElemental.Dark, 0);
